@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Belmera.Common.Localization
+{
+    /// <summary>
+    /// Marker attribute for serialized fields that hold a localization image name.
+    /// </summary>
+    public class LocalizationImageName : PropertyAttribute
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace Belmera.Game.LevelObject.Components.BonusActivator
+{
+    /// <summary>
+    /// Sent when this component activates or deactivates a bonus.
+    /// </summary>
+    public enum BonusActivatorComponentEventType
+    {
+        BonusActivated,
+        BonusDeactivated,
+    }
+}

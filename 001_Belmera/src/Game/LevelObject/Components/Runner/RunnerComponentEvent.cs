@@ -1,0 +1,13 @@
+using Belmera.Common.Events;
+
+namespace Belmera.Game.LevelObject.Components.Runner
+{
+    public class RunnerComponentEvent : BaseEvent<RunnerComponentEventType, RunnerComponent>
+    {
+        public RunnerComponentEvent(RunnerComponentEventType eventSubtype, RunnerComponent target)
+        {
+            EventSubtype = eventSubtype;
+            Target = target;
+        }
+    }
+}

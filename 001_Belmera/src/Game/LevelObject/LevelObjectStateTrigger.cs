@@ -1,0 +1,57 @@
+using Belmera.Common.Triggers;
+using Belmera.Utils.Singleton;
+using Belmera.Game.Level;
+using Belmera.Utils.Tags;
+using UnityEngine;
+
+namespace Belmera.Game.LevelObject
+{
+    [CreateAssetMenu(
+        menuName = "Belmera/Trigger/Level object state trigger",
+        fileName = "LevelObjectStateTrigger"
+    )]
+    public class LevelObjectStateTrigger : 
+        TriggerWithLevelObject<LevelObjectEvent, LevelObjectEventType, LevelObject>
+    {
+        [SerializeField]
+        [StatesListSelector(null, "_targetTags")]
+        private LevelObjectStatesList _targetLevelObjectState;
+        
+        [SerializeField]
+        private bool _onExitFromThatStates = false;
+
+        public bool OnExitFromThatStates => _onExitFromThatStates;
+
+        /// <summary>
+        /// The target is resolved by tags once, when the handler is created; objects spawned later
+        /// under those tags are not picked up.
+        /// </summary>
+        public override ITriggerHandler GetHandler()
+        {
+            return new LevelObjectStateTriggerHandler(
+                NeededCount,
+                EventType,
+                this,
+                SceneSingleton<Game.Level.Level>.Instance.GetLevelObjectByTags(TatgerTags)
+            );
+        }
+
+        public override bool EventFitsConditions(
+            LevelObjectEvent triggerEvent,
+            TriggerHandler<LevelObjectEvent, LevelObjectEventType, LevelObject> triggerHandler
+            )
+        {
+            // Checks the handler's fixed target rather than the event's object, and so needs a
+            // LevelObjectStateTriggerHandler.
+            return base.EventFitsConditions(triggerEvent, triggerHandler)
+                   && _targetLevelObjectState.Contains(((LevelObjectStateTriggerHandler)triggerHandler)
+                       .TargetLevelObject.CurrentStateName);
+        }
+        
+
+        protected override LevelObject GetEventLevelObject(LevelObjectEvent triggerEvent)
+        {
+            return triggerEvent.Target;
+        }
+    }
+}

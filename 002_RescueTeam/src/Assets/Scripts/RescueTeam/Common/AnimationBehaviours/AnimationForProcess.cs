@@ -1,0 +1,9 @@
+namespace Assets.Scripts.RescueTeam.Common.AnimationBehaviours
+{
+    /// <summary>
+    /// Project-local subclass of the library behaviour with no changes.
+    /// </summary>
+    class AnimationForProcess : Belmera.Common.AnimationBehaviours.AnimationForProcess
+    {
+    }
+}

@@ -1,0 +1,21 @@
+using Belmera.Common.Events;
+using Belmera.Common.Services.Encryption;
+using Belmera.Game.Level;
+using Belmera.Game.LevelObject;
+using Belmera.Game.LevelObject.Components.EndLevel;
+using Belmera.Game.Resources;
+using Belmera.Game.TaskManagement;
+using Belmera.Meta.Progress;
+using Belmera.Utils.Singleton;
+using UnityEngine.SceneManagement;
+
+namespace RescueTeam.Level
+{
+    /// <summary>
+    /// Game-specific level type; other classes here use it as the source type for level events and
+    /// triggers.
+    /// </summary>
+    public class RescueTeamLevel : Belmera.Game.Level.Level
+    {
+    }
+}

@@ -1,0 +1,45 @@
+using RescueTeam.Profiles;
+using Belmera.Utils.Singleton;
+using Belmera.Utils.Singleton.SceneSingleton;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.SceneManagement;
+
+namespace RescueTeam
+{
+    /// <summary>
+    /// Syncs a Toggle with the profile's Fullscreen flag; the new value only takes effect via
+    /// ScreensizeManager.
+    /// </summary>
+    public class SwitchingFullScreen : MonoBehaviour
+    {
+        protected void Awake()
+        {
+            Toggle component = GetComponent<Toggle>();
+
+            if (component == null) return;
+
+            // Assumes an active profile exists; none throws here.
+            component.isOn = SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>().Fullscreen;
+
+            component.onValueChanged.AddListener(FullScreenOn);
+        }
+
+        /// <summary>
+        /// Re-reads the profile each time the menu opens, in case the value changed elsewhere.
+        /// </summary>
+        private void OnEnable()
+        {
+            Toggle component = GetComponent<Toggle>();
+
+            if (component == null) return;
+
+            component.isOn = SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>().Fullscreen;
+        }
+
+        public void FullScreenOn(bool fullscreen)
+        {
+            SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>().Fullscreen = fullscreen;
+        }
+    }
+}
