@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Application, Debug, Screen, Cursor and Resources: the player's settings, logging to the console,
+// Stand-in for UnityEngine.Application and Debug: the player's settings and logging to the console.
 // and assets loaded by name from a Resources folder beside the program.
 using System;
 using System.Globalization;

@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Serialization;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -24,7 +23,7 @@ namespace UnityEngine
             for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
             {
                 bool engineType = t.Assembly == typeof(Object).Assembly;
-                list.AddRange(t.GetFields(Fields).Where(f => !f.IsInitOnly && !f.IsNotSerialized && !IsDelegate(f.FieldType)
+                list.AddRange(t.GetFields(Fields).Where(f => !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && !IsDelegate(f.FieldType)
                     && (engineType || ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && IsSerializable(f.FieldType)))));
             }
             return _fields[type] = list.ToArray();
@@ -91,7 +90,7 @@ namespace UnityEngine
             if (!IsSerializable(type)) return value;
             object copy = type.IsValueType ? value
                 : type.GetConstructor(Fields & ~BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) != null
-                    ? Activator.CreateInstance(type, true) : FormatterServices.GetUninitializedObject(type);
+                    ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
             CopyFields(value, copy, map);
             return copy;
         }

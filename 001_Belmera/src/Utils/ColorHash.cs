@@ -20,7 +20,7 @@ namespace Belmera.Utils
 
 		#region Public methods
 
-		public static Color GetHashColor(string inputString)
+		public static Color GetHashColor(this string inputString)
 		{
 			if (ColorsHashDictionary.ContainsKey(inputString))
 				return ColorsHashDictionary[inputString];
