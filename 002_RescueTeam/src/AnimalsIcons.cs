@@ -45,11 +45,11 @@ public class AnimalsIcons : MonoBehaviour
     {
         switch (levelObjectEvent.EventSubtype)
         {
-            case LevelObjectEventType.ObjectCreated:
+            case LevelObjectEventType.Enabled:
                 GetAnimalsIcon(levelObjectEvent.Target);
                 break;
             
-            case LevelObjectEventType.ObjectChanged:
+            case LevelObjectEventType.StateChanged:
                 // Only objects that already carry an icon are rechecked; objects that gain a
                 // matching layout later through a change event get no icon here.
                 if (!_objectsWithIcon.Keys.Contains(levelObjectEvent.Target))

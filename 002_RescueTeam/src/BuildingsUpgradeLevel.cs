@@ -37,7 +37,7 @@ public class BuildingsUpgradeLevel : MonoBehaviour
 
     private void OnStateChanged(LevelObjectEvent levelObjectEvent)
     {
-        if (levelObjectEvent.EventSubtype != LevelObjectEventType.ObjectChanged)
+        if (levelObjectEvent.EventSubtype != LevelObjectEventType.StateChanged)
             return;
         
         // Each change event starts its own coroutine; several changes in one frame each rebuild

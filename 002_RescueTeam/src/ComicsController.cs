@@ -95,7 +95,7 @@ public class ComicsController : SceneSingleton<ComicsController>, ArtController
 
     private void OnLevelEvent(LevelEvent levelEvent)
     {
-        if (levelEvent.EventSubtype != LevelEventType.Completed)
+        if (levelEvent.EventSubtype != LevelEventType.LevelComplete)
         {
             return;
         }

@@ -38,7 +38,7 @@ public class ConstructionCompleteDrawer : MonoBehaviour
 
     private void OnTaskInQueueEvent(TaskInQueueEvent taskInQueueEvent)
     {
-        if (taskInQueueEvent.EventSubtype != TaskManagerEventType.TaskDone)
+        if (taskInQueueEvent.EventSubtype != TaskManagerEventType.TaskComplete)
             return;
 
         // The firework spot comes from the layout of the object the finished task worked on;

@@ -134,7 +134,7 @@ public class GlobalMapController : SceneSingleton<GlobalMapController>
 
     private void OnSceneSwitcherEvent(SceneSwitcherEvent sceneSwitcherEvent)
     {
-        if (sceneSwitcherEvent.EventSubtype != SceneSwitcherEventType.SceneLoadCompleted)
+        if (sceneSwitcherEvent.EventSubtype != SceneSwitcherEventType.SceneSwitchingComplete)
         {
             return;
         }

@@ -32,7 +32,7 @@ public class HumanBlockedIcons : MonoBehaviour
     {
         switch (levelObjectEvent.EventSubtype)
         {
-            case LevelObjectEventType.Blocked:
+            case LevelObjectEventType.Enabled:
                 GetHumanBlockedObjects(levelObjectEvent.Target);
                 break;
 

@@ -4,8 +4,6 @@ using DG.Tweening;
 using Belmera.Common.Events;
 using Belmera.Common.Localization;
 using Belmera.Game.Resources;
-using Belmera.Game.Screenshot;
-using Belmera.Models.Files;
 using Belmera.Utils.Cache;
 using Belmera.Utils.Singleton;
 

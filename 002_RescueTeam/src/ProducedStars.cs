@@ -63,7 +63,7 @@ public class ProducedStars : MonoBehaviour
     private void OnObjectProduce(ObjectProducerEvent producerEvent)
     {
         // Other producer subtypes carry no exit to mark.
-        if (producerEvent.EventSubtype != ObjectProducerEventType.PRODUCE)
+        if (producerEvent.EventSubtype != ObjectProducerEventType.Produced)
             return;
 
         var objectProducer = producerEvent.Target;

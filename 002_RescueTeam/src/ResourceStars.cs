@@ -51,13 +51,13 @@ public class ResourceStars : MonoBehaviour
     {
         switch (levelObjectEvent.EventSubtype)
         {
-            case LevelObjectEventType.CACHED_AFTER_SPAWN:
+            case LevelObjectEventType.Enabled:
                 {
                     GetResourceObjects(levelObjectEvent.Target);
                 }
                 break;
 
-            case LevelObjectEventType.DISABLE_OBJECT:
+            case LevelObjectEventType.Disabled:
                 {
                     // Disable events for objects that have no star are ignored.
                     if (!_objectsWithIcon.Keys.Contains(levelObjectEvent.Target))

@@ -5,7 +5,6 @@ using RescueTeam.Profiles;
 using Belmera.Common.Localization;
 using Belmera.Common.SceneManagement;
 using Belmera.Utils.Singleton;
-using Belmera.Utils.Singleton.SceneSingleton;
 using UnityEngine;
 
 /// <summary>

@@ -62,7 +62,7 @@ public class SearchRuinsIcons : MonoBehaviour
     /// </summary>
     private void OnStateChanged(LevelObjectEvent levelObjectEvent)
     {
-        if (levelObjectEvent.EventSubtype != LevelObjectEventType.OBJECT_CACHE)
+        if (levelObjectEvent.EventSubtype != LevelObjectEventType.StateChanged)
             return;
 
         if (_objectsWithIcon.ContainsKey(levelObjectEvent.Target))

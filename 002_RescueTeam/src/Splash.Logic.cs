@@ -6,7 +6,6 @@ using Belmera.Common.Localization;
 using Belmera.Common.SceneManagement;
 using Belmera.Utils;
 using Belmera.Utils.Singleton;
-using Belmera.Utils.Singleton.SceneSingleton;
 using UnityEngine;
 using UnityEngine.UI;
 

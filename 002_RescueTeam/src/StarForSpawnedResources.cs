@@ -34,7 +34,7 @@ public class StarForSpawnedResources : MonoBehaviour
 
     private void OnLevelEvent(LevelEvent levelEvent)
     {
-        if (levelEvent.EventSubtype != LevelEventType.START)
+        if (levelEvent.EventSubtype != LevelEventType.LevelStarted)
             return;
 
         _levelStarted = true;
@@ -49,7 +49,7 @@ public class StarForSpawnedResources : MonoBehaviour
         if (!_levelStarted)
             return;
 
-        if (levelObjectEvent.EventSubtype != LevelObjectEventType.CACHED_AFTER_SPAWN)
+        if (levelObjectEvent.EventSubtype != LevelObjectEventType.Enabled)
             return;
 
         var levelObject = levelObjectEvent.Target;

@@ -5,11 +5,10 @@ using UnityEngine;
 using System.IO;
 using Belmera.Game.Level;
 using Belmera.Utils;
+using Belmera.Utils.Singleton;
 using Belmera.Utils.Tags;
 using UnityEngine.SceneManagement;
-using Belmera.Utils.Singleton.SceneSingleton;
 using Belmera.Game.LevelObject;
-using Belmera.Game.LevelObject.Components.Renderer;
 
 /// <summary>
 /// Debug key J saves a screenshot named after the scene to the desktop with level UI and tagged

@@ -111,7 +111,7 @@ public class TutorialController : SceneSingleton<TutorialController>, ArtControl
     /// </summary>
     private void OnLevelMouseEvent(LevelMouseEvent levelMouseEvent)
     {
-        if(levelMouseEvent.EventSubtype != LevelMouseEventType.Click)
+        if(levelMouseEvent.EventSubtype != LevelMouseEventType.MouseDown)
             return;
 
         if (_currentTutorial == null)

@@ -58,4 +58,8 @@ namespace UnityEngine.Serialization
     }
 }
 
-namespace UnityEngine.AI { }
+namespace UnityEngine.AI
+{
+    // The game imports this namespace and uses nothing from it; a namespace exists for the compiler only with a type.
+    internal static class Namespace { }
+}

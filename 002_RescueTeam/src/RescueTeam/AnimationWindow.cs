@@ -117,8 +117,8 @@ namespace RescueTeam
 
             if (_considerPause)
             {
-                SceneSingleton<Level>.Instance.IgnoreMouse = true;
-                SceneSingleton<Level>.Instance.Paused = true;
+                SceneSingleton<Belmera.Game.Level.Level>.Instance.IgnoreMouse = true;
+                SceneSingleton<Belmera.Game.Level.Level>.Instance.Paused = true;
             }
         }
 
@@ -169,8 +169,8 @@ namespace RescueTeam
 
         public void UnpauseMenu()
         {
-            SceneSingleton<Level>.Instance.IgnoreMouse = false;
-            SceneSingleton<Level>.Instance.Paused = false;
+            SceneSingleton<Belmera.Game.Level.Level>.Instance.IgnoreMouse = false;
+            SceneSingleton<Belmera.Game.Level.Level>.Instance.Paused = false;
         }
     }
 }

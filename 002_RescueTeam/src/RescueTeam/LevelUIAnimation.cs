@@ -54,7 +54,7 @@ namespace RescueTeam
 
         private void OnLevelEvent(LevelEvent levelEvent)
         {
-            if(levelEvent.EventSubtype != LevelEventType.Win)
+            if(levelEvent.EventSubtype != LevelEventType.LevelComplete)
                 return;
 
             // When the dialog plays at the end, the level interface is hidden so it does not cover

@@ -1,6 +1,5 @@
 using Belmera.Utils;
 using Belmera.Utils.Singleton;
-using Belmera.Utils.Singleton.SceneSingleton;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

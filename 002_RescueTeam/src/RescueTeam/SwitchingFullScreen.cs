@@ -1,6 +1,5 @@
 using RescueTeam.Profiles;
 using Belmera.Utils.Singleton;
-using Belmera.Utils.Singleton.SceneSingleton;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;

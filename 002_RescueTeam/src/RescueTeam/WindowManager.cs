@@ -28,7 +28,7 @@ namespace RescueTeam
 
         private void OnSceneSwitcherEvent(SceneSwitcherEvent sceneSwitcher)
         {
-            if (sceneSwitcher.EventSubtype != SceneSwitcherEventType.StartSceneStart)
+            if (sceneSwitcher.EventSubtype != SceneSwitcherEventType.SceneSwitchingStarted)
             {
                 return;
             }
@@ -52,7 +52,7 @@ namespace RescueTeam
 
         private void OnWindowEvent(WindowEvent windowEvent)
         {
-            if (windowEvent.EventSubtype != WindowEventType.Open)
+            if (windowEvent.EventSubtype != WindowEventType.Close)
             {
                 return;
             }

@@ -24,7 +24,8 @@ namespace Belmera.Game.LevelObject
 
         /// <summary>
         /// The target is resolved by tags once, when the handler is created; objects spawned later
-        /// under those tags are not picked up.
+        /// under those tags are not picked up. Without a level or a tagged object the handler has no
+        /// fixed target.
         /// </summary>
         public override ITriggerHandler GetHandler()
         {
@@ -32,7 +33,7 @@ namespace Belmera.Game.LevelObject
                 NeededCount,
                 EventType,
                 this,
-                SceneSingleton<Game.Level.Level>.Instance.GetLevelObjectByTags(TatgerTags)
+                SceneSingleton<Game.Level.Level>.Instance?.GetLevelObjectByTags(TatgerTags)
             );
         }
 
@@ -41,13 +42,12 @@ namespace Belmera.Game.LevelObject
             TriggerHandler<LevelObjectEvent, LevelObjectEventType, LevelObject> triggerHandler
             )
         {
-            // Checks the handler's fixed target rather than the event's object, and so needs a
-            // LevelObjectStateTriggerHandler.
+            // Checks the handler's fixed target where it has one, else the event's object, whose
+            // state is read at the time the event is handled.
+            var target = (triggerHandler as LevelObjectStateTriggerHandler)?.TargetLevelObject ?? GetEventLevelObject(triggerEvent);
             return base.EventFitsConditions(triggerEvent, triggerHandler)
-                   && _targetLevelObjectState.Contains(((LevelObjectStateTriggerHandler)triggerHandler)
-                       .TargetLevelObject.CurrentStateName);
+                   && _targetLevelObjectState.Contains(target.CurrentStateName);
         }
-        
 
         protected override LevelObject GetEventLevelObject(LevelObjectEvent triggerEvent)
         {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Belmera.Utils;
 using Belmera.Utils.Singleton;
 using Belmera.Utils.Tags;
 using UnityEngine;

@@ -88,10 +88,10 @@ namespace RescueTeam.Achievements
             
             switch (triggerHandlerEvent.EventSubtype)
             {
-                case TriggerHandlerEventType.DataChanged:
+                case TriggerHandlerEventType.TriggerHandlerUpdate:
                     CheckComplete();
                     break;
-                case TriggerHandlerEventType.Triggered:
+                case TriggerHandlerEventType.TriggerHandlerComplete:
                     break;
                 // Any unknown subtype throws instead of being silently ignored.
                 default: throw new System.ArgumentOutOfRangeException();

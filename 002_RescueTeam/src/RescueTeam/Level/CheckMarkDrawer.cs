@@ -45,7 +45,7 @@ namespace RescueTeam.Level
             
             switch (taskManagerEvent.EventSubtype)
             {
-                case TaskManagerEventType.AddTask:
+                case TaskManagerEventType.TaskQueued:
                     // The icon comes from the shared prefab cache, so it must be freed back to it
                     // rather than destroyed.
                     GameObject instance = SceneSingleton<PrefabsCache>.Instance.GetCachedInstanceForPrefab(_checkIconCachable);
@@ -75,9 +75,9 @@ namespace RescueTeam.Level
                     // exists.
                     _existingMarks.Add(taskManagerEvent.Target, instance);
                     break;
-                case TaskManagerEventType.RemoveTask:
-                case TaskManagerEventType.TaskFinished:
-                case TaskManagerEventType.TaskFailed:
+                case TaskManagerEventType.TaskCancelled:
+                case TaskManagerEventType.TaskComplete:
+                case TaskManagerEventType.TaskStarted:
                     // Removal events for tasks that never got a mark are ignored.
                     if (!_existingMarks.ContainsKey(taskManagerEvent.Target))
                     {

@@ -70,7 +70,7 @@ namespace RescueTeam.Level {
         {
             switch (baseEvent.EventSubtype)
             {
-                case VisibilityAreComponentEventType.OnStart:
+                case VisibilityAreComponentEventType.Activate:
                 {
                     // Areas in the exception list never open a hole in the mask.
                     if (exceptionAreas.Contains(baseEvent.Target))
@@ -80,7 +80,7 @@ namespace RescueTeam.Level {
                     _activeVisibilityAreaComponents.Add(baseEvent.Target);
                     break;
                 }
-                case VisibilityAreComponentEventType.OnStop:
+                case VisibilityAreComponentEventType.Diactivate:
                     _activeVisibilityAreaComponents.Remove(baseEvent.Target);
                     break;
                 default:

@@ -94,7 +94,7 @@ namespace RescueTeam.Level
         /// </summary>
         private void OnLevelMouseEventHandler(LevelMouseEvent levelMouseEvent)
         {
-            if (levelMouseEvent.EventSubtype != LevelMouseEventType.OnMouseDown)
+            if (levelMouseEvent.EventSubtype != LevelMouseEventType.MouseDown)
             {
                 return;
             }
@@ -107,7 +107,7 @@ namespace RescueTeam.Level
                 return;
             }
             
-			if (TutorialController.Instance.CurrentTutorial != null && TutorialController.Instance.CurrentTutorial.TutorialType == TutorialType.Highlight && !TutorialController.Instance.CurrentTutorial.Tag.HasIntersection(levelObject.TagCollection))
+			if (TutorialController.Instance.CurrentTutorial != null && TutorialController.Instance.CurrentTutorial.TutorialType == Tutorial.LevelTutorial.TypeOftutorial.WithArrow && !TutorialController.Instance.CurrentTutorial.Tag.HasIntersection(levelObject.TagCollection))
 			{
 				return;
 			}

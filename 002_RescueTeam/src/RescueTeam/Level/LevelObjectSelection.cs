@@ -99,7 +99,7 @@ namespace RescueTeam.Level
                 return;
             }
 
-            if (workWaypointComponentEvent.Target == this._currentLevelObject.GetComponent<WorkWaypointComponent>() && workWaypointComponentEvent.EventSubtype == WaypointsComponentEventType.StateChanged)
+            if (workWaypointComponentEvent.Target == this._currentLevelObject.GetComponent<WorkWaypointComponent>() && workWaypointComponentEvent.EventSubtype == WaypointsComponentEventType.Unblocked)
             {
                 this.UpdateHighlight();
             }
@@ -110,7 +110,7 @@ namespace RescueTeam.Level
         /// </summary>
         private void OnTaskInQueueEvent(TaskInQueueEvent taskInQueueEvent)
         {
-            if (taskInQueueEvent.EventSubtype != TaskManagerEventType.Pushing)
+            if (taskInQueueEvent.EventSubtype != TaskManagerEventType.TaskQueued)
             {
                 return;
             }
@@ -128,7 +128,7 @@ namespace RescueTeam.Level
             // Every rejection below clears _currentLevelObject, except the tutorial and
             // restricted-object checks; after those, later resource events still refresh an
             // existing highlight.
-            if (levelMouseEvent.EventSubtype == LevelMouseEventType.OnMouseEnter)
+            if (levelMouseEvent.EventSubtype == LevelMouseEventType.MouseOver)
             {
                 this._currentLevelObject = levelMouseEvent.Target as LevelObject.LevelObject;
 
@@ -137,7 +137,7 @@ namespace RescueTeam.Level
                     return;
                 }
                 
-                if (TutorialController.Instance.CurrentTutorial != null && TutorialController.Instance.CurrentTutorial.TutorialType == TutorialType.Highlight && !TutorialController.Instance.CurrentTutorial.Tag.HasIntersection(this._currentLevelObject.TagCollection))
+                if (TutorialController.Instance.CurrentTutorial != null && TutorialController.Instance.CurrentTutorial.TutorialType == Tutorial.LevelTutorial.TypeOftutorial.WithArrow && !TutorialController.Instance.CurrentTutorial.Tag.HasIntersection(this._currentLevelObject.TagCollection))
                 {
                     return;
                 }
@@ -167,7 +167,7 @@ namespace RescueTeam.Level
                 this.ShowHighlight();
             }
 
-            if (levelMouseEvent.EventSubtype == LevelMouseEventType.OnMouseExit)
+            if (levelMouseEvent.EventSubtype == LevelMouseEventType.MouseOut)
             {
                 this.HideHighlight();
             }

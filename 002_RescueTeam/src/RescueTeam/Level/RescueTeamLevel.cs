@@ -1,11 +1,8 @@
 using Belmera.Common.Events;
-using Belmera.Common.Services.Encryption;
 using Belmera.Game.Level;
 using Belmera.Game.LevelObject;
-using Belmera.Game.LevelObject.Components.EndLevel;
 using Belmera.Game.Resources;
 using Belmera.Game.TaskManagement;
-using Belmera.Meta.Progress;
 using Belmera.Utils.Singleton;
 using UnityEngine.SceneManagement;
 

@@ -1,11 +1,10 @@
-using Belmera.Game.Level;
-
 namespace RescueTeam.Level
 {
     /// <summary>
-    /// Subtype marker for the level events of this game.
+    /// Subtypes of the level events of this game.
     /// </summary>
-    public class RescueTeamLevelEventType : LevelEventType
+    public enum RescueTeamLevelEventType
     {
+        Played
     }
 }

@@ -2,7 +2,6 @@ using Belmera.Common.Events;
 using Belmera.Common.Localization;
 using Belmera.Game.LevelObject;
 using Belmera.Game.Resources;
-using Belmera.Game.Screenshot;
 using Belmera.Game.TaskManagement;
 using Belmera.Utils.Cache;
 using Belmera.Utils.Singleton;

@@ -4,7 +4,6 @@ using Belmera.Common.Events;
 using Belmera.Game.LevelObject;
 using Belmera.Game.TaskManagement;
 using RescueTeam.Common;
-using Belmera.Game.LevelObject.Common.ConstructionObject;
 using Belmera.Game.LevelObject.Components.UIElementsPositions;
 using Belmera.Game.LevelObject.Components.Worker;
 using Belmera.Game.LevelObject.Components.Work;
@@ -56,9 +55,9 @@ namespace RescueTeam.Level
         {
             switch (taskManagerEvent.EventSubtype)
             {
-                case TaskManagerEventType.Completed:
+                case TaskManagerEventType.TaskQueued:
                     break;
-                case TaskManagerEventType.Add:
+                case TaskManagerEventType.TaskStarted:
                     
                     // Excluded prefabs return before any bar is taken from the cache.
                     if (exceptionCachableID.Contains(taskManagerEvent.Target.Target.PrefabId)) return;
@@ -91,9 +90,8 @@ namespace RescueTeam.Level
                     // target without a Stop in between fails.
                     _existingProgressBars.Add(taskManagerEvent.Target.Target, progressBar);
                     break;
-                case TaskManagerEventType.Skip:
-                    break;
-                case TaskManagerEventType.Stop:
+                case TaskManagerEventType.TaskCancelled:
+                case TaskManagerEventType.TaskComplete:
                     // Stop can come for targets that never got a bar, such as excluded prefabs.
                     if (!_existingProgressBars.ContainsKey(taskManagerEvent.Target.Target)) return;
                     

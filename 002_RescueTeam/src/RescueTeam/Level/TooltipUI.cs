@@ -87,7 +87,7 @@ namespace RescueTeam.Level
 				}
 			}
 
-			if (levelMouseEvent.EventSubtype == LevelMouseEventType.MouseOver || levelMouseEvent.EventSubtype == LevelMouseEventType.MouseClick)
+			if (levelMouseEvent.EventSubtype == LevelMouseEventType.MouseOver || levelMouseEvent.EventSubtype == LevelMouseEventType.MouseDown)
 			{
 				// Hidden objects get no hover or click hint. MouseOut is not filtered, so a
 				// tooltip can still close when the pointer leaves a hidden object.
@@ -119,7 +119,7 @@ namespace RescueTeam.Level
 				CloseTooltip();
 			}
 
-			if (levelMouseEvent.EventSubtype != LevelMouseEventType.MouseClick)
+			if (levelMouseEvent.EventSubtype != LevelMouseEventType.MouseDown)
 			{
 				return;
 			}
@@ -173,7 +173,7 @@ namespace RescueTeam.Level
 
 		private void OnStateChanged(LevelObjectEvent levelObjectEvent)
 		{
-			if (levelObjectEvent.EventSubtype != LevelObjectEventType.StateSwitched)
+			if (levelObjectEvent.EventSubtype != LevelObjectEventType.StateChanged)
 			{
 				return;
 			}

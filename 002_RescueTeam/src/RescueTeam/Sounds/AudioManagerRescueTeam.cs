@@ -1,5 +1,4 @@
 using RescueTeam.Profiles;
-using RescueTeam.Utils;
 using Belmera.Common.Audio;
 using Belmera.Utils.Singleton;
 using UnityEngine;

@@ -1,5 +1,5 @@
 using Belmera.Common.Audio;
-using Belmera.Utils.Singleton.SceneSingleton;
+using Belmera.Utils.Singleton;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

@@ -6,7 +6,6 @@ using Belmera.Game.LevelObject.Components.BonusActivator;
 using Belmera.Game.LevelObject.Components.Runner;
 using Belmera.Utils;
 using Belmera.Utils.Singleton;
-using Belmera.Utils.Singleton.SceneSingleton;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -52,7 +51,7 @@ namespace RescueTeam.Sounds
 
         private void OnRunnerBackpack(RunnerBackpackEvent baseEvent)
         {
-            if (baseEvent.EventSubtype != RunnerBackpackEventType.SpawnFoamDestroyed) return;
+            if (baseEvent.EventSubtype != RunnerBackpackEventType.ResourcesMovedToTheLevel) return;
             SceneSingleton<AudioManager>.Instance?.PlaySound(_backpackAudio);
         }
 
@@ -60,7 +59,7 @@ namespace RescueTeam.Sounds
         {
             switch (baseEvent.EventSubtype)
             {
-                case LevelEventType.Win:
+                case LevelEventType.LevelComplete:
                     // Every clip in the list starts in the same frame, so they layer rather than
                     // play in sequence.
                     foreach (var levelDone in _levelDone)
@@ -69,7 +68,7 @@ namespace RescueTeam.Sounds
                     }
                     break;
 
-                case LevelEventType.Fail:
+                case LevelEventType.LevelFailed:
                     SceneSingleton<AudioManager>.Instance?.PlaySound(_levelFailed);
                     break;
             }
@@ -77,7 +76,7 @@ namespace RescueTeam.Sounds
 
         private void OnBonusEvent(BonusActivatorComponentEvent baseEvent)
         {
-            if (baseEvent.EventSubtype != BonusActivatorComponentEventType.Activated) return;
+            if (baseEvent.EventSubtype != BonusActivatorComponentEventType.BonusActivated) return;
             SceneSingleton<AudioManager>.Instance?.PlaySound(_bonusAudio);
         }
     }

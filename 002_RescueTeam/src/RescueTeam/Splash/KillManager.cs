@@ -2,7 +2,6 @@ using System.IO;
 using RescueTeam.Profiles;
 using Belmera.Common.SceneManagement;
 using Belmera.Utils.Singleton;
-using Belmera.Utils.Singleton.SceneSingleton;
 using UnityEngine;
 
 namespace RescueTeam.Splash

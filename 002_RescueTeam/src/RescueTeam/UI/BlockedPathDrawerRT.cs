@@ -11,9 +11,9 @@ namespace RescueTeam.UI
 
         protected override void OnLevelMouseEventHandler(Belmera.Game.Level.LevelMouseEvent levelMouseEvent)
         {
-            // Only pointer exit from a level object starts the hint; all other mouse events are
+            // Only a click on a level object starts the hint; all other mouse events are
             // ignored.
-            if (levelMouseEvent.EventSubtype != Belmera.Game.Level.LevelMouseEventType.LevelObjectPointerExit)
+            if (levelMouseEvent.EventSubtype != Belmera.Game.Level.LevelMouseEventType.MouseDown)
                 return;
 
             LevelObject levelObject = levelMouseEvent.Target as LevelObject;
@@ -23,7 +23,7 @@ namespace RescueTeam.UI
             // While a highlight tutorial runs, hints show only for objects that share a tag with
             // the tutorial, so other objects cannot pull focus.
             if (SceneSingleton<TutorialController>.Instance.CurrentTutorial != null && 
-                SceneSingleton<TutorialController>.Instance.CurrentTutorial.TutorialType == TutorialType.Highlight && 
+                SceneSingleton<TutorialController>.Instance.CurrentTutorial.TutorialType == Level.Tutorial.LevelTutorial.TypeOftutorial.WithArrow && 
                 !SceneSingleton<TutorialController>.Instance.CurrentTutorial.Tag.HasIntersection(levelObject.TagCollection))
                 return;
             

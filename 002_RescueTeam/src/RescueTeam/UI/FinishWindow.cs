@@ -35,7 +35,7 @@ namespace RescueTeam.UI
 
         private void OnLevelUIEvent(LevelUIEvent levelUiEvent)
         {
-            if (levelUiEvent.EventSubtype != LevelUIEventType.LevelStarted)
+            if (levelUiEvent.EventSubtype != LevelUIEventType.Open)
                 return;
             
             PlayerProfile playerProfile = SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>();

@@ -14,8 +14,8 @@ namespace RescueTeam.UI
     {
         void OnEnable()
         {
-            Level.Instance.IgnoreMouse = true;
-            Level.Instance.Paused = true;
+            Belmera.Game.Level.Level.Instance.IgnoreMouse = true;
+            Belmera.Game.Level.Level.Instance.Paused = true;
             EventManager.Instance.AddEventListener<LevelEvent>(OnLevelEvent);
 
         }
@@ -30,11 +30,11 @@ namespace RescueTeam.UI
 
         void OnLevelEvent(LevelEvent levelEvent)
         {
-            if (levelEvent.EventSubtype != LevelEventType.LevelWin)
+            if (levelEvent.EventSubtype != LevelEventType.LevelComplete)
                 return;
 
-            Level.Instance.IgnoreMouse = true;
-            Level.Instance.Paused = true;
+            Belmera.Game.Level.Level.Instance.IgnoreMouse = true;
+            Belmera.Game.Level.Level.Instance.Paused = true;
         }
     }
 }

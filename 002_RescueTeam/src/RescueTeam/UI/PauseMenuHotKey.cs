@@ -14,8 +14,8 @@ namespace RescueTeam.UI
         /// </summary>
         private void OnEnable()
         {
-            SceneSingleton<Level>.Instance.IgnoreMouse = false;
-            SceneSingleton<Level>.Instance.Paused = false;
+            SceneSingleton<Belmera.Game.Level.Level>.Instance.IgnoreMouse = false;
+            SceneSingleton<Belmera.Game.Level.Level>.Instance.Paused = false;
         }
 
         private void Update()

@@ -47,7 +47,7 @@ namespace RescueTeam.UI
         {
             switch (sceneSwitcherEvent.EventSubtype)
             {
-                case SceneSwitcherEventType.SwitchingStarted:
+                case SceneSwitcherEventType.SceneSwitchingStarted:
                     _portrait.sprite = _logos[_logoIngex];
                     _logoIngex++;
                     // Wraps to the first logo after the last, so logos show in turn.
@@ -62,11 +62,11 @@ namespace RescueTeam.UI
                     _preload = StartCoroutine(Cr_Preload());
                     break;
 
-                case SceneSwitcherEventType.SwitchingFinished:
+                case SceneSwitcherEventType.SceneSwitchingComplete:
                     _loadingSpeed = 5;
                     break;
                 
-                case SceneSwitcherEventType.SwitchingProgressUpdated:
+                case SceneSwitcherEventType.SceneSwitchingProgress:
                     // Bar only moves forward; lower progress reports are ignored.
                     if( sceneSwitcherEvent.Progress > _progress.fillAmount )
                         _progress.fillAmount = sceneSwitcherEvent.Progress;

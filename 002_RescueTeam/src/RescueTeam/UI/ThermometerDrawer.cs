@@ -76,8 +76,8 @@ namespace RescueTeam.UI
         {
             // Only enable and disable events for objects whose tags the gauge's tag set contains
             // go past this point.
-            if ((baseEvent.EventSubtype != LevelObjectEventType.LevelObjectEnabled &&
-                 baseEvent.EventSubtype != LevelObjectEventType.LevelObjectDisabled) ||
+            if ((baseEvent.EventSubtype != LevelObjectEventType.Enabled &&
+                 baseEvent.EventSubtype != LevelObjectEventType.Disabled) ||
                 !_thermometer.Tags.Contains(baseEvent.Target.TagCollection))
             {
                 return;
@@ -85,13 +85,13 @@ namespace RescueTeam.UI
 
             switch (baseEvent.EventSubtype)
             {
-                case LevelObjectEventType.LevelObjectEnabled:
+                case LevelObjectEventType.Enabled:
                     // Each enable creates a new icon and adds the producer listener again; the
                     // previous icon is not destroyed.
                     InstantiateThermometer(_thermometer.ThermometerPrefab, baseEvent.Target);
                     _levelObject = baseEvent.Target;
                     break;
-                case LevelObjectEventType.LevelObjectDisabled:
+                case LevelObjectEventType.Disabled:
                     DisableThermometer();
                     break;
                 default:
@@ -128,7 +128,7 @@ namespace RescueTeam.UI
                 return;
             }
 
-            if (baseEvent.EventSubtype != ResourceValueProducerComponentEventType.Producing ||
+            if (baseEvent.EventSubtype != ResourceValueProducerComponentEventType.Produced ||
                 !_thermometer.Tags.HasIntersection(baseEvent.Target.LevelObject.TagCollection))
             {
                 return;

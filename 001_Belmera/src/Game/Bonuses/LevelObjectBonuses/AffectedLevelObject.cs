@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Belmera.Common.DataTypes;
 using Belmera.Game.LevelObject;
 using UnityEngine;
 

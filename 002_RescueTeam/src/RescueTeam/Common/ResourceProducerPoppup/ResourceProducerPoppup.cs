@@ -37,7 +37,7 @@ namespace RescueTeam.Common.ResourceProducerPoppup
 
         private void OnResourceValueProducerEvent(ResourceValueProducerComponentEvent baseEvent)
         {
-            if (baseEvent.EventSubtype != ResourceValueProducerComponentEventType.EntityReady)
+            if (baseEvent.EventSubtype != ResourceValueProducerComponentEventType.Produced)
             {
                 return;
             }

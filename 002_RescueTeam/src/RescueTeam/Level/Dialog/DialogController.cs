@@ -72,8 +72,8 @@ namespace RescueTeam.Level.Dialog
         
         private void OnLevelEvent(LevelEvent levelEvent)
         {
-            // The end dialog is shown only when the level fails.
-            if (levelEvent.EventSubtype != LevelEventType.LevelFailed)
+            // The end dialog is shown only when the level is complete.
+            if (levelEvent.EventSubtype != LevelEventType.LevelComplete)
             {
                 return;
             }
@@ -89,7 +89,7 @@ namespace RescueTeam.Level.Dialog
 
         private void OnSceneSwitcherEvent(SceneSwitcherEvent sceneSwitcherEvent)
         {
-            if (sceneSwitcherEvent.EventSubtype != SceneSwitcherEventType.SceneStarted)
+            if (sceneSwitcherEvent.EventSubtype != SceneSwitcherEventType.SceneSwitchingComplete)
             {
                 return;
             }

@@ -1,7 +1,4 @@
 using DG.Tweening;
-using Belmera.Common.Data.Settings;
-using Belmera.Common.Sound;
-using Belmera.Game.Map;
 using Belmera.Utils;
 using Belmera.Utils.Singleton;
 using RescueTeam.Level;

@@ -45,7 +45,7 @@ namespace RescueTeam.Level.GlobalMap
         /// </summary>
         private void OnSceneSwitcherEvent(SceneSwitcherEvent baseEvent)
         {
-            if (baseEvent.EventSubtype != SceneSwitcherEventType.SceneLoadStarted) 
+            if (baseEvent.EventSubtype != SceneSwitcherEventType.SceneSwitchingStarted) 
                 return;
 
             if (SceneManager.GetActiveScene().name == "MapGlobalScene")
@@ -134,7 +134,7 @@ namespace RescueTeam.Level.GlobalMap
             foreach (var condition in SceneSingleton<global::Belmera.Game.Level.Level>.Instance.LevelConfig.WinConditions)
             {
                 condition.IsComplete = true;
-                SceneSingleton<EventManager>.Instance.DispatchEvent(new LevelConditionEvent(LevelConditionEventType.ConditionCompleted, condition));            
+                SceneSingleton<EventManager>.Instance.DispatchEvent(new LevelConditionEvent(LevelConditionEventType.Complete, condition));            
             }
         }
 

@@ -1,5 +1,4 @@
 using Belmera.Common.SceneManagement;
-using Belmera.Game.Progress;
 using Belmera.Utils;
 using Belmera.Utils.Singleton;
 using UnityEngine;

@@ -102,7 +102,7 @@ namespace RescueTeam.Level.Tutorial
 
 			EventManager.Instance.DispatchEvent(new TutorialEvent(TutorialEventType.Updated, this));
 
-			if (triggerHandlerEvent.EventSubtype == TriggerHandlerEventType.Completed)
+			if (triggerHandlerEvent.EventSubtype == TriggerHandlerEventType.TriggerHandlerComplete)
 			{
 				CheckComplete();
 			}

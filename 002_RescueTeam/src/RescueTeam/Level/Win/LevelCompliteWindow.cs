@@ -160,7 +160,7 @@ namespace RescueTeam.Level.Win
 
         private void OnLevelEvent(LevelEvent levelEvent)
         {
-            if(levelEvent.EventSubtype != Belmera.Game.Level.LevelEventType.LevelWin)
+            if(levelEvent.EventSubtype != Belmera.Game.Level.LevelEventType.LevelComplete)
             {
 				return;
             }
@@ -199,7 +199,7 @@ namespace RescueTeam.Level.Win
 
         private void OnResourceValueEvent(ResourceValueEvent resourceValueEvent)
         {
-            if(resourceValueEvent.EventSubtype != ResourceValueEventType.OnChange)
+            if(resourceValueEvent.EventSubtype != ResourceValueEventType.ResourceValueChanged)
             {
                 return;
             }
@@ -255,7 +255,7 @@ namespace RescueTeam.Level.Win
 
             // Relaxed mode pays a fixed 300 coins and 3 stars, and its score counts only
             // resources. Otherwise coins are 100 per star.
-            if(ProfileManager.Instance.GetActiveProfile<Profiles.PlayerProfile>().Mode == Profiles.ModeType.Relax)
+            if(Profiles.ProfileManager.Instance.GetActiveProfile<Profiles.PlayerProfile>().Mode == Profiles.ModeType.Relax)
             {
                 _gold = 300;
                 star = 3;
@@ -277,12 +277,12 @@ namespace RescueTeam.Level.Win
                 Star = star
             };
             
-            ProfileManager.Instance.GetActiveProfile<Profiles.PlayerProfile>().AddLevelResult(result);
+            Profiles.ProfileManager.Instance.GetActiveProfile<Profiles.PlayerProfile>().AddLevelResult(result);
         }
 
         private int GetLevelStar()
         {
-            if (ProfileManager.Instance.GetActiveProfile<Profiles.PlayerProfile>().Mode == Profiles.ModeType.Relax)
+            if (Profiles.ProfileManager.Instance.GetActiveProfile<Profiles.PlayerProfile>().Mode == Profiles.ModeType.Relax)
             {
                 return 3;
             }
@@ -438,7 +438,7 @@ namespace RescueTeam.Level.Win
             // The level is paused and the profile is saved only after the count-up ends, so the
             // saved profile includes the result that GetScore added.
             Belmera.Game.Level.Level.Instance.Paused = true;
-            ProfileManager.Instance.Save();
+            Profiles.ProfileManager.Instance.Save();
         }
 
         private string ConvertToMinute(float time)

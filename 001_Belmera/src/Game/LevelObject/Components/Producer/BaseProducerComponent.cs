@@ -57,7 +57,7 @@ namespace Belmera.Game.LevelObject.Components.Producer
 
         private void OnLevelEvent(LevelEvent levelEvent)
         {
-            if (levelEvent.EventSubtype == LevelEventType.Started)
+            if (levelEvent.EventSubtype == LevelEventType.LevelStarted)
             {
                 StartProducing();
             }

@@ -2,11 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Belmera.Common.Events;
-using Belmera.Common.Extension;
 using Belmera.Game.LevelObject.Components.Passenger;
 using Belmera.Game.LevelObject.Components.Runner;
 using Belmera.Game.Road;
-using Belmera.Utils.Core;
 using Belmera.Utils.Singleton;
 using UnityEngine;
 

@@ -58,7 +58,7 @@ public class VisibilityComponent : BaseComponent<VisibilityComponentState, Visib
 
         bool visible;
         switch (CurrentState.StateType) {
-            case VisibilityComponentStateType.Active: {
+            case VisibilityComponentStateType.HiddenIfFullyInInvisibleAreas: {
                 // No areas means visible. Any single Show area wins over any number of Hide areas.
                 visible = _visibilityAreas.Count == 0 || _visibilityAreas.Any(area =>
                     area.VisibilityAreaEffect == VisibilityAreaEffect.Show);
@@ -76,7 +76,7 @@ public class VisibilityComponent : BaseComponent<VisibilityComponentState, Visib
 
         _visible = visible;
         EventManager.Instance?.DispatchEvent(new VisibilityComponentEvent(
-            _visible ? VisibilityComponentEventType.Show : VisibilityComponentEventType.Hide, this));
+            _visible ? VisibilityComponentEventType.Visible : VisibilityComponentEventType.Hidden, this));
     }
 }
 

@@ -37,7 +37,7 @@ public class WorkerComponent : BaseComponent<WorkerComponentState, WorkerCompone
 
     public WorkWaypoint TaskWaypoint => _taskWaypoint;
 
-    public Resource WorkerResource => CurrentState.Resource;
+    public WorkerResource WorkerResource => CurrentState.Resource as WorkerResource;
 
     public TaskInQueue CurrentTask { get; private set; }
 

@@ -103,7 +103,7 @@ namespace Belmera.Game.LevelObject.Components.Common.Areas
         {
             // Only state changes and component activations can change tags or the active flag.
             if (levelObjectEvent.EventSubtype == LevelObjectEventType.StateChanged ||
-                levelObjectEvent.EventSubtype == LevelObjectEventType.ComponentActivated)
+                levelObjectEvent.EventSubtype == LevelObjectEventType.Enabled)
             {
                 CheckLevelObject(levelObjectEvent.Target);
             }

@@ -110,7 +110,7 @@ namespace Belmera.Game.LevelObject.Components.Common.Waypoints
 
             switch (CurrentState.StateType)
             {
-                case AbstractWaypointsComponentStateType.BothWaysAvailable:
+                case AbstractWaypointsComponentStateType.UnlockByAnyWaypoint:
                     // Blocked until at least one waypoint finds a matching neighbor carrying the
                     // possible way tags.
                     blocked = true;

@@ -1,0 +1,10 @@
+namespace RescueTeam.Achievements
+{
+    /// <summary>
+    /// Achievement events.
+    /// </summary>
+    public enum AchievementEventType
+    {
+        Completed
+    }
+}

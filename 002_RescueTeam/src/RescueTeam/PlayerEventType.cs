@@ -1,0 +1,10 @@
+namespace RescueTeam
+{
+    /// <summary>
+    /// Player profile events.
+    /// </summary>
+    public enum PlayerEventType
+    {
+        Corrupted
+    }
+}
