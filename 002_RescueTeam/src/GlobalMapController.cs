@@ -120,8 +120,9 @@ public class GlobalMapController : SceneSingleton<GlobalMapController>
         _coinsCountText.text = ProfileManager.Instance.GetActiveProfile<PlayerProfile>().GetCurrentCoins().ToString();
     }
     
-    private void OnDestroy()
+    protected override void OnDestroy()
     {
+        base.OnDestroy();
         EventManager eventManager = EventManager.Instance;
         
         if (eventManager == null)

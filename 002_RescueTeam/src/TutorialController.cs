@@ -55,8 +55,9 @@ public class TutorialController : SceneSingleton<TutorialController>, ArtControl
 
     private List<LevelTutorial> _tutorialsDelayed;
 
-    void Awake()
+    protected override void Awake()
     {
+        base.Awake();
         _tutorialsDelayed = new List<LevelTutorial>();
 
         _tutorialQueue = new List<LevelTutorial>();
@@ -172,8 +173,9 @@ public class TutorialController : SceneSingleton<TutorialController>, ArtControl
         }
     }
 
-    private void OnDestroy()
+    protected override void OnDestroy()
     {
+        base.OnDestroy();
         if(!_showTutorial)
             return;
 

@@ -80,8 +80,9 @@ namespace RescueTeam.Level
             this._contextMenuOpened = false;
         }
 
-        private void OnDestroy()
+        protected override void OnDestroy()
         {
+            base.OnDestroy();
             if (EventManager.Instance != null)
             {
                 EventManager.Instance.RemoveEventListener<LevelMouseEvent>(this.OnLevelMouseEventHandler);

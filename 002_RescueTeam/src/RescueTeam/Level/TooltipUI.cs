@@ -57,8 +57,9 @@ namespace RescueTeam.Level
 			_currentLevelObject = null;
 		}
 
-		void OnDestroy()
+		protected override void OnDestroy()
 		{
+			base.OnDestroy();
 			if (EventManager.Instance == null)
 			{
 				return;

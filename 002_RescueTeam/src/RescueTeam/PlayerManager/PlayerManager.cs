@@ -26,8 +26,9 @@ namespace RescueTeam.PlayerManager
         /// <summary>
         /// Starts from the active profile's name so that player's toggle is preselected.
         /// </summary>
-        private void Awake()
+        protected override void Awake()
         {
+            base.Awake();
             CurrentNamePlayer = SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>().PlayerName;
         }
 

@@ -64,8 +64,9 @@ namespace RescueTeam.Level.Dialog
             return _currentLevelDialog == _levelConfig.DialogEnd;
         }
         
-        private void OnDestroy()
+        protected override void OnDestroy()
         {
+            base.OnDestroy();
             SceneSingleton<EventManager>.Instance?.RemoveEventListener<LevelEvent>(OnLevelEvent);
             SceneSingleton<EventManager>.Instance?.RemoveEventListener<SceneSwitcherEvent>(OnSceneSwitcherEvent);
         }

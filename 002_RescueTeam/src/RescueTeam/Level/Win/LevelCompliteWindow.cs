@@ -149,8 +149,9 @@ namespace RescueTeam.Level.Win
             _starParticle.SetActive(false);
         }
 
-        private void OnDestroy()
+        protected override void OnDestroy()
         {
+            base.OnDestroy();
             DOTween.defaultTimeScaleIndependent = false;
             StopCoroutine(LevelWin());
             EventManager.Instance?.RemoveEventListener<LevelEvent>(OnLevelEvent);
