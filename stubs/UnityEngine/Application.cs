@@ -26,8 +26,8 @@ namespace UnityEngine
         public static bool isEditor => false;
         public static string productName => "RescueTeam";
 
-        /// <summary>The StreamingAssets folder copied beside the program.</summary>
-        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+        /// <summary>The StreamingAssets folder copied beside the program; the host may point it elsewhere.</summary>
+        public static string streamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 
         /// <summary>From the current UI culture, as Unity takes it from the system; the host may set it.</summary>
         public static SystemLanguage systemLanguage { get; set; } = FromCulture(CultureInfo.CurrentUICulture);

@@ -123,7 +123,6 @@ namespace UnityEngine.SceneManagement
             _names.Remove(_active);
             _active = ++_next;
             _names[_active] = sceneName;
-            Debug.Log($"[Stand-in] Scene '{sceneName}' loaded");
             Engine.SceneBuilder?.Invoke(sceneName);
             activeSceneChanged?.Invoke(previous, GetActiveScene());
             sceneLoaded?.Invoke(GetActiveScene(), LoadSceneMode.Single);
