@@ -117,7 +117,7 @@ namespace RescueTeam.Tests
             var heard = new List<SceneSwitcherEvent>();
             EventManager.Instance.AddEventListener<SceneSwitcherEvent>(heard.Add);
             var closed = false;
-            EventManager.Instance.AddEventListener<WindowEvent>(e => closed |= e.EventSubtype == WindowEventType.Close && e.Target == preloader);
+            EventManager.Instance.AddEventListener<WindowEvent>(e => closed |= e.EventSubtype == WindowEventType.Close && ReferenceEquals(e.Target, preloader));
 
             SceneSwitcher.Instance.SwitchScene("Menu");
             Assert.True(preloader.gameObject.activeSelf);
