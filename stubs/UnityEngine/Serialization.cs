@@ -38,7 +38,7 @@ namespace UnityEngine
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializable(type.GetGenericArguments()[0]);
             if (type.Assembly == typeof(Object).Assembly) return true;
             return type.IsDefined(typeof(SerializableAttribute), false) && !type.IsAbstract && !type.IsInterface
-                && !typeof(IEnumerable).IsAssignableFrom(type);
+                && !(type.IsGenericType && typeof(IEnumerable).IsAssignableFrom(type));
         }
 
         /// <summary>Gives null strings, arrays, lists and [Serializable] classes an empty value, as Unity's serializer does.</summary>

@@ -74,14 +74,16 @@ namespace Belmera.Common.Effects
                     _targetSprite = _originalRenderer.sprite;
                     _effectRenderer.gameObject.SetActive(true);
                     isSpriteChanged = true;
+                    _transitionProgress = 0;
                 }
 
-                // While progress stays at or above 1, no alpha is applied and the child remains
-                // visible after a change.
+                // No fade runs while progress is at 1; a fade takes one second.
                 if (_transitionProgress >= 1)
                 {
                     continue;
                 }
+
+                _transitionProgress = Mathf.Min(1, _transitionProgress + Time.deltaTime);
 
                 _effectRenderer.sortingOrder = _originalRenderer.sortingOrder;
 

@@ -49,6 +49,7 @@ namespace Belmera.Game.LevelObject
         /// </summary>
         public override void Start()
         {
+            base.Start();
             if (Trigger.EventFitsConditions(null, this))
             {
                 IncreaseCount();
