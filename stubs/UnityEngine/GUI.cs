@@ -1,6 +1,7 @@
 // Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUIStyle, GUIUtility), Gizmos, ScreenCapture and Event, as the
-// game's debug windows and gizmos use them. Nothing is drawn: a window runs its function once and returns its rect, a button
-// is pressed only through GUILayout.PressButton, and a screenshot is a blank PNG of the screen's size.
+// game's debug windows and gizmos use them. Nothing is drawn: label texts are kept for the host, a window runs its function
+// once and returns its rect, a button is pressed only through GUILayout.PressButton, and a screenshot is a blank PNG of the
+// screen's size.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,7 +27,10 @@ namespace UnityEngine
     {
         public delegate void WindowFunction(int id);
 
-        public static void Label(Rect position, string text, GUIStyle style) { }
+        /// <summary>Host hook (not a Unity API): the texts labelled by this frame's OnGUI calls, GUILayout's too.</summary>
+        public static readonly List<string> Labels = new List<string>();
+
+        public static void Label(Rect position, string text, GUIStyle style) => Labels.Add(text);
     }
 
     public static class GUILayout
@@ -40,7 +44,7 @@ namespace UnityEngine
             return screenRect;
         }
 
-        public static void Label(string text) { }
+        public static void Label(string text) => GUI.Labels.Add(text);
 
         /// <summary>True once for each earlier PressButton with the same text, else false.</summary>
         public static bool Button(string text) => _pressed.Remove(text);

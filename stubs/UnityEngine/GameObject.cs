@@ -10,6 +10,7 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         [NonSerialized] internal readonly List<Component> _components = new List<Component>();
+        static readonly HashSet<Type> _adding = new HashSet<Type>();
         [NonSerialized] internal Transform _transform;
         [NonSerialized] internal Scene _scene;
         [NonSerialized] internal bool _activeSelf = true;
@@ -67,9 +68,12 @@ namespace UnityEngine
                 if (!(_transform is RectTransform)) ReplaceTransform(new RectTransform());
                 return _transform;
             }
+            // Two components may require each other: the one being added is not added again for the other.
+            _adding.Add(type);
             foreach (RequireComponent required in type.GetCustomAttributes<RequireComponent>(true))
                 foreach (Type requiredType in required.Types)
-                    if (GetComponent(requiredType) == null) AddComponent(requiredType);
+                    if (GetComponent(requiredType) == null && !_adding.Contains(requiredType)) AddComponent(requiredType);
+            _adding.Remove(type);
 
             var component = (Component)Activator.CreateInstance(type, true);
             component._gameObject = this;

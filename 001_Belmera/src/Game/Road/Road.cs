@@ -240,8 +240,9 @@ namespace Belmera.Game.Road
 			}
 
 			// RemoveWaypoint clears neighbours but leaves the best-match sets filled, so relinking
-			// reuses them. The waypoint itself is not put back in _waypoints.
+			// reuses them. The waypoint itself is put back in _waypoints.
 			RemoveWaypoint(waypoint);
+			_waypoints.Add(waypoint);
 			AddWaypointAfterBestMatchingPointsFound(waypoint);
 			_eventManager?.DispatchEvent(new WaypointEvent(WaypointEventType.WaypointAdded, waypoint));
 		}

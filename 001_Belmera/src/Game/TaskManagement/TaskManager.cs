@@ -96,7 +96,6 @@ namespace Belmera.Game.TaskManagement
                 return;
             }
             var taskInQueue = new TaskInQueue(task, taskInitiator, target);
-            TaskCost taskCostToDelete = null;
             // The queued event fires before resources are deducted, so listeners still see
             // pre-deduction counts.
             _tasksQueue.Add(taskInQueue);
@@ -107,9 +106,7 @@ namespace Belmera.Game.TaskManagement
             {
                 return;
             }
-            // Every matching worker cost for each given worker starts work, but only the last
-            // matched cost is removed below; if none matched, removing null leaves the list
-            // unchanged.
+            // Each given worker takes the first still-open worker cost it can act as.
             foreach (var taskWorker in taskWorkers)
             {
                 foreach (var taskCost in taskInQueue.WorkerCosts)
@@ -127,11 +124,10 @@ namespace Belmera.Game.TaskManagement
                     }
                     taskInQueue.Workers.Add(taskWorker);
                     taskWorker.StartTask(taskInQueue, nearestFreeWaypointWithDistance.Item1);
-                    taskCostToDelete = taskCost;
+                    taskInQueue.WorkerCosts.Remove(taskCost);
+                    break;
                 }
             }
-
-            taskInQueue.WorkerCosts.Remove(taskCostToDelete);
         }
 
         /// <summary>

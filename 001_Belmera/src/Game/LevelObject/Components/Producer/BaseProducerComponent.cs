@@ -43,7 +43,7 @@ namespace Belmera.Game.LevelObject.Components.Producer
         }
 
         /// <summary>
-        /// If the level has not started yet, StartProducing returns early, so the Started level
+        /// If the level has not started yet, StartProducing returns early, so the LevelStarted
         /// event restarts production later.
         /// </summary>
         protected override void ActivateCurrentState()

@@ -9,7 +9,7 @@ using UnityEngine;
 namespace Belmera.Game.LevelObject.Components.Visibility {
 
 /// <summary>
-/// Visible unless it is covered only by Hide areas. Show and Hide events are sent only when the
+/// Visible unless it is covered only by Hide areas. Visible and Hidden events are sent only when the
 /// computed value changes.
 /// </summary>
 public class VisibilityComponent : BaseComponent<VisibilityComponentState, VisibilityComponentStateType>,
@@ -65,8 +65,8 @@ public class VisibilityComponent : BaseComponent<VisibilityComponentState, Visib
                 break;
             }
             default:
-                // Only the Active state type is handled. Adding a new state type needs a case
-                // here.
+                // Only the HiddenIfFullyInInvisibleAreas state type is handled. Adding a new state
+                // type needs a case here.
                 throw new ArgumentOutOfRangeException();
         }
 

@@ -4,7 +4,7 @@ using UnityEngine;
 namespace Belmera.Game.LevelObject.Components.Visibility {
 
 /// <summary>
-/// Trigger asset for Show and Hide events, matched on the level object that owns the visibility
+/// Trigger asset for Visible and Hidden events, matched on the level object that owns the visibility
 /// component.
 /// </summary>
 [CreateAssetMenu(menuName = "Belmera/Trigger/Visibility trigger", fileName = "VisibilityTrigger")]

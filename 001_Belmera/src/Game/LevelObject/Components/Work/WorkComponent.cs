@@ -43,7 +43,7 @@ namespace Belmera.Game.LevelObject.Components.Work
         {
             base.Awake();
             _workersStarted = new HashSet<WorkerComponent>();
-            // Registered in Awake, not on activation, so a task started before this state
+            // Registered in Awake, not on activation, so a task queued before this state
             // activates is still recorded.
             SceneSingleton<EventManager>.Instance.AddEventListener<TaskInQueueEvent>(OnTaskManagerEvent);
             _animator = LevelObject.GetComponent<Animator>();
@@ -278,9 +278,9 @@ namespace Belmera.Game.LevelObject.Components.Work
 
         private void OnTaskManagerEvent(TaskInQueueEvent baseEvent)
         {
-            // Any task started for this object becomes current, even when this component is not
+            // Any task queued for this object becomes current, even when this component is not
             // active.
-            if (baseEvent.EventSubtype == TaskManagerEventType.TaskStarted && baseEvent.Target.Target == LevelObject)
+            if (baseEvent.EventSubtype == TaskManagerEventType.TaskQueued && baseEvent.Target.Target == LevelObject)
             {
                 CurrentTask = baseEvent.Target;
             }

@@ -125,7 +125,7 @@ namespace Belmera.Game.LevelObject.Components.Common.Waypoints
 
                     break;
                 default:
-                    // Any state type other than BothWaysAvailable is unsupported and throws.
+                    // Any state type other than UnlockByAnyWaypoint is unsupported and throws.
                     throw new ArgumentOutOfRangeException();
             }
 
