@@ -89,9 +89,8 @@ namespace RescueTeam.Achievements
             switch (triggerHandlerEvent.EventSubtype)
             {
                 case TriggerHandlerEventType.TriggerHandlerUpdate:
-                    CheckComplete();
-                    break;
                 case TriggerHandlerEventType.TriggerHandlerComplete:
+                    CheckComplete();
                     break;
                 // Any unknown subtype throws instead of being silently ignored.
                 default: throw new System.ArgumentOutOfRangeException();

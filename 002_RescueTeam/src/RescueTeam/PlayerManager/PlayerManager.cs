@@ -153,7 +153,6 @@ namespace RescueTeam.PlayerManager
         private void SetWarningWindow(string message)
         {
             _warningText.text = SceneSingleton<LocalizationManager>.Instance.GetString(message);
-            SceneSingleton<AnimationWindow>.Instance.AddWindowToStack(_warningWindow);
             SceneSingleton<AnimationWindow>.Instance.Open(_warningWindow);
         }
 

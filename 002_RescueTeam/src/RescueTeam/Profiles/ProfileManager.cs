@@ -191,8 +191,6 @@ namespace RescueTeam.Profiles
 
                 // The file name, not the stored field, is taken as the player's name.
                 _activeProfile.PlayerName = _profileCollection.ActiveProfileName;
-
-                SceneSingleton<AchievementController>.Instance.LoadAchievements();
             }
             catch (Exception)
             {
@@ -203,7 +201,10 @@ namespace RescueTeam.Profiles
                 _profileCollection.ProfileNames.Remove(_profileCollection.ActiveProfileName);
                 PlayerCorrupted = true;
                 SceneSingleton<EventManager>.Instance.DispatchEvent(new PlayerEvent(PlayerEventType.Corrupted, this));
+                return;
             }
+
+            SceneSingleton<AchievementController>.Instance.LoadAchievements();
         }
 
         private void SaveActiveProfile()
@@ -278,7 +279,7 @@ namespace RescueTeam.Profiles
 
                 // The active profile is not loaded when its file is gone; PlayerCorrupted is set
                 // so the caller can react.
-                if (!_profileCollection.ProfileNames.Contains(_profileCollection.ActiveProfileName))
+                if (!string.IsNullOrEmpty(_profileCollection.ActiveProfileName) && !_profileCollection.ProfileNames.Contains(_profileCollection.ActiveProfileName))
                 {
                     PlayerCorrupted = true;
                     return;
