@@ -19,11 +19,8 @@ namespace RescueTeam.Tests
     public abstract class MetaTestBase : TestBase
     {
         protected readonly List<string> Errors = new List<string>();
-        private readonly (int Width, int Height, bool Full) _screen = (Screen.width, Screen.height, Screen.fullScreen);
-
         protected MetaTestBase()
         {
-            Engine.SceneBuilder = null;
             Application.logMessageReceived += OnLog;
         }
 
@@ -37,8 +34,6 @@ namespace RescueTeam.Tests
             Application.logMessageReceived -= OnLog;
             var errors = Errors.ToList();
             base.Dispose();
-            Engine.SceneBuilder = null;
-            Screen.SetResolution(_screen.Width, _screen.Height, _screen.Full);
             Assert.True(errors.Count == 0, string.Join("\n", errors));
         }
 

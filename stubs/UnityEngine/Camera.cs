@@ -125,6 +125,12 @@ namespace UnityEngine
             fullScreen = fullscreen;
         }
 
+        internal static void Reset()
+        {
+            SetResolution(1024, 768, false);
+            _display = new Resolution { width = 1920, height = 1080 };
+        }
+
         /// <summary>Host call (not Unity API): the display's resolution that currentResolution reports.</summary>
         public static void SetDisplayResolution(int width, int height) => _display = new Resolution { width = width, height = height };
     }
