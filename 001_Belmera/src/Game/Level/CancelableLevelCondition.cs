@@ -6,8 +6,8 @@ using UnityEngine;
 namespace Belmera.Game.Level
 {
     /// <summary>
-    /// A condition whose completion a second trigger can take back: when the cancel trigger completes on a complete
-    /// condition, the condition counts again from the start and CancelComplete is raised.
+    /// A condition whose completion a second trigger can take back: when the cancel trigger completes, the condition
+    /// counts again from the start, and CancelComplete is raised if it was complete.
     /// </summary>
     [Serializable]
     public class CancelableLevelCondition : LevelCondition
