@@ -6,7 +6,6 @@ using Belmera.Common.Events;
 using Belmera.Common.Localization;
 using Belmera.Common.SceneManagement;
 using Belmera.Common.UI;
-using Belmera.Utils;
 using RescueTeam.Profiles;
 using RescueTeam.UI;
 using UnityEngine;
@@ -67,14 +66,6 @@ namespace RescueTeam.Tests
             }
         }
 
-        private static GameObject Inactive(string name, params Type[] components)
-        {
-            var go = new GameObject(name);
-            go.SetActive(false);
-            foreach (var type in components) go.AddComponent(type);
-            return go;
-        }
-
         [Fact]
         public void SplashShowsEachImageForItsDurationAndAClickSkipsOne()
         {
@@ -85,7 +76,7 @@ namespace RescueTeam.Tests
             animator.AddEvent("Disappear", 1f, "OnDisappear");
             var logo = new GameObject("Logo").AddComponent<Image>();
             var splash = go.AddComponent<global::Splash>();
-            Engine.Set(splash, "NextScene", Engine.Set(new SceneField(), "_sceneName", "Next"));
+            Engine.Set(splash, "NextScene", SceneName("Next"));
             Engine.Set(splash, "Logo", logo);
             go.SetActive(true);
 
@@ -112,10 +103,9 @@ namespace RescueTeam.Tests
             var progress = new GameObject("Progress").AddComponent<Image>();
             Engine.Set(preloader, "_portrait", new GameObject("Portrait").AddComponent<Image>());
             Engine.Set(preloader, "_progress", progress);
-            Engine.Set(preloader, "_logos", new List<Sprite> { Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero) });
+            Engine.Set(preloader, "_logos", new List<Sprite> { Picture("logo") });
             preloader.gameObject.SetActive(true);
-            var heard = new List<SceneSwitcherEvent>();
-            EventManager.Instance.AddEventListener<SceneSwitcherEvent>(heard.Add);
+            var heard = LevelKit.Heard<SceneSwitcherEvent>();
             var closed = false;
             EventManager.Instance.AddEventListener<WindowEvent>(e => closed |= e.EventSubtype == WindowEventType.Close && ReferenceEquals(e.Target, preloader));
 

@@ -47,12 +47,12 @@ namespace RescueTeam.Tests
             Assert.Equal(0f, Music(audio).volume);
 
             var shown = window.GetComponentInChildren<MusicUIelement>();
-            Click(shown.TogglePlay);
+            Press(shown.TogglePlay);
             Assert.Equal("Music01", player.AusioSource.clip.name);
-            Click(shown.ToggleSelects);
-            Click(shown.ToggleSelects);
+            Press(shown.ToggleSelects);
+            Press(shown.ToggleSelects);
             Assert.False(download.interactable);
-            Click(shown.ToggleSelects);
+            Press(shown.ToggleSelects);
             Assert.True(download.interactable);
             player.DownloadMusic();
             Assert.True(File.Exists(Path.Combine(desktop, "RescueTeam8_Downloads", "Music", "RescueTeam8_Music01.mp3")));
@@ -77,14 +77,14 @@ namespace RescueTeam.Tests
             var tiles = gallery.GetComponentsInChildren<ConceptArtUI>();
             Assert.Equal(new[] { "Art01", "Art02" }, tiles.Select(t => t.GetComponentInChildren<Image>().sprite.name));
 
-            Click(tiles[0].Toggle);
-            Click(tiles[1].Toggle);
-            Click(tiles[0].Toggle);
+            Press(tiles[0].Toggle);
+            Press(tiles[1].Toggle);
+            Press(tiles[0].Toggle);
             Assert.True(download.interactable);
             gallery.GetComponent<ConceptArtController>().DownloadArts();
             var folder = Path.Combine(desktop, "RescueTeam8_Downloads", "ART");
-            Assert.Equal(new[] { "RescueTeam8_Art02.png" }, Directory.GetFiles(folder).Select(Path.GetFileName));
-            Assert.Equal(File.ReadAllBytes(Bonus("Art/Art02.png")), File.ReadAllBytes(Path.Combine(folder, "RescueTeam8_Art02.png")));
+            Assert.Equal(new[] { "RescueTeam8_Art02.jpg" }, Directory.GetFiles(folder).Select(Path.GetFileName));
+            Assert.Equal(File.ReadAllBytes(Bonus("Art/Art02.png")), File.ReadAllBytes(Path.Combine(folder, "RescueTeam8_Art02.jpg")));
         }
 
         [Fact]
@@ -126,7 +126,7 @@ namespace RescueTeam.Tests
             var cells = grid.GetComponentsInChildren<Button>();
             Assert.Equal((true, false), (cells[0].interactable, cells[1].interactable));
             Assert.Equal("Level 2", cells[1].GetComponentInChildren<Text>().text);
-            Click(cells[0]);
+            Press(cells[0]);
             Assert.Equal("Level 1 4 Guide1 1:15 1:00 3", Page());
             panel.SetGuide(1);
             Assert.Equal("Level 2 5 Guide2 0:00 1:01 1", Page());

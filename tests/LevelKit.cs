@@ -3,6 +3,7 @@ namespace RescueTeam.Tests
     using System.Collections.Generic;
     using System.Linq;
     using System.Runtime.CompilerServices;
+    using Belmera.Common.Events;
     using Belmera.Common.Triggers;
     using Belmera.Game.LevelObject;
     using Belmera.Game.LevelObject.Components;
@@ -11,6 +12,7 @@ namespace RescueTeam.Tests
     using Belmera.Utils.Tags;
     using RescueTeam.Level;
     using UnityEngine;
+    using static TestBase;
     using LevelCondition = Belmera.Game.Level.LevelCondition;
     using LevelConfig = Belmera.Game.Level.LevelConfig;
     using LevelObject = Belmera.Game.LevelObject.LevelObject;
@@ -62,13 +64,6 @@ namespace RescueTeam.Tests
             var condition = Engine.Set(new LevelCondition(), "_trigger", trigger);
             ((List<LevelCondition>)config.LooseConditions).Add(condition);
             return condition;
-        }
-
-        public static T Asset<T>(string name) where T : ScriptableObject
-        {
-            var asset = ScriptableObject.CreateInstance<T>();
-            asset.name = name;
-            return asset;
         }
 
         public static Resource Resource(string name) => Asset<Resource>(name);
@@ -144,13 +139,16 @@ namespace RescueTeam.Tests
         public static GameObject Prefab(string name, IEnumerable<string> tags, params LevelObjectState[] states)
         {
             var prefab = Engine.CreatePrefab(name, typeof(LevelObject), typeof(BoxCollider2D));
-            Engine.Set(prefab.GetComponent<CachablePrefab>(), "_prefabId", ++_lastPrefabId);
+            Numbered(prefab);
             var levelObject = prefab.GetComponent<LevelObject>();
             Engine.Set(levelObject, "_tagCollection", new TagCollection(tags));
             Engine.Set(levelObject, "_states", states.ToList());
             levelObject.CurrentStateName = states.FirstOrDefault()?.Name;
             return prefab;
         }
+
+        /// <summary>Gives the prefab's CachablePrefab a prefab id no other prefab of the run has.</summary>
+        public static CachablePrefab Numbered(GameObject prefab) => Engine.Set(prefab.GetComponent<CachablePrefab>(), "_prefabId", ++_lastPrefabId);
 
         /// <summary>A component state active in the listed level-object states.</summary>
         public static TState ComponentState<TState>(object stateType, params string[] levelObjectStates) where TState : new()
@@ -169,6 +167,18 @@ namespace RescueTeam.Tests
             var instance = PrefabsCache.Instance.GetCachedInstanceForPrefab(prefab.GetComponent<CachablePrefab>());
             instance.transform.position = position;
             return instance.GetComponent<LevelObject>();
+        }
+
+        /// <summary>The instances of prefab now taken from the pool (active).</summary>
+        public static List<GameObject> Taken(GameObject prefab) => Object.FindObjectsOfType<CachablePrefab>()
+            .Where(c => c.PrefabId == prefab.GetComponent<CachablePrefab>().PrefabId).Select(c => c.gameObject).ToList();
+
+        /// <summary>The events of type T dispatched from now on.</summary>
+        public static List<T> Heard<T>() where T : BaseEvent
+        {
+            var heard = new List<T>();
+            EventManager.Instance.AddEventListener<T>(heard.Add);
+            return heard;
         }
 
         /// <summary>Puts the pointer over a world point.</summary>

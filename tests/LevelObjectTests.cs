@@ -151,17 +151,14 @@ namespace RescueTeam.Tests
         public void SceneMusicLoopsAndAStateSoundsItsClipsWhileItLasts()
         {
             var manager = Make<AudioManager>();
-            var scene = new GameObject("Music");
-            scene.SetActive(false);
-            var theme = AudioClip.Create("Theme", 60, 1, 1, false);
-            Engine.Set(Engine.Set(scene.AddComponent<SceneMusic>(), "_musicClip", theme), "_musicVolume", 0.8f);
-            scene.SetActive(true);
+            var theme = Clip("Theme", 60);
+            On<SceneMusic>(new GameObject("Music"), ("_musicClip", theme), ("_musicVolume", 0.8f));
             manager.SetMusicVolume(0.5f);
 
             var fire = Resource("Fire");
             var level = Level();
-            var siren = Sound("Siren", 1, loopDelay: 0);
-            var crash = Sound("Crash", 0.5f, loopDelay: -1);
+            var siren = Sound("Siren", 1, 0.5f, loopDelay: 0);
+            var crash = Sound("Crash", 0.5f, 0.5f, loopDelay: -1);
             var prefab = Prefab("Truck", new[] { "truck" }, State("Alarm", Transition(ResourceAtLeast(fire, 1), "Quiet")), State("Quiet"));
             prefab.AddComponent<AudioComponent, AudioComponentState>(
                 Engine.Set(ComponentState<AudioComponentState>(AudioComponentStateType.Base, "Alarm"), "_audioDataList", new List<AudioData> { siren, crash }));
@@ -177,14 +174,6 @@ namespace RescueTeam.Tests
             level.ModifyResourceCount(fire, 1);
             Engine.RunSeconds(1.5f);
             Assert.Equal((null, false), (sources[1].clip, sources[1].isPlaying));
-        }
-
-        static AudioData Sound(string name, float seconds, float loopDelay)
-        {
-            var sound = Asset<AudioData>(name);
-            Engine.Set(sound, "_sound", AudioClip.Create(name, (int)(seconds * 100), 1, 100, false));
-            Engine.Set(sound, "_volume", 0.5f);
-            return Engine.Set(sound, "_loopDelay", loopDelay);
         }
 
         [Fact]

@@ -3,7 +3,6 @@ namespace RescueTeam.Tests
     using System.Collections.Generic;
     using System.Linq;
     using Belmera.Game.TaskManagement;
-    using Belmera.Utils;
     using Belmera.Utils.Tags;
     using RescueTeam.Level.Dialog;
     using RescueTeam.Level.Tutorial;
@@ -21,19 +20,19 @@ namespace RescueTeam.Tests
 
         static LevelComics Comic(bool beforeLevel, params string[] captions)
         {
-            var comic = Engine.Set(new LevelComics(), "_level", Engine.Set(new SceneField(), "_sceneName", "Level01"));
+            var comic = Engine.Set(new LevelComics(), "_level", SceneName("Level01"));
             Engine.Set(comic, "_beforeLevel", beforeLevel);
             return Engine.Set(comic, "_dialogKeys", captions.ToList());
         }
 
         /// <summary>The level UI that LevelUIAnimation opens after the screens before the level.</summary>
-        static GameObject LevelUiAnimation(List<LevelUIEvent> opened)
+        static GameObject LevelUiAnimation(out List<LevelUIEvent> opened)
         {
             var stack = new GameObject("Windows").AddComponent<AnimationWindow>();
             var levelUi = new GameObject("LevelUI", typeof(RectTransform));
             levelUi.SetActive(false);
-            Ui<LevelUIAnimation>("_animator", stack, "_levelUI", levelUi);
-            Belmera.Common.Events.EventManager.Instance.AddEventListener<LevelUIEvent>(opened.Add);
+            Ui<LevelUIAnimation>(("_animator", stack), ("_levelUI", levelUi));
+            opened = Heard<LevelUIEvent>();
             return levelUi;
         }
 
@@ -47,8 +46,7 @@ namespace RescueTeam.Tests
             config.DialogEnd.Add(Phrase("WellDone"));
             FromMap(0);
             Scene(config);
-            var opened = new List<LevelUIEvent>();
-            var levelUi = LevelUiAnimation(opened);
+            var levelUi = LevelUiAnimation(out var opened);
             WinWindow(out var window, out var firework, new List<LevelComics> { Comic(false, "After1", "After2") });
             var dialog = DialogController.Instance;
             var text = dialog.GetComponentsInChildren<Text>(true).Single();
@@ -91,8 +89,7 @@ namespace RescueTeam.Tests
             config.Win(ResourceAtLeast(money, 1));
             FromMap(0);
             Scene(config);
-            var opened = new List<LevelUIEvent>();
-            var levelUi = LevelUiAnimation(opened);
+            var levelUi = LevelUiAnimation(out var opened);
             WinWindow(out var window, out var firework, new List<LevelComics> { Comic(true, "Before") });
             var frames = ComicsController.Instance.GetComponentsInChildren<Text>(true).Single();
             Engine.Step();
@@ -129,8 +126,7 @@ namespace RescueTeam.Tests
             Site("Ruins", new Vector3(-2, 0), fix);
             var house = Site("House", new Vector3(2, 0), fix);
             var hint = TutorialController.Instance.GetComponentsInChildren<Text>(true)[0];
-            var queued = new List<TaskInQueueEvent>();
-            Belmera.Common.Events.EventManager.Instance.AddEventListener<TaskInQueueEvent>(queued.Add);
+            var queued = Heard<TaskInQueueEvent>();
             Engine.Step();
 
             Assert.Null(TutorialController.Instance.CurrentTutorial);

@@ -5,7 +5,6 @@ namespace RescueTeam.Tests
     using System.Linq;
     using Belmera.Common.Audio;
     using Belmera.Common.SceneManagement;
-    using Belmera.Utils;
     using Belmera.Game.TaskManagement;
     using RescueTeam.Level;
     using RescueTeam.Level.GlobalMap;
@@ -29,16 +28,16 @@ namespace RescueTeam.Tests
             Engine.Set(config.Win(queued), "_description", "Give %i orders");
             Scene(config);
             var row = Pooled("Goal", typeof(Animator), typeof(LevelGoalUI));
-            Sprite open = Art(), done = Art();
+            Sprite open = Picture(), done = Picture();
             Engine.Set(row.GetComponent<LevelGoalUI>(), "_checkImage", Child<Image>(row));
             Engine.Set(row.GetComponent<LevelGoalUI>(), "_text", Child<Text>(row));
             Engine.Set(row.GetComponent<LevelGoalUI>(), "_checkUncomplete", open);
             Engine.Set(row.GetComponent<LevelGoalUI>(), "_checkComplete", done);
             var goals = new GameObject("Goals", typeof(RectTransform));
-            Ui<LevelGoalsContainer>("_levelGoal", row, "_container", goals.transform);
-            var alarm = Engine.Set(Asset<AudioData>(), "_sound", AudioClip.Create("alarm", 100, 1, 100, false));
+            Ui<LevelGoalsContainer>(("_levelGoal", row), ("_container", goals.transform));
+            var alarm = Sound("alarm", loopDelay: 0);
             new GameObject("Audio").AddComponent<AudioManager>();
-            var timer = Ui<GameTimeDrawer>("_alarm", alarm, "_meterThreeStar", Child<Image>(goals), "_meterTwoStar", Child<Image>(goals));
+            var timer = Ui<GameTimeDrawer>(("_alarm", alarm), ("_meterThreeStar", Child<Image>(goals)), ("_meterTwoStar", Child<Image>(goals)));
             Engine.Step();
 
             var rows = goals.GetComponentsInChildren<LevelGoalUI>();
@@ -55,17 +54,16 @@ namespace RescueTeam.Tests
             Assert.Equal(new[] { done, open }, rows.Select(r => r.GetComponentInChildren<Image>().sprite));
             Assert.True(rows[0].GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("GoalTaked"));
 
-            int Alarms() => Object.FindObjectsOfType<AudioSource>().Count(s => s.clip == alarm.Sound);
             var meters = goals.GetComponentsInChildren<Image>().Skip(2).ToArray();
             Level.Started = true;
             Engine.RunSeconds(1);
             Assert.Equal((0.5f, 1f), (meters[0].fillAmount, meters[1].fillAmount), new Near(0.05f));
             Engine.RunSeconds(2);
             Assert.Equal((0f, 0.5f), (meters[0].fillAmount, meters[1].fillAmount), new Near(0.05f));
-            Assert.Equal(1, Alarms());
+            Assert.Equal(1, Played(alarm));
             Engine.RunSeconds(1.5f);
             Assert.Equal(0f, meters[1].fillAmount);
-            Assert.Equal(2, Alarms());
+            Assert.Equal(2, Played(alarm));
             Assert.False(timer.gameObject.activeSelf);
         }
 
@@ -111,11 +109,11 @@ namespace RescueTeam.Tests
             var burned = ResourceAtLeast(fire, 3);
             config.Lose(burned);
             Scene(config);
-            var levelUi = LevelUi("_pauseMenu", new GameObject("Pause"));
+            var levelUi = LevelUi(("_pauseMenu", new GameObject("Pause")));
             var lose = new GameObject("Lose", typeof(RectTransform));
             lose.SetActive(false);
             var keys = new List<LoseTriggerKeys> { Engine.Set(Engine.Set(new LoseTriggerKeys(), "_trigger", burned), "_key", "LoseFire") };
-            Ui<LoseWindow>("_loseWindow", lose, "_loseText", Child<Text>(lose), "_loseTriggerKeys", keys);
+            Ui<LoseWindow>(("_loseWindow", lose), ("_loseText", Child<Text>(lose)), ("_loseTriggerKeys", keys));
             Level.Started = true;
             Engine.RunSeconds(1);
 
@@ -134,7 +132,7 @@ namespace RescueTeam.Tests
             var menu = new GameObject("Pause", typeof(RectTransform));
             menu.SetActive(false);
             menu.AddComponent<RescueTeam.UI.PauseMenu>();
-            var levelUi = LevelUi("_pauseMenu", menu);
+            var levelUi = LevelUi(("_pauseMenu", menu));
             Level.Started = true;
             Engine.RunSeconds(1);
 
@@ -157,20 +155,18 @@ namespace RescueTeam.Tests
             Assert.True(Level.CurrentLevelTime > pausedAt + 0.9f);
         }
 
-        static SceneField Named(string scene) => Engine.Set(new SceneField(), "_sceneName", scene);
-
         [Fact]
         public void TheLevelShowsItsNumberReloadSwitchesToItAgainAndBackReturnsToTheMapItCameFrom()
         {
             FromMap(1);
             var label = new GameObject("Name").AddComponent<Text>();
-            Ui<LevelName>("_levelNameText", label);
+            Ui<LevelName>(("_levelNameText", label));
             var reload = On<ReloadLevel>(new GameObject("Reload", typeof(Button)));
             var switches = Heard<SceneSwitcherEvent>();
             Engine.Step();
             Assert.Equal("Level 2", label.text);
 
-            Press(reload);
+            Press(reload.GetComponent<Button>());
             Assert.True(Engine.RunUntil(() => switches.Any(e => e.EventSubtype == SceneSwitcherEventType.SceneSwitchingComplete), 5));
             Assert.Equal("Level02", SceneManager.GetActiveScene().name);
             Assert.True(reload == null);
@@ -178,9 +174,9 @@ namespace RescueTeam.Tests
             foreach (var map in new[] { "MapGlobalScene", "CollectorMapGlobalScene" })
             {
                 FromMap(0, map);
-                var back = On<SwitchingSceneMap>(new GameObject("Back", typeof(Button)), "_mapGlobalScene", Named("MapGlobalScene"), "_mapCollectorScene", Named("CollectorMapGlobalScene"));
+                var back = On<SwitchingSceneMap>(new GameObject("Back", typeof(Button)), ("_mapGlobalScene", SceneName("MapGlobalScene")), ("_mapCollectorScene", SceneName("CollectorMapGlobalScene")));
                 Engine.Step();
-                Press(back);
+                Press(back.GetComponent<Button>());
                 Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == map, 5));
             }
         }

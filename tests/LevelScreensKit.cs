@@ -2,11 +2,9 @@ namespace RescueTeam.Tests
 {
     using System;
     using System.Collections.Generic;
-    using System.IO;
     using System.Linq;
-    using Belmera.Common.Events;
+    using Belmera.Common.Audio;
     using Belmera.Common.SceneManagement;
-    using Belmera.Game.LevelObject.Components.Common.Waypoints;
     using Belmera.Game.LevelObject.Components.Tooltip;
     using Belmera.Game.LevelObject.Components.UIElementsPositions;
     using Belmera.Game.LevelObject.Components.Work;
@@ -15,7 +13,6 @@ namespace RescueTeam.Tests
     using Belmera.Game.Resources;
     using Belmera.Game.TaskManagement;
     using Belmera.Utils.Cache;
-    using Belmera.Utils.Tags;
     using RescueTeam.Level;
     using RescueTeam.Level.Dialog;
     using RescueTeam.Level.GlobalMap;
@@ -24,97 +21,46 @@ namespace RescueTeam.Tests
     using RescueTeam.UI;
     using TMPro;
     using UnityEngine;
-    using UnityEngine.EventSystems;
     using UnityEngine.SceneManagement;
     using UnityEngine.UI;
     using Xunit;
     using static LevelKit;
+    using static SimulationKit;
     using LevelObject = Belmera.Game.LevelObject.LevelObject;
     using Task = Belmera.Game.TaskManagement.Task;
 
     /// <summary>The level scene's screens built from the real classes, over a LevelKit level, with the player's profile.</summary>
-    public abstract class LevelScreens : TestBase
+    public abstract class LevelScreens : MetaTestBase
     {
-        static int _lastPoolId = 100000;
-        readonly StringWriter _log = new StringWriter();
-
-        protected LevelScreens() => Console.SetError(_log);
-
-        /// <summary>Exceptions the engine caught in messages and coroutines fail the test too.</summary>
-        public override void Dispose()
-        {
-            base.Dispose();
-            Console.SetError(new StreamWriter(Console.OpenStandardError()) { AutoFlush = true });
-            Assert.False(_log.ToString().Contains("Exception"), _log.ToString());
-        }
-
         protected RescueTeamLevel Level;
         protected LevelContextMenu Menu;
         protected Text TooltipText;
-
-        protected static PlayerProfile Player(ModeType mode = ModeType.Normal, bool tutorial = false)
-        {
-            ProfileManager.Instance.SetActiveProfile<PlayerProfile>("Tester");
-            var profile = ProfileManager.Instance.GetActiveProfile<PlayerProfile>();
-            profile.Mode = mode;
-            profile.Tutorial = tutorial;
-            return profile;
-        }
-
-        /// <summary>An object holding T whose fields (name, value pairs) are set before it wakes.</summary>
-        protected static T Ui<T>(params object[] fields) where T : Component => On<T>(new GameObject(typeof(T).Name, typeof(RectTransform)), fields);
-
-        protected static T On<T>(GameObject go, params object[] fields) where T : Component
-        {
-            go.SetActive(false);
-            var component = go.AddComponent<T>();
-            for (var i = 0; i < fields.Length; i += 2) Engine.Set(component, (string)fields[i], fields[i + 1]);
-            go.SetActive(true);
-            return component;
-        }
-
-        protected static T Child<T>(GameObject parent, string name = null) where T : Component
-        {
-            var child = new GameObject(name ?? typeof(T).Name, typeof(RectTransform));
-            child.transform.SetParent(parent.transform, false);
-            return child.AddComponent<T>();
-        }
 
         /// <summary>A prefab for the PrefabsCache with its own prefab id.</summary>
         protected static GameObject Pooled(string name, params Type[] components)
         {
             var prefab = Engine.CreatePrefab(name, new[] { typeof(RectTransform), typeof(CachablePrefab) }.Concat(components).ToArray());
-            Engine.Set(prefab.GetComponent<CachablePrefab>(), "_prefabId", ++_lastPoolId);
+            Numbered(prefab);
             return prefab;
         }
 
-        /// <summary>The instances of prefab now taken from the pool (active).</summary>
-        protected static List<GameObject> Taken(GameObject prefab) => UnityEngine.Object.FindObjectsOfType<CachablePrefab>()
-            .Where(c => c.PrefabId == prefab.GetComponent<CachablePrefab>().PrefabId).Select(c => c.gameObject).ToList();
-
-        protected static Sprite Art(float height = 1) => UnityEngine.Sprite.Create(new Texture2D(1, (int)height), new Rect(0, 0, 1, height), Vector2.zero);
-
-        protected static List<T> Heard<T>() where T : BaseEvent
-        {
-            var heard = new List<T>();
-            EventManager.Instance.AddEventListener<T>(heard.Add);
-            return heard;
-        }
-
-        protected static void Press(Component button) => ((IPointerClickHandler)button.GetComponent<Button>()).OnPointerClick(new PointerEventData(null));
+        /// <summary>How many audio sources now hold the sound's clip.</summary>
+        protected static int Played(AudioData sound) => UnityEngine.Object.FindObjectsOfType<AudioSource>().Count(s => s.clip == sound.Sound);
 
         /// <summary>The level with its tutorial controller, task manager, context menu and tooltip, for a player in mode.</summary>
         protected RescueTeamLevel Scene(RescueTeamLevelConfig config, ModeType mode = ModeType.Normal, bool tutorial = false, params Task[] menuTasks)
         {
-            Player(mode, tutorial);
+            var player = Player("Tester");
+            player.Mode = mode;
+            player.Tutorial = tutorial;
             Level = LevelKit.Level(config);
             new GameObject("TaskManager").AddComponent<TaskManager>();
             var hint = new GameObject("Hint", typeof(RectTransform));
-            hint.transform.SetParent(Ui<TutorialController>("_arrow", new GameObject("Arrow", typeof(RectTransform)), "_textWindow", hint, "_tutorialText", Child<Text>(hint),
-                "_dispatcherWindow", new GameObject("Dispatcher"), "_dispatcherText", Child<Text>(hint), "_canvas", hint.transform).transform);
+            hint.transform.SetParent(Ui<TutorialController>(("_arrow", new GameObject("Arrow", typeof(RectTransform))), ("_textWindow", hint), ("_tutorialText", Child<Text>(hint)),
+                ("_dispatcherWindow", new GameObject("Dispatcher")), ("_dispatcherText", Child<Text>(hint)), ("_canvas", hint.transform)).transform);
             var box = new GameObject("TooltipBox", typeof(RectTransform));
             TooltipText = Child<Text>(box);
-            var tooltip = Ui<TooltipUI>("_text", Child<TextMeshProUGUI>(box), "_simpleText", TooltipText, "_tooltipGameObject", box);
+            var tooltip = Ui<TooltipUI>(("_text", Child<TextMeshProUGUI>(box)), ("_simpleText", TooltipText), ("_tooltipGameObject", box));
             var icon = Pooled("TaskIcon", typeof(TaskIconUI));
             var button = Child<Button>(icon, "Button");
             Engine.Set(icon.GetComponent<TaskIconUI>(), "_button", button.gameObject);
@@ -122,10 +68,10 @@ namespace RescueTeam.Tests
             Engine.Set(icon.GetComponent<TaskIconUI>(), "_icon", Child<Image>(button.gameObject));
             var symbols = Asset<ResourceSymbolDB>();
             symbols.Resources.AddRange(config.OnLevelResources.Select(r => new ResourceSymbol { resource = r.Resource, symbol = "$" + r.Resource.name }));
-            var taskIcon = new TaskIcon { ActiveIcon = Art(), DisableIcon = Art(), Tasks = menuTasks.ToList() };
-            Menu = Ui<LevelContextMenu>("_taskIconPrefab", icon, "_tooltip", tooltip, "_taskParent", new GameObject("Fan", typeof(RectTransform)).transform,
-                "_mainPanel", new GameObject("Panel", typeof(RectTransform)).transform, "_tasks", new List<TaskIcon> { taskIcon },
-                "ResourceSymbolDB", symbols, "NamesForTasks", new LevelContextMenu.NameForTask[0]);
+            var taskIcon = new TaskIcon { ActiveIcon = Picture(), DisableIcon = Picture(), Tasks = menuTasks.ToList() };
+            Menu = Ui<LevelContextMenu>(("_taskIconPrefab", icon), ("_tooltip", tooltip), ("_taskParent", new GameObject("Fan", typeof(RectTransform)).transform),
+                ("_mainPanel", new GameObject("Panel", typeof(RectTransform)).transform), ("_tasks", new List<TaskIcon> { taskIcon }),
+                ("ResourceSymbolDB", symbols), ("NamesForTasks", new LevelContextMenu.NameForTask[0]));
             Menu.gameObject.AddComponent<Canvas>();
             Engine.Step();
             return Level;
@@ -138,17 +84,15 @@ namespace RescueTeam.Tests
         protected static LevelObject Site(string name, Vector3 at, bool blocked, params Task[] tasks)
         {
             var prefab = Prefab(name, new[] { name.ToLower() }, State("Idle", tasks), State("Done"));
-            var point = Engine.Set(new WorkWaypoint(), "_tags", new TagCollection(new[] { "work" }));
-            var way = ComponentState<WorkWaypointComponentState>(AbstractWaypointsComponentStateType.UnlockByAnyWaypoint, "Idle");
-            Engine.Set(way, "_possibleWayTags", new TagCollection(new[] { "road" }));
-            Engine.Set(way, "_basePointTagCollection", new TagCollection(new[] { "base" }));
-            prefab.AddComponent<WorkWaypointComponent, WorkWaypointComponentState>(blocked ? new[] { Engine.Set(way, "_waypoints", new List<WorkWaypoint> { point }) } : new WorkWaypointComponentState[0]);
+            var point = Engine.Set(new WorkWaypoint(), "_tags", Tags("work"));
+            prefab.AddComponent<WorkWaypointComponent, WorkWaypointComponentState>(
+                blocked ? new[] { Spots<WorkWaypointComponentState>("_waypoints", new List<WorkWaypoint> { point }, "Idle") } : new WorkWaypointComponentState[0]);
             prefab.AddComponent<WorkComponent, WorkComponentState>();
             var tip = ComponentState<TooltipComponentState>(TooltipComponentStateType.Basic, "Idle");
-            Engine.Set(tip, "_tags", new TagCollection(new[] { "NeededResources" }));
+            Engine.Set(tip, "_tags", Tags("NeededResources"));
             prefab.AddComponent<TooltipComponent, TooltipComponentState>(Engine.Set(tip, "_tooltipText", name));
             var image = new GameObject("Image");
-            image.AddComponent<SpriteRenderer>().sprite = Art(2);
+            image.AddComponent<SpriteRenderer>().sprite = Picture(height: 8);
             image.transform.SetParent(prefab.transform, false);
             return Place(prefab, at);
         }
@@ -193,11 +137,11 @@ namespace RescueTeam.Tests
         protected LevelCompliteWindow WinWindow(out GameObject window, out GameObject firework, List<LevelComics> comics = null)
         {
             var dialog = new GameObject("Dialog", typeof(RectTransform));
-            dialog.transform.SetParent(Ui<DialogController>("_dialogWindow", dialog, "_dialogImage", Child<Image>(dialog), "_dialogText", Child<Text>(dialog)).transform);
+            dialog.transform.SetParent(Ui<DialogController>(("_dialogWindow", dialog), ("_dialogImage", Child<Image>(dialog)), ("_dialogText", Child<Text>(dialog))).transform);
             var frames = new GameObject("Comics", typeof(RectTransform));
             frames.SetActive(false);
-            frames.transform.SetParent(Ui<ComicsController>("_comicsWindow", frames, "_comicsImage", Child<Image>(frames), "_comicsText", Child<Text>(frames),
-                "_comics", comics ?? new List<LevelComics>()).transform);
+            frames.transform.SetParent(Ui<ComicsController>(("_comicsWindow", frames), ("_comicsImage", Child<Image>(frames)), ("_comicsText", Child<Text>(frames)),
+                ("_comics", comics ?? new List<LevelComics>())).transform);
             var shown = window = new GameObject("WinWindow", typeof(RectTransform), typeof(Animator));
             window.GetComponent<Animator>().AddState("WinWindow", 1, true);
             window.SetActive(false);
@@ -206,10 +150,10 @@ namespace RescueTeam.Tests
             stars.ForEach(star => star.gameObject.SetActive(false));
             var sizes = new GameObject("Size", typeof(RectTransform));
             ((RectTransform)sizes.transform).sizeDelta = new Vector2(1024, 768);
-            return Ui<LevelCompliteWindow>("_winWinow", window, "_fireWorkPrefab", firework, "_fireworkParent", sizes.transform,
-                "_scoreText", Child<Text>(window, "Score"), "_timeText", Child<Text>(window, "Time"), "_resourcesText", Child<Text>(window, "Resources"),
-                "_goldText", Child<Text>(window, "Gold"), "_starParticle", new GameObject("Particle"),
-                "stars", stars);
+            return Ui<LevelCompliteWindow>(("_winWinow", window), ("_fireWorkPrefab", firework), ("_fireworkParent", sizes.transform),
+                ("_scoreText", Child<Text>(window, "Score")), ("_timeText", Child<Text>(window, "Time")), ("_resourcesText", Child<Text>(window, "Resources")),
+                ("_goldText", Child<Text>(window, "Gold")), ("_starParticle", new GameObject("Particle")),
+                ("stars", stars));
         }
 
         protected static RescueTeamLevelConfig Timed(int three, int two, int one, params LimitedResourceValue[] stock)
@@ -221,7 +165,7 @@ namespace RescueTeam.Tests
         }
 
         /// <summary>The window stack with the level UI up, as LevelUIAnimation leaves it.</summary>
-        protected static GameObject LevelUi(params object[] hotKeyFields)
+        protected static GameObject LevelUi(params (string Field, object Value)[] hotKeyFields)
         {
             var stack = new GameObject("Windows").AddComponent<AnimationWindow>();
             var levelUi = Ui<PauseMenuHotKey>(hotKeyFields).gameObject;

@@ -24,10 +24,6 @@ namespace RescueTeam.Tests
     /// <summary>What the level draws over its objects.</summary>
     public class LevelScreensOverlayTests : LevelScreens
     {
-        static AudioData Sound(string name) => Engine.Set(Asset<AudioData>(name), "_sound", AudioClip.Create(name, 100, 1, 100, false));
-
-        static int Played(AudioData sound) => Object.FindObjectsOfType<AudioSource>().Count(s => s.clip == sound.Sound);
-
         /// <summary>An object tagged tag producing count of resource every second once the level runs.</summary>
         static GameObject Producer(string tag, Resource resource, float count)
         {
@@ -46,8 +42,8 @@ namespace RescueTeam.Tests
             new GameObject("Audio").AddComponent<AudioManager>();
             var popup = Engine.CreatePrefab("Popup", typeof(RectTransform), typeof(ResourcePoppup));
             Engine.Set(popup.GetComponent<ResourcePoppup>(), "_poppupText", Child<Text>(popup));
-            Ui<ResourceProducerPoppup>("_resourcePoppup", popup, "_resourceSymbol", Menu.ResourceSymbolDB, "_exceptionResources", new List<Resource>());
-            var text = On<ResourceIndicator>(new GameObject("Heat", typeof(Text)), "_resource", heat).GetComponent<Text>();
+            Ui<ResourceProducerPoppup>(("_resourcePoppup", popup), ("_resourceSymbol", Menu.ResourceSymbolDB), ("_exceptionResources", new List<Resource>()));
+            var text = On<ResourceIndicator>(new GameObject("Heat", typeof(Text)), ("_resource", heat)).GetComponent<Text>();
             var warning = new GameObject("Warning").transform;
             warning.position = new Vector3(0, 3);
             AudioData fly = Sound("Fly"), start = Sound("Start"), stop = Sound("Stop");
@@ -57,7 +53,7 @@ namespace RescueTeam.Tests
                 Engine.Set(gauge.GetComponent<ProgressBar>(), "_filledImage", Child<Image>(gauge)).NormalizedProgress = from;
                 var thermometer = Engine.Set(Engine.Set(new Thermometer(), "_thermometerPrefab", gauge), "_tags", new TagCollection(new[] { "stove" }));
                 Engine.Set(Engine.Set(thermometer, "_warningValue", 3f), "_workTime", 10f);
-                return Ui<T>("_resource", heat, "_thermometer", thermometer, "_warningPoint", warning, "_fly", fly, "_startSound", start, "_stopSound", stop);
+                return Ui<T>(("_resource", heat), ("_thermometer", thermometer), ("_warningPoint", warning), ("_fly", fly), ("_startSound", start), ("_stopSound", stop));
             }
             var drawer = Gauge<ThermometerPositiveDrawer>(0);
             var cold = Gauge<ThermometerNegativeDrawer>(1);
@@ -99,12 +95,12 @@ namespace RescueTeam.Tests
                 Marks("Wild", At(animal, 0, 1), At(poacher, 1, 1), At(blocked, 0, 2), At(repair, -1, 1), At(star, 0, -1)), Marks("Tamed", At(upgrade, 0, 1.5f)));
             var den = Object.Instantiate(prefab);
             den.transform.position = new Vector3(2, 2);
-            Ui<AnimalsIcons>("_animalsIcons", new List<GameObject> { animal });
-            Ui<PoacherIcon>("_poacherIcon", poacher);
-            Ui<BuildingsUpgradeLevel>("_upgradeStarPrefab", new List<GameObject> { upgrade });
-            Ui<HumanBlockedIcons>("_humanBlockedIcon", blocked);
-            Ui<LevelObjectUiElements>("_UIElements", new List<GameObject> { repair });
-            Ui<ResourceStars>("_starPrefab", star);
+            Ui<AnimalsIcons>(("_animalsIcons", new List<GameObject> { animal }));
+            Ui<PoacherIcon>(("_poacherIcon", poacher));
+            Ui<BuildingsUpgradeLevel>(("_upgradeStarPrefab", new List<GameObject> { upgrade }));
+            Ui<HumanBlockedIcons>(("_humanBlockedIcon", blocked));
+            Ui<LevelObjectUiElements>(("_UIElements", new List<GameObject> { repair }));
+            Ui<ResourceStars>(("_starPrefab", star));
             Engine.Run(2);
 
             Assert.Equal(new[] { new Vector3(2, 3), new Vector3(3, 3), new Vector3(2, 4), new Vector3(1, 3), new Vector3(2, 1) },
@@ -143,8 +139,8 @@ namespace RescueTeam.Tests
             camp.AddComponent<ObjectProducerComponent, ObjectProducerComponentState>(Engine.Set(Engine.Set(making, "_objects", new List<ProducedObjectDescription> { made }), "_time", 1f));
             camp.AddComponent<UIElementsPositionsComponent, UIElementsPositionsComponentState>(Marks("On", At(sparkle, 0, 0)));
             Object.Instantiate(camp).transform.position = new Vector3(-2, 0);
-            Ui<ProducedStars>("_starPrefab", sparkle);
-            Ui<StarForSpawnedResources>("_starPrefab", sparkle);
+            Ui<ProducedStars>(("_starPrefab", sparkle));
+            Ui<StarForSpawnedResources>(("_starPrefab", sparkle));
             Engine.Step();
 
             Level.Started = true;
@@ -171,9 +167,9 @@ namespace RescueTeam.Tests
             var hat = Pooled("Hat", typeof(Image));
             var hats = Pooled("Hats", typeof(BaseHats));
             Engine.Set(hats.GetComponent<BaseHats>(), "_hatPrefab", hat);
-            var look = Art();
+            var look = Picture();
             var sprite = Engine.Set(Engine.Set(new BuildingHatSprite(), "_unitsBaseComponent", station.GetComponent<UnitsBaseComponent>()), "_unitsBaseSprite", look);
-            Ui<BuildingsHatController>("_unitBaseHatPrefab", hats, "_unitBaseHat", new List<BuildingHatSprite> { sprite }, "_exceptionBases", new List<Belmera.Utils.Cache.CachablePrefab>());
+            Ui<BuildingsHatController>(("_unitBaseHatPrefab", hats), ("_unitBaseHat", new List<BuildingHatSprite> { sprite }), ("_exceptionBases", new List<Belmera.Utils.Cache.CachablePrefab>()));
             Engine.Step();
             var scout = SimulationKit.Runner("Scout", new[] { "unit" }, new[] { State("Rest", Transition(ResourceAtLeast(alarm, 1), "Go")), State("Go") },
                 SimulationKit.Run(Belmera.Game.LevelObject.Components.Runner.RunnerStateType.Idle, "Rest"), SimulationKit.Run(Belmera.Game.LevelObject.Components.Runner.RunnerStateType.TaggedWaypoint, "Go", 6, "far"));

@@ -71,9 +71,9 @@ namespace RescueTeam.Tests
             new GameObject("Road").AddComponent<Belmera.Game.Road.Road>();
             var highlight = Pooled("Highlight", typeof(HighlightLevelObject));
             Child<SpriteRenderer>(highlight);
-            Sprite can = Art(), cant = Art();
-            Ui<LevelObjectSelection>("_canSelect", can, "_cantSelect", cant, "_highlightGameObject", highlight,
-                "_restrictedLevelObjects", new List<LevelObject>(), "_restrictedTasks", new List<Task>());
+            Sprite can = Picture(), cant = Picture();
+            Ui<LevelObjectSelection>(("_canSelect", can), ("_cantSelect", cant), ("_highlightGameObject", highlight),
+                ("_restrictedLevelObjects", new List<LevelObject>()), ("_restrictedTasks", new List<Task>()));
             Site("Ruins", new Vector3(2, 0), dig);
             Site("Cave", new Vector3(-2, 0), true, Task("Search"));
             Engine.Step();
@@ -114,15 +114,15 @@ namespace RescueTeam.Tests
             var check = Pooled("Check");
             var bar = Pooled("Bar", typeof(ProgressBar));
             Engine.Set(bar.GetComponent<ProgressBar>(), "_filledImage", Child<Image>(bar));
-            Ui<CheckMarkDrawer>("_checkIcon", check, "excludeTask", new List<Task>());
-            Ui<TaskProgressDrawer>("_progressBar", bar, "_levelObjectException", new List<LevelObject>(), "exceptionCachableID", new List<long>());
+            Ui<CheckMarkDrawer>(("_checkIcon", check), ("excludeTask", new List<Task>()));
+            Ui<TaskProgressDrawer>(("_progressBar", bar), ("_levelObjectException", new List<LevelObject>()), ("exceptionCachableID", new List<long>()));
             var started = Trigger<TaskTrigger>(TaskManagerEventType.TaskQueued, 1, "house");
             var prefab = Prefab("House", new[] { "house" }, State("Idle", new[] { build }, Transition(started, "Building")), State("Building", new[] { repair }));
             var work = ComponentState<WorkComponentState>(WorkStateType.WorkStartsWithoutWorkers, "Building");
             prefab.AddComponent<WorkComponent, WorkComponentState>(Engine.Set(work, "_workTime", 1f));
             var firework = Firework();
             prefab.AddComponent<UIElementsPositionsComponent, UIElementsPositionsComponentState>(Marks("Building", At(firework, 0, 1)));
-            Ui<ConstructionCompleteDrawer>("_fireworkPrefab", firework);
+            Ui<ConstructionCompleteDrawer>(("_fireworkPrefab", firework));
             var house = Place(prefab, new Vector3(3, 1));
             var shed = Site("Shed", new Vector3(-3, 1), repair);
             Engine.Step();

@@ -14,13 +14,6 @@ namespace RescueTeam.Tests
 
     public class LevelTests : TestBase
     {
-        static List<T> Heard<T>() where T : BaseEvent
-        {
-            var heard = new List<T>();
-            EventManager.Instance.AddEventListener<T>(heard.Add);
-            return heard;
-        }
-
         [Fact]
         public void ClockRunsFromTheStartStopsWhilePausedAndAtTheOneWin()
         {
@@ -154,9 +147,7 @@ namespace RescueTeam.Tests
             crown.transform.SetParent(tree.transform);
             var trunk = new GameObject("Trunk").AddComponent<SpriteRenderer>();
             trunk.transform.SetParent(tree.transform);
-            tree.SetActive(false);
-            Engine.Set(tree.AddComponent<SimpleYSorter>(), "_sortingLayer", "Trees");
-            tree.SetActive(true);
+            On<SimpleYSorter>(tree, ("_sortingLayer", "Trees"));
             Engine.RunSeconds(0.2f);
             Assert.Equal(new[] { 0, 1, 2 }, new[] { high.sortingOrder, middle.sortingOrder, low.sortingOrder });
 
@@ -170,17 +161,15 @@ namespace RescueTeam.Tests
         [Fact]
         public void SpriteEffectsFadeToANewSpriteAndRaiseThenLowerTheHighlight()
         {
-            var texture = new Texture2D(4, 4);
-            Sprite Sprite() => UnityEngine.Sprite.Create(texture, new Rect(0, 0, 4, 4), Vector2.zero);
             var renderer = new GameObject("House").AddComponent<SpriteRenderer>();
-            renderer.sprite = Sprite();
+            renderer.sprite = Picture();
             var old = renderer.sprite;
             renderer.gameObject.AddComponent<SpriteFadeEffect>();
             var highlight = renderer.gameObject.AddComponent<SpriteHighlightEffect>();
             var fade = renderer.GetComponentsInChildren<SpriteRenderer>(true)[1];
             Engine.Step();
 
-            renderer.sprite = Sprite();
+            renderer.sprite = Picture();
             highlight.StartEffect();
             Engine.RunSeconds(0.5f);
             Assert.Equal((true, old), (fade.gameObject.activeSelf, fade.sprite));

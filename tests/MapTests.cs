@@ -65,7 +65,7 @@ namespace RescueTeam.Tests
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == scene, 2));
         }
 
-        private static void ClickMarker(GlobalMapLevel level) => Click(level.GetComponentInChildren<Button>());
+        private static void ClickMarker(GlobalMapLevel level) => Press(level.GetComponentInChildren<Button>());
 
         /// <summary>Open markers show their stars; closed ones show the lock.</summary>
         private string Markers() => string.Join(" ", _levels.Select(l => l.LevelOpened ? l.GetComponentsInChildren<Image>(true)[1].sprite.name : "closed"));
@@ -111,7 +111,7 @@ namespace RescueTeam.Tests
             ann.AddLevelResult(new LevelResult { LevelNumber = 1, Star = 2 });
 
             Engine.Step();
-            Click(Object.FindObjectOfType<SwitchingSceneMap>().GetComponent<Button>());
+            Press(Object.FindObjectOfType<SwitchingSceneMap>().GetComponent<Button>());
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "CollectorMapGlobalScene", 2));
             Assert.Equal("stars2 stars0", Markers());
             Assert.Equal((1, 1), (ann.GetCurrentLevelResult().Count, ann.GetCurrentLevelCollectorResult().Count));
@@ -209,7 +209,7 @@ namespace RescueTeam.Tests
             var (hat, boat, hint) = OpenShop();
             Assert.True(hint.activeSelf);
             Assert.Equal("6", stars.text);
-            Click(Buy(hat));
+            Press(Buy(hat));
             Assert.Equal("4", stars.text);
             Assert.False(Buy(hat).gameObject.activeSelf);
             Assert.False(Buy(boat).interactable);
@@ -256,7 +256,7 @@ namespace RescueTeam.Tests
             var park = OpenPark();
             park[1].OnPointerEnter(null);
             Assert.Equal("Zoo\nPrice: 50", ParkTooltip.Instance.GetComponentInChildren<Text>().text);
-            Click(park[0].GetComponentInChildren<Button>());
+            Press(park[0].GetComponentInChildren<Button>());
             Assert.Equal(("40", "1/9", "Fountain place"), (coins.text, count.text, Sprites(park)));
             Assert.False(park[1].GetComponentInChildren<Button>().interactable);
 

@@ -170,13 +170,13 @@ namespace RescueTeam.Tests
             settings.SetActive(true);
             Assert.True(fullscreen.isOn && tutorial.isOn);
 
-            Click(fullscreen);
+            Press(fullscreen);
             Assert.False(ann.Fullscreen || Screen.fullScreen);
-            Click(fullscreen);
+            Press(fullscreen);
             Assert.True(ann.Fullscreen && Screen.fullScreen);
             Assert.Equal(Screen.currentResolution.width, Screen.width);
 
-            Click(tutorial);
+            Press(tutorial);
             Assert.False(ann.Tutorial);
             Assert.Equal(1, hints);
         }
@@ -238,7 +238,7 @@ namespace RescueTeam.Tests
             Set(Inactive("Scene", typeof(SceneSound)).GetComponent<SceneSound>(), ("_sceneSound", Sound("scene"))).gameObject.SetActive(true);
             var button = Set(new GameObject("Button").AddComponent<SoundsButton>(), ("_mouseEnter", Sound("enter")), ("_mouseClick", Sound("click")));
             button.OnPointerEnter(null);
-            Click(button);
+            Press(button);
             var ui = Inactive("SoundsUI", typeof(SoundsUI));
             Set(ui.GetComponent<SoundsUI>(), ("_backpackAudio", Sound("backpack")), ("_bonusAudio", Sound("bonus")), ("_levelFailed", Sound("failed")),
                 ("_achieveDone", Sound("achievement")), ("_levelDone", new List<Belmera.Common.Audio.AudioData> { Sound("win"), Sound("cheers") }));

@@ -76,7 +76,7 @@ namespace RescueTeam.Tests
             var audio = Audio();
 
             // The list shows both; choosing Ann loads her from her file and applies her volumes.
-            Click(Toggle("Ann"));
+            Press(Toggle("Ann"));
             _manager.ChoosePlayer();
             Assert.Equal("Ann", ProfileManager.Instance.ActiveProfileName);
             Assert.Equal(0.3f, Music(audio).volume, 3);
@@ -122,7 +122,7 @@ namespace RescueTeam.Tests
             for (var i = 2; i <= 16; i++)
             {
                 name.text = "Player" + i;
-                Click(_create);
+                Press(_create);
             }
             Assert.Equal(15, ProfileManager.Instance.GetProfileNames().Count);
             Assert.False(_create.interactable);

@@ -2,7 +2,6 @@ namespace RescueTeam.Tests
 {
     using System.Collections.Generic;
     using System.Linq;
-    using Belmera.Common.Events;
     using Belmera.Common.Triggers;
     using Belmera.Game.LevelObject;
     using Belmera.Game.LevelObject.Components.Common.Waypoints;
@@ -27,13 +26,6 @@ namespace RescueTeam.Tests
     public static class SimulationKit
     {
         public static TagCollection Tags(params string[] tags) => new TagCollection(tags);
-
-        public static List<T> Heard<T>() where T : BaseEvent
-        {
-            var heard = new List<T>();
-            EventManager.Instance.AddEventListener<T>(heard.Add);
-            return heard;
-        }
 
         /// <summary>The road and the task manager of the scene.</summary>
         public static Road Road()

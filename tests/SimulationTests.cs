@@ -198,7 +198,7 @@ namespace RescueTeam.Tests
             Road();
             Street();
             var house = Place(House(Task("Extinguish"), 1, WorkStateType.WorkStartsWithOneWorker, Door), new Vector3(8, 1));
-            var marks = new[] { "Blocked", "Cross", "Free" }.Select((name, i) => Engine.Set(Engine.CreatePrefab(name, typeof(CachablePrefab)).GetComponent<CachablePrefab>(), "_prefabId", 900 + i)).ToArray();
+            var marks = new[] { "Blocked", "Cross", "Free" }.Select(name => Numbered(Engine.CreatePrefab(name, typeof(CachablePrefab)))).ToArray();
             var drawer = new GameObject("BlockedPathDrawer");
             drawer.SetActive(false);
             var icons = drawer.AddComponent<BlockedPathDrawer>();
@@ -207,7 +207,7 @@ namespace RescueTeam.Tests
             var blocking = Heard<WorkWaypointComponentEvent>();
             Place(Tree(saw), new Vector3(1.5f, 0.1f));
             Engine.Step();
-            List<Vector3> Laid(int mark) => Object.FindObjectsOfType<CachablePrefab>().Where(c => c.PrefabId == marks[mark].PrefabId).Select(c => c.transform.position).ToList();
+            List<Vector3> Laid(int mark) => Taken(marks[mark].gameObject).Select(g => g.transform.position).ToList();
 
             Click(house.transform.position);
             Assert.True(Engine.RunUntil(() => Laid(1).Count == 1, 3));

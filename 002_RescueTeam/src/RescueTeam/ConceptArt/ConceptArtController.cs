@@ -82,7 +82,7 @@ namespace RescueTeam.ConceptArt
                 // ArtName must match the file stem under StreamingAssets/Bonus/Art, with a .png
                 // extension.
                 sourcePath = Path.Combine(Application.streamingAssetsPath + '/', bonusPath + '/' + artPath + '/' + art.ArtName + ".png");
-                string destPath = Path.Combine(folderPath, "RescueTeam8_" + art.ArtName + ".png");
+                string destPath = Path.Combine(folderPath, "RescueTeam8_" + art.ArtName + ".jpg");
                 // Overwrite is true, so downloading again replaces earlier copies instead of
                 // throwing.
                 File.Copy(sourcePath, destPath, true);
