@@ -76,7 +76,7 @@ public static class Program
         if (e.EventSubtype == SceneSwitcherEventType.SceneSwitchingStarted)
             Console.WriteLine($"Switching scene from '{SceneManager.GetActiveScene().name}'");
         else if (e.EventSubtype == SceneSwitcherEventType.SceneSwitchingComplete)
-            Console.WriteLine($"Scene '{SceneManager.GetActiveScene().name}' is active; window '{ScreensizeManagerWindow()}', screen {Screen.width}x{Screen.height}");
+            Console.WriteLine($"Scene '{SceneManager.GetActiveScene().name}' is active; {Window()}, screen {Screen.width}x{Screen.height}");
     }
 
     private static void OnWindowEvent(WindowEvent e)
@@ -85,11 +85,15 @@ public static class Program
         _loadingScreenClosed |= e.Target is Preloader;
     }
 
-    private static string ScreensizeManagerWindow()
+    /// <summary>The window's title and position, as the user32 stand-in keeps them for ScreensizeManager.</summary>
+    private static string Window()
     {
         var title = new char[256];
-        GetWindowTextW(FindWindow(null, null), title, title.Length);
-        return new string(title).TrimEnd('\0');
+        var rect = new int[4];
+        var window = FindWindow(null, null);
+        GetWindowTextW(window, title, title.Length);
+        GetWindowRect(window, rect);
+        return $"window '{new string(title).TrimEnd('\0')}' at ({rect[0]}, {rect[1]})";
     }
 
     [System.Runtime.InteropServices.DllImport("user32.dll", EntryPoint = "FindWindow")]
@@ -97,6 +101,9 @@ public static class Program
 
     [System.Runtime.InteropServices.DllImport("user32.dll", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
     private static extern int GetWindowTextW(IntPtr hwnd, char[] text, int maxCount);
+
+    [System.Runtime.InteropServices.DllImport("user32.dll")]
+    private static extern int GetWindowRect(IntPtr hwnd, int[] rect);
 
     /// <summary>
     /// A scene object: built inactive, given its fields, then activated, so Awake sees a whole object as in Unity.

@@ -67,7 +67,7 @@ public class HumanBlockedIcons : MonoBehaviour
             return;
         }
         
-        // Add throws if the same object is reported Blocked twice without its icon being freed in
+        // Add throws if the same object is enabled twice without its icon being freed in
         // between.
         _objectsWithIcon.Add(levelObject, elementInstance.gameObject);
         

@@ -11,7 +11,6 @@ namespace UnityEngine.UI
         OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         Text m_TextComponent;
         string m_Text = "";
-        [NonSerialized] bool _focused;
 
         public OnChangeEvent onValueChanged => m_OnValueChanged;
 
@@ -41,20 +40,12 @@ namespace UnityEngine.UI
             }
         }
 
-        /// <summary>Whether the field has keyboard focus (set by ActivateInputField, lost when disabled).</summary>
-        public bool isFocused => _focused;
-
-        public void ActivateInputField()
-        {
-            if (!isActiveAndEnabled || !interactable) return;
-            _focused = true;
-        }
+        /// <summary>Takes the keyboard focus; nothing reads it here.</summary>
+        public void ActivateInputField() { }
 
         void UpdateLabel()
         {
             if (m_TextComponent != null) m_TextComponent.text = m_Text;
         }
-
-        void OnDisable() => _focused = false;
     }
 }

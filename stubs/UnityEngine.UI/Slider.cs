@@ -15,16 +15,6 @@ namespace UnityEngine.UI
         public SliderEvent onValueChanged => m_OnValueChanged;
 
         /// <summary>The range a host sets up as the scene would (0..1 by default); changing it re-clamps the value.</summary>
-        public float minValue
-        {
-            get => m_MinValue;
-            set
-            {
-                m_MinValue = value;
-                Set(m_Value);
-            }
-        }
-
         public float maxValue
         {
             get => m_MaxValue;

@@ -44,7 +44,7 @@ namespace UnityEngine.UI
             m_IsOn = value;
             if (m_Group != null && isActiveAndEnabled)
             {
-                if (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff))
+                if (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.m_AllowSwitchOff))
                 {
                     m_IsOn = true;
                     m_Group.NotifyToggleOn(this);
@@ -76,14 +76,9 @@ namespace UnityEngine.UI
     {
         [NonSerialized] readonly List<Toggle> _toggles = new List<Toggle>();
 
-        bool m_AllowSwitchOff;
+        internal bool m_AllowSwitchOff;
 
         /// <summary>Whether every toggle of the group may be off (false by default, as in Unity).</summary>
-        public bool allowSwitchOff
-        {
-            get => m_AllowSwitchOff;
-            set => m_AllowSwitchOff = value;
-        }
 
         public IEnumerable<Toggle> ActiveToggles() => _toggles.Where(t => t.isOn);
 

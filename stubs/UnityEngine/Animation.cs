@@ -12,7 +12,6 @@ namespace UnityEngine
     public class AnimatorControllerParameter
     {
         public string name { get; set; }
-        public int nameHash => Animator.StringToHash(name);
         public AnimatorControllerParameterType type { get; set; }
     }
 
@@ -30,7 +29,6 @@ namespace UnityEngine
         internal AnimatorClipInfo(AnimationClip clip) => _clip = clip;
 
         public AnimationClip clip => _clip;
-        public float weight => _clip == null ? 0f : 1f;
     }
 
     public struct AnimatorStateInfo
@@ -49,7 +47,6 @@ namespace UnityEngine
         }
 
         public int fullPathHash => _fullPathHash;
-        public int shortNameHash => _shortNameHash;
 
         /// <summary>The state's time in plays: the integer part counts the plays completed, the fraction is the progress in the current one.</summary>
         public float normalizedTime => _normalizedTime;
@@ -74,7 +71,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Plays one layer ("Base Layer") of states the host describes with AddState, AddParameter and AddEvent (there is no controller
+    /// Plays one layer ("Base Layer") of states the host describes with AddState and AddEvent (there is no controller
     /// asset). Each frame the current state's time advances by deltaTime / length, its behaviours get OnStateUpdate, and animation
     /// events whose time is crossed call their method on the MonoBehaviours of this GameObject. Play switches state at once.
     /// Deactivating the GameObject resets the state and parameters; disabling the component only pauses it.
@@ -152,13 +149,6 @@ namespace UnityEngine
             _states.Add(state);
         }
 
-        /// <summary>Host call: describes a parameter, starting at 0 or false.</summary>
-        public void AddParameter(string name, AnimatorControllerParameterType type)
-        {
-            if (FindParameter(StringToHash(name)) != null) throw new ArgumentException($"The Animator already has a parameter '{name}'.");
-            _parameters.Add(new Parameter { Name = name, Hash = StringToHash(name), Type = type });
-        }
-
         /// <summary>Host call: an animation event at a normalized time (0..1) of a described state. It calls the method of that
         /// name, at any visibility, taking no argument or one (given parameter), on each MonoBehaviour of this GameObject.</summary>
         public void AddEvent(string state, float normalizedTime, string function, object parameter = null)
@@ -233,11 +223,9 @@ namespace UnityEngine
         public bool GetBool(string name) => GetBool(StringToHash(name));
         public bool GetBool(int id) => FindParameter(id)?.Bool ?? false;
 
-        /// <summary>Sets the trigger; with no transitions to consume it, it stays set until ResetTrigger.</summary>
+        /// <summary>Sets the trigger; with no transitions to consume it, it stays set.</summary>
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
         public void SetTrigger(int id) => Set(id, AnimatorControllerParameterType.Trigger, p => p.Bool = true);
-        public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
-        public void ResetTrigger(int id) => Set(id, AnimatorControllerParameterType.Trigger, p => p.Bool = false);
 
         // ---- Playing ----
 

@@ -43,7 +43,6 @@ namespace UnityEngine
         [SerializeField] AudioClip m_Clip;
         [SerializeField] float m_Volume = 1f;
         [SerializeField] bool m_Loop;
-        [SerializeField] bool m_Mute;
         [SerializeField] bool m_PlayOnAwake = true;
         [NonSerialized] bool _playing;
         [NonSerialized] float _startTime;
@@ -66,19 +65,6 @@ namespace UnityEngine
         {
             get => m_Loop;
             set => m_Loop = value;
-        }
-
-        /// <summary>Silences the source; it keeps playing.</summary>
-        public bool mute
-        {
-            get => m_Mute;
-            set => m_Mute = value;
-        }
-
-        public bool playOnAwake
-        {
-            get => m_PlayOnAwake;
-            set => m_PlayOnAwake = value;
         }
 
         public bool isPlaying

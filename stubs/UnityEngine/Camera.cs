@@ -6,14 +6,12 @@ namespace UnityEngine
     public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     /// <summary>
-    /// Converts points for a camera at its transform's position looking along +z (its rotation is ignored), over its viewport
-    /// rect of the Screen. Orthographic by default, as in a 2D project.
+    /// Converts points for an orthographic camera, as in a 2D project, at its transform's position looking along +z (its
+    /// rotation is ignored), over its viewport rect of the Screen.
     /// </summary>
     public sealed class Camera : Behaviour
     {
-        [SerializeField] bool m_Orthographic = true;
         [SerializeField] float m_OrthographicSize = 5f;
-        [SerializeField] float m_FieldOfView = 60f;
         [SerializeField] Rect m_Rect = new Rect(0, 0, 1, 1);
         [SerializeField] float m_Depth;
         [SerializeField] CameraClearFlags m_ClearFlags = CameraClearFlags.Skybox;
@@ -31,14 +29,6 @@ namespace UnityEngine
             }
         }
 
-        public bool orthographic { get => m_Orthographic; set => m_Orthographic = value; }
-
-        /// <summary>Half the view's height in world units.</summary>
-        public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
-
-        /// <summary>The vertical angle of view in degrees, when not orthographic.</summary>
-        public float fieldOfView { get => m_FieldOfView; set => m_FieldOfView = value; }
-
         /// <summary>The viewport as fractions of the screen.</summary>
         public Rect rect
         {
@@ -52,9 +42,9 @@ namespace UnityEngine
         public int cullingMask { get => m_CullingMask; set => m_CullingMask = value; }
 
         /// <summary>The viewport in pixels.</summary>
-        public Rect pixelRect => new Rect(m_Rect.x * Screen.width, m_Rect.y * Screen.height, m_Rect.width * Screen.width, m_Rect.height * Screen.height);
+        Rect pixelRect => new Rect(m_Rect.x * Screen.width, m_Rect.y * Screen.height, m_Rect.width * Screen.width, m_Rect.height * Screen.height);
 
-        public float aspect
+        float aspect
         {
             get
             {
@@ -63,16 +53,12 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Half the view's height at distance from the camera.</summary>
-        float HalfHeight(float distance) =>
-            m_Orthographic ? m_OrthographicSize : distance * (float)Math.Tan(m_FieldOfView * Mathf.Deg2Rad / 2f);
-
         /// <summary>Pixels from the screen's bottom left; z is the distance in front of the camera.</summary>
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
             Vector3 eye = transform.position;
             float distance = position.z - eye.z;
-            float halfHeight = HalfHeight(distance), halfWidth = halfHeight * aspect;
+            float halfHeight = m_OrthographicSize, halfWidth = halfHeight * aspect;
             Rect pixels = pixelRect;
             float vx = halfWidth == 0f ? 0.5f : (position.x - eye.x) / (2f * halfWidth) + 0.5f;
             float vy = halfHeight == 0f ? 0.5f : (position.y - eye.y) / (2f * halfHeight) + 0.5f;
@@ -83,7 +69,7 @@ namespace UnityEngine
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {
             Vector3 eye = transform.position;
-            float halfHeight = HalfHeight(position.z), halfWidth = halfHeight * aspect;
+            float halfHeight = m_OrthographicSize, halfWidth = halfHeight * aspect;
             Rect pixels = pixelRect;
             float vx = pixels.width == 0f ? 0.5f : (position.x - pixels.x) / pixels.width;
             float vy = pixels.height == 0f ? 0.5f : (position.y - pixels.y) / pixels.height;
@@ -105,10 +91,10 @@ namespace UnityEngine
         public const int SystemSetting = -2;
     }
 
-    /// <summary>The game window (1024 x 768, windowed, at the start) on a display the host may set (1920 x 1080 by default).</summary>
+    /// <summary>The game window (1024 x 768, windowed, at the start) on a 1920 x 1080 display.</summary>
     public static class Screen
     {
-        static Resolution _display = new Resolution { width = 1920, height = 1080 };
+        static readonly Resolution _display = new Resolution { width = 1920, height = 1080 };
 
         public static int width { get; private set; } = 1024;
         public static int height { get; private set; } = 768;
@@ -128,11 +114,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             SetResolution(1024, 768, false);
-            _display = new Resolution { width = 1920, height = 1080 };
         }
-
-        /// <summary>Host call (not Unity API): the display's resolution that currentResolution reports.</summary>
-        public static void SetDisplayResolution(int width, int height) => _display = new Resolution { width = width, height = height };
     }
 
     public static class Cursor

@@ -14,8 +14,6 @@ namespace UnityEngine.Events
 
         protected void Add(Delegate call) => Listeners.Add(call);
         protected void Remove(Delegate call) => Listeners.Remove(call);
-
-        public void RemoveAllListeners() => Listeners.Clear();
     }
 
     public class UnityEvent : UnityEventBase

@@ -21,7 +21,6 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => _held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => _down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => _up.Contains(key);
-        public static bool GetMouseButton(int button) => _buttonsHeld.Contains(button);
         public static bool GetMouseButtonDown(int button) => _buttonsDown.Contains(button);
         public static bool GetMouseButtonUp(int button) => _buttonsUp.Contains(button);
 

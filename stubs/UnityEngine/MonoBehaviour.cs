@@ -22,8 +22,6 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) => Coroutines.Stop(routine);
 
         public void StopCoroutine(IEnumerator routine) => Coroutines.Stop(this, routine);
-
-        public void StopAllCoroutines() => Coroutines.StopAll(this);
     }
 
     public class ScriptableObject : Object

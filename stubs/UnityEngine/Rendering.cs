@@ -6,18 +6,10 @@ namespace UnityEngine
 {
     public enum TextureFormat { RGBA32 = 4, ARGB32 = 5 }
 
-    public enum TextureWrapMode { Repeat, Clamp }
-
     public class Texture : Object
     {
         public virtual int width => 0;
         public virtual int height => 0;
-
-        /// <summary>How pixel coordinates outside the texture are read and written; Repeat by default, as in Unity.</summary>
-        public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Repeat;
-
-        /// <summary>Counts the uploads (Apply calls), as Unity counts texture updates.</summary>
-        public uint updateCount { get; protected set; }
     }
 
     /// <summary>A CPU-side pixel array of 8 bits per channel; Apply stands for the upload to the GPU.</summary>
@@ -50,8 +42,6 @@ namespace UnityEngine
 
         public void SetPixel(int x, int y, Color color) => _pixels[Index(x, y)] = Quantize(color);
 
-        public Color GetPixel(int x, int y) => _pixels[Index(x, y)];
-
         /// <summary>Sets every pixel, row by row from the bottom left; the array must hold width * height colors.</summary>
         public void SetPixels(Color[] colors)
         {
@@ -60,17 +50,13 @@ namespace UnityEngine
             for (int i = 0; i < colors.Length; i++) _pixels[i] = Quantize(colors[i]);
         }
 
-        public Color[] GetPixels() => (Color[])_pixels.Clone();
+        /// <summary>Stands for the upload to the GPU; nothing is drawn.</summary>
+        public void Apply() { }
 
-        public void Apply() => updateCount++;
-
+        /// <summary>Coordinates outside the texture wrap around, as in Unity's default Repeat mode.</summary>
         int Index(int x, int y) => Wrap(y, _height) * _width + Wrap(x, _width);
 
-        int Wrap(int value, int size)
-        {
-            if (wrapMode == TextureWrapMode.Clamp) return value < 0 ? 0 : value >= size ? size - 1 : value;
-            return ((value % size) + size) % size;
-        }
+        static int Wrap(int value, int size) => ((value % size) + size) % size;
 
         static Color Quantize(Color c) => new Color(Byte(c.r), Byte(c.g), Byte(c.b), Byte(c.a));
 
@@ -131,7 +117,6 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly Dictionary<string, float> _floats = new Dictionary<string, float>();
-        readonly Dictionary<string, Texture> _textures = new Dictionary<string, Texture>();
 
         public Material(Shader shader)
         {
@@ -145,7 +130,6 @@ namespace UnityEngine
             shader = source.shader;
             name = source.name;
             foreach (KeyValuePair<string, float> pair in source._floats) _floats[pair.Key] = pair.Value;
-            foreach (KeyValuePair<string, Texture> pair in source._textures) _textures[pair.Key] = pair.Value;
         }
 
         public Shader shader { get; set; }
@@ -153,8 +137,8 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => _floats[name] = value;
         public float GetFloat(string name) => _floats.TryGetValue(name, out float value) ? value : 0f;
 
-        public void SetTexture(string name, Texture value) => _textures[name] = value;
-        public Texture GetTexture(string name) => _textures.TryGetValue(name, out Texture value) ? value : null;
+        /// <summary>Nothing is drawn, so a texture property is not kept.</summary>
+        public void SetTexture(string name, Texture value) { }
     }
 
     /// <summary>A Component with its own enabled flag, as in Unity (not a Behaviour).</summary>

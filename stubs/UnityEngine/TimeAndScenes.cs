@@ -14,7 +14,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static int frameCount { get; private set; }
 
         public static float timeScale
@@ -64,7 +63,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(int handle) => this.handle = handle;
 
         public string name => SceneManager.NameOf(handle);
-        public bool isLoaded => SceneManager.IsLoaded(handle);
 
         public override string ToString() => name;
     }
@@ -84,8 +82,6 @@ namespace UnityEngine.SceneManagement
 
         internal static string NameOf(int handle) =>
             handle == Scene.DontDestroyOnLoadHandle ? "DontDestroyOnLoad" : _names.TryGetValue(handle, out string n) ? n : "";
-
-        internal static bool IsLoaded(int handle) => handle == _active || handle == Scene.DontDestroyOnLoadHandle;
 
         public static Scene GetActiveScene() => new Scene(_active);
 

@@ -89,8 +89,8 @@ namespace RescueTeam.Level
         }
 
         /// <summary>
-        /// Refreshes the highlight only for a state change on the waypoint component of the hovered
-        /// object.
+        /// Refreshes the highlight only when the waypoint component of the hovered object becomes
+        /// unblocked.
         /// </summary>
         private void OnWaypointUnblocked(WorkWaypointComponentEvent workWaypointComponentEvent)
         {
