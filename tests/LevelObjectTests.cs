@@ -51,6 +51,28 @@ namespace RescueTeam.Tests
         }
 
         [Fact]
+        public void StatesWhoseTransitionsAlreadyHoldAreEachAnnouncedInTurnAndAnEndingOneFreesTheObject()
+        {
+            var key = Resource("Key");
+            Level(Config(Stock(key, 1)));
+            var gate = Prefab("Gate", new[] { "gate" }, State("Closed", Transition(ResourceAtLeast(key, 1), "Opening")),
+                State("Opening", Transition(ResourceAtLeast(key, 1), "Open")), State("Open"));
+            var rubble = Prefab("Rubble", new[] { "rubble" }, State("Lying", Transition(ResourceAtLeast(key, 1), "")));
+            gate.AddComponent<Animator>();
+            rubble.AddComponent<Animator>();
+            var states = new List<string>();
+            EventManager.Instance.AddEventListener<LevelObjectEvent>(e => { if (e.EventSubtype == LevelObjectEventType.StateChanged) states.Add(e.Target.CurrentStateName); });
+            var opened = Place(gate);
+            var cleared = Place(rubble);
+
+            Engine.Step();
+
+            Assert.Equal(new[] { "Closed", "Opening", "Open", "Lying" }, states);
+            Assert.Equal("Open", opened.CurrentState.Name);
+            Assert.False(cleared.gameObject.activeSelf);
+        }
+
+        [Fact]
         public void TransitionToAnotherPrefabTakesItFromThePoolAndFreesThisOne()
         {
             var fire = Resource("Fire");

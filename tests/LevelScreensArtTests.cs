@@ -82,6 +82,32 @@ namespace RescueTeam.Tests
         }
 
         [Fact]
+        public void WithoutComicsAfterTheLevelTheEndDialogClosingStartsTheWinOnce()
+        {
+            var money = Resource("Money");
+            var config = Config();
+            config.Win(ResourceAtLeast(money, 1));
+            config.Dialog.Add(Phrase("Hello"));
+            config.DialogEnd.Add(Phrase("WellDone"));
+            FromMap(0);
+            Scene(config);
+            WinWindow(out var window, out var firework);
+            var played = Heard<RescueTeam.Level.RescueTeamLevelEvent>();
+            Engine.Step();
+            DialogController.Instance.ShowNextPhrase();
+            Level.ModifyResourceCount(money, 1);
+            Engine.RunSeconds(2);
+            Assert.Empty(Taken(firework));
+
+            DialogController.Instance.ShowNextPhrase();
+            Assert.True(Engine.RunUntil(() => played.Count > 0, 12));
+            Assert.True(window.activeSelf);
+            Engine.RunSeconds(3);
+            Assert.Single(played);
+            Assert.Single(Profiles.ProfileManager.Instance.GetActiveProfile<Profiles.PlayerProfile>().GetCurrentLevelResult());
+        }
+
+        [Fact]
         public void ComicsBeforeTheLevelOpenTheLevelUiWhenClosedAndAWinThenOpensTheWinWindowAtOnce()
         {
             var money = Resource("Money");

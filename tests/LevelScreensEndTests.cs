@@ -27,14 +27,7 @@ namespace RescueTeam.Tests
             var queued = Trigger<TaskTrigger>(TaskManagerEventType.TaskQueued, 2);
             Engine.Set(config.Win(queued), "_description", "Give %i orders");
             Scene(config);
-            var row = Pooled("Goal", typeof(Animator), typeof(LevelGoalUI));
-            Sprite open = Picture(), done = Picture();
-            Engine.Set(row.GetComponent<LevelGoalUI>(), "_checkImage", Child<Image>(row));
-            Engine.Set(row.GetComponent<LevelGoalUI>(), "_text", Child<Text>(row));
-            Engine.Set(row.GetComponent<LevelGoalUI>(), "_checkUncomplete", open);
-            Engine.Set(row.GetComponent<LevelGoalUI>(), "_checkComplete", done);
-            var goals = new GameObject("Goals", typeof(RectTransform));
-            Ui<LevelGoalsContainer>(("_levelGoal", row), ("_container", goals.transform));
+            var goals = GoalRows(out var open, out var done);
             var alarm = Sound("alarm", loopDelay: 0);
             new GameObject("Audio").AddComponent<AudioManager>();
             var timer = Ui<GameTimeDrawer>(("_alarm", alarm), ("_meterThreeStar", Child<Image>(goals)), ("_meterTwoStar", Child<Image>(goals)));
@@ -65,6 +58,37 @@ namespace RescueTeam.Tests
             Assert.Equal(0f, meters[1].fillAmount);
             Assert.Equal(2, Played(alarm));
             Assert.False(timer.gameObject.activeSelf);
+        }
+
+        /// <summary>The goal rows of the level, built by the container from a row prefab.</summary>
+        static GameObject GoalRows(out Sprite open, out Sprite done)
+        {
+            var row = Pooled("Goal", typeof(Animator), typeof(LevelGoalUI));
+            open = Picture();
+            done = Picture();
+            Engine.Set(row.GetComponent<LevelGoalUI>(), "_checkImage", Child<Image>(row));
+            Engine.Set(row.GetComponent<LevelGoalUI>(), "_text", Child<Text>(row));
+            Engine.Set(row.GetComponent<LevelGoalUI>(), "_checkUncomplete", open);
+            Engine.Set(row.GetComponent<LevelGoalUI>(), "_checkComplete", done);
+            var goals = new GameObject("Goals", typeof(RectTransform));
+            Ui<LevelGoalsContainer>(("_levelGoal", row), ("_container", goals.transform));
+            return goals;
+        }
+
+        [Fact]
+        public void AGoalMetBeforeItsRowIsBuiltShowsDoneAndTheGoalsAfterItStillGetTheirRows()
+        {
+            var money = Resource("Money");
+            var config = Config(Stock(money, 3));
+            Engine.Set(config.Win(ResourceAtLeast(money, 2)), "_description", "Collect %i coins");
+            Engine.Set(config.Win(ResourceAtLeast(Resource("Wood"), 2)), "_description", "Cut %i logs");
+            Scene(config);
+
+            var rows = GoalRows(out var open, out var done).GetComponentsInChildren<LevelGoalUI>();
+
+            Assert.Equal(new[] { "Collect 0 coins", "Cut 2 logs" }, rows.Select(r => r.GetComponentInChildren<Text>().text));
+            Assert.Equal(new[] { done, open }, rows.Select(r => r.GetComponentInChildren<Image>().sprite));
+            Assert.True(rows[0].GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("GoalTaked"));
         }
 
         [Theory]

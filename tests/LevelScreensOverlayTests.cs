@@ -121,6 +121,26 @@ namespace RescueTeam.Tests
         }
 
         [Fact]
+        public void TheRepairIconStaysWhileTheObjectsNewStateStillPlacesIt()
+        {
+            var trust = Resource("Trust");
+            Scene(Config(Stock(trust, 0)));
+            var repair = Pooled("Repair", typeof(Animator), typeof(RepairIconUI));
+            var prefab = Prefab("Ruin", new[] { "ruin" }, State("Broken", Transition(ResourceAtLeast(trust, 1), "Cracked")), State("Cracked"));
+            prefab.AddComponent<Belmera.Game.LevelObject.Components.Work.Waypoint.WorkWaypointComponent, Belmera.Game.LevelObject.Components.Work.Waypoint.WorkWaypointComponentState>();
+            prefab.AddComponent<UIElementsPositionsComponent, UIElementsPositionsComponentState>(Marks("Broken", At(repair, 0, 1)), Marks("Cracked", At(repair, 0, 1)));
+            Place(prefab);
+            Ui<LevelObjectUiElements>(("_UIElements", new List<GameObject> { repair }));
+            Engine.Run(2);
+            var icon = Taken(repair).Single();
+
+            Level.ModifyResourceCount(trust, 1);
+            Engine.Run(2);
+
+            Assert.Same(icon, Taken(repair).Single());
+        }
+
+        [Fact]
         public void AProducedObjectSparklesAtTheProducersExitAndWhereItAppears()
         {
             Scene(Config());

@@ -117,8 +117,8 @@ namespace RescueTeam.Tests
             Assert.Equal((1, 1), (ann.GetCurrentLevelResult().Count, ann.GetCurrentLevelCollectorResult().Count));
         }
 
-        [Fact]
-        public void TheStoryLineDebugWindowOpensEveryLevelAndSolvesTheLevelsTasks()
+        /// <summary>The map with 50 markers, all opened from the story line's debug window.</summary>
+        private void OpenAllMainLevels()
         {
             _mapLevels = 50;
             Player().AddLevelResult(new LevelResult { LevelNumber = 1, Star = 1 });
@@ -128,6 +128,24 @@ namespace RescueTeam.Tests
             Input.SetKey(KeyCode.L, false);
             GUILayout.PressButton("open all main levels ");
             Engine.Step();
+        }
+
+        [Fact]
+        public void AMarkerOpenedAgainByTheDebugWindowSelectsOnTheFirstClickAndLoadsOnTheSecond()
+        {
+            OpenAllMainLevels();
+
+            ClickMarker(_levels[0]);
+            Assert.False(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Level01", 2));
+            Assert.Same(_levels[0], GlobalMapController.Instance.CurrentLevel);
+            ClickMarker(_levels[0]);
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Level01", 2));
+        }
+
+        [Fact]
+        public void TheStoryLineDebugWindowOpensEveryLevelAndSolvesTheLevelsTasks()
+        {
+            OpenAllMainLevels();
             Assert.Equal(50, Active.GetCurrentLevelResult().Count(r => r.Star == 3));
             Assert.All(_levels, l => Assert.True(l.LevelOpened));
             Assert.Same(_levels[49], GlobalMapController.Instance.CurrentLevel);

@@ -4,6 +4,7 @@ using System.Linq;
 using RescueTeam;
 using RescueTeam.Level.Dialog;
 using RescueTeam.Level.GlobalMap;
+using RescueTeam.Level.Win;
 using RescueTeam.Profiles;
 using Belmera.Common;
 using Belmera.Common.Events;
@@ -73,16 +74,24 @@ public class ComicsController : SceneSingleton<ComicsController>, ArtController
     private void OnWindowEvent(WindowEvent windowEvent)
     {
         // Only a dialog window closing counts; after-level comics wait for the end dialog when
-        // there is one.
+        // there is one, and without them the win starts once it closes.
         if (windowEvent.EventSubtype != WindowEventType.Close || !(windowEvent.Target is DialogController))
         {
             return;
         }
 
-        if (SceneSingleton<DialogController>.Instance.isShowedDialogEnd())
+        if (!SceneSingleton<DialogController>.Instance.isShowedDialogEnd())
         {
-            ShowAfterLevelComics();
+            return;
         }
+
+        if (IsShowBeforeLevel())
+        {
+            LevelCompliteWindow.Instance.StartLevelWin();
+            return;
+        }
+
+        ShowAfterLevelComics();
     }
 
     /// <summary>

@@ -123,7 +123,8 @@ public class LevelObjectUiElements : MonoBehaviour
     private void CheckShowedElementsStateChanged(LevelObject levelObject)
     {
         // Icon is freed once the object's current state no longer places this prefab.
-        if (levelObject.GetComponent<UIElementsPositionsComponent>().GetUIElementPositionFor(_levelObjectsWithShowedElements[levelObject].CachablePrefab.gameObject) == null)
+        var iconPrefab = _UIElements.Find(ui => ui.GetComponent<CachablePrefab>().PrefabId == _levelObjectsWithShowedElements[levelObject].CachablePrefab.PrefabId);
+        if (levelObject.GetComponent<UIElementsPositionsComponent>().GetUIElementPositionFor(iconPrefab) == null)
         {
             PrefabsCache.Instance?.FreeCachedInstance(_levelObjectsWithShowedElements[levelObject].CachablePrefab);
             _levelObjectsWithShowedElements.Remove(levelObject);

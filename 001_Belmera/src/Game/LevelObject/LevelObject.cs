@@ -195,15 +195,17 @@ namespace Belmera.Game.LevelObject
                 return;
             }
 
-            CurrentState.Active = true;
             if (stateChanged)
             {
                 SceneSingleton<EventManager>.Instance.DispatchEvent(new LevelObjectEvent(LevelObjectEventType.StateChanged, this));
             }
 
+            // Arming may move the object on at once, or end it, through a transition that already holds.
+            CurrentState.Active = true;
+
             // Skips restarting the animation when the animator state is unchanged, e.g. two
             // logical states sharing one clip.
-            if (_animators.Count == 0 || _animatorStateName == CurrentState.AnimatorStateName)
+            if (_animators.Count == 0 || CurrentState == null || _animatorStateName == CurrentState.AnimatorStateName)
             {
                 return;
             }

@@ -60,7 +60,6 @@ namespace RescueTeam.Level.GlobalMap
 
 		/// <summary>
 		/// Unlocks the marker visually without a result, so the star sprite and tooltip stay unset.
-		/// Each call adds another click listener to the same button.
 		/// </summary>
 		public void OpenLevel()
 		{
@@ -68,13 +67,13 @@ namespace RescueTeam.Level.GlobalMap
 			_imageOpen.SetActive(true);
 			
 			_openSceneButton = _imageOpen.GetComponentInChildren<Button>();
+			_openSceneButton.onClick.RemoveListener(SetCurrentlevel);
 			_openSceneButton.onClick.AddListener(SetCurrentlevel);
 			globalMapController = SceneSingleton<GlobalMapController>.Instance;
 		}
 		
 		/// <summary>
-		/// Marks the level opened and shows its earned stars. Calling this after OpenLevel
-		/// registers SetCurrentlevel twice, so one click runs it twice.
+		/// Marks the level opened and shows its earned stars.
 		/// </summary>
 		public void SetLevelInfo(LevelResult levelResult)
 		{
@@ -85,6 +84,7 @@ namespace RescueTeam.Level.GlobalMap
 			_ImageClosed.SetActive(false);
 			
 			_openSceneButton = _imageOpen.GetComponentInChildren<Button>();
+			_openSceneButton.onClick.RemoveListener(SetCurrentlevel);
 			_openSceneButton.onClick.AddListener(SetCurrentlevel);
 			// Cached here because SetCurrentlevel reads this field; a click before either unlock
 			// method runs would hit a null reference.

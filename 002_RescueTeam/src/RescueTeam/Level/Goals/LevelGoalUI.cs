@@ -30,13 +30,11 @@ namespace RescueTeam.Level.Goals
             set
             {
                 _levelGoal = value;
+                _goalAnimator = GetComponent<Animator>();
                 UpdateGoal();
                 
                 SceneSingleton<EventManager>.Instance.AddEventListener<LevelConditionEvent>(OnLevelGoalEvent);
                 SceneSingleton<EventManager>.Instance.AddEventListener<ResourceValueEvent>(OnResourceValueEvent);
-                // UpdateGoal above already reads _goalAnimator, so a goal that is complete on
-                // first assignment hits a null reference.
-                _goalAnimator = GetComponent<Animator>();
             }
         }
 
