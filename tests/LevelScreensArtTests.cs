@@ -104,7 +104,7 @@ namespace RescueTeam.Tests
             Assert.True(window.activeSelf);
             Engine.RunSeconds(3);
             Assert.Single(played);
-            Assert.Single(Profiles.ProfileManager.Instance.GetActiveProfile<Profiles.PlayerProfile>().GetCurrentLevelResult());
+            Assert.Single(Active.GetCurrentLevelResult());
         }
 
         [Fact]

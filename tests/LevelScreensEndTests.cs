@@ -118,7 +118,7 @@ namespace RescueTeam.Tests
             Assert.True(Engine.RunUntil(() => Level.Paused, 5));
             Assert.Equal(new[] { score.ToString(), "0:12", "7", coins.ToString() }, window.GetComponentsInChildren<Text>().Select(t => t.text));
             Assert.Equal(stars, window.GetComponentsInChildren<Image>().Count(i => i.gameObject.activeSelf));
-            var result = ProfileManager.Instance.GetActiveProfile<PlayerProfile>().GetCurrentLevelResult().Single();
+            var result = Active.GetCurrentLevelResult().Single();
             Assert.Equal((2, 12f, stars, coins, (float)score), (result.LevelNumber, result.Time, result.Star, result.Coins, result.Score));
             Assert.True(File.Exists(saved));
             Assert.Equal((RescueTeamLevelEventType.Played, stars, 2), (played.Single().EventSubtype, played[0].StarCount, played[0].LevelNumber));

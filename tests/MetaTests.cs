@@ -17,7 +17,7 @@ namespace RescueTeam.Tests
         protected static PlayerProfile Player(string name = "Ann")
         {
             ProfileManager.Instance.SetActiveProfile<PlayerProfile>(name);
-            return ProfileManager.Instance.GetActiveProfile<PlayerProfile>();
+            return Active;
         }
 
         protected static PlayerProfile Active => ProfileManager.Instance.GetActiveProfile<PlayerProfile>();

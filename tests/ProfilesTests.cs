@@ -84,7 +84,7 @@ namespace RescueTeam.Tests
             Assert.Equal("Delete this player?", new GameObject("Confirm", typeof(Text), typeof(DeletePlayerName)).GetComponent<Text>().text);
             _manager.DeletePlayer();
             Assert.Equal(new[] { "Bob" }, ProfileManager.Instance.GetProfileNames());
-            Assert.Equal("Bob", ProfileManager.Instance.GetActiveProfile<PlayerProfile>().PlayerName);
+            Assert.Equal("Bob", Active.PlayerName);
             Assert.False(File.Exists(ProfileFile("Ann")));
             Assert.False(_delete.interactable);
         }
@@ -136,7 +136,7 @@ namespace RescueTeam.Tests
         public void TheActiveProfileIsSavedAndLoadedAgainFromItsFiles()
         {
             // Quitting at the first-player window leaves no player, and the next start sees none rather than a damaged one.
-            Assert.Null(ProfileManager.Instance.GetActiveProfile<PlayerProfile>());
+            Assert.Null(Active);
             Restart();
             Assert.False(ProfileManager.Instance.PlayerCorrupted);
 
@@ -148,7 +148,7 @@ namespace RescueTeam.Tests
             Restart();
 
             Assert.Equal(new[] { "Ann", "Bob" }, ProfileManager.Instance.GetProfileNames());
-            Assert.Equal(0.6f, ProfileManager.Instance.GetActiveProfile<PlayerProfile>().SoundVolume);
+            Assert.Equal(0.6f, Active.SoundVolume);
             ann = Player("Ann");
             Assert.Equal(ModeType.Relax, ann.Mode);
             Assert.Equal(95, ann.GetCurrentLevelResult().Single().BestTime);
@@ -168,7 +168,7 @@ namespace RescueTeam.Tests
             achievements.Add(broken);
             try
             {
-                Assert.Equal("Ann", ProfileManager.Instance.GetActiveProfile<PlayerProfile>()?.PlayerName);
+                Assert.Equal("Ann", Active?.PlayerName);
             }
             finally
             {
