@@ -184,7 +184,7 @@ namespace RescueTeam.Tests
             var prefab = Prefab("Truck", new[] { "truck" }, State("Alarm", Transition(ResourceAtLeast(fire, 1), "Quiet")), State("Quiet"));
             prefab.AddComponent<AudioComponent, AudioComponentState>(
                 Engine.Set(ComponentState<AudioComponentState>(AudioComponentStateType.Base, "Alarm"), "_audioDataList", new List<AudioData> { siren, crash }));
-            Place(prefab);
+            var truck = Place(prefab);
             Engine.Run(3);
             manager.SetSoundVolume(0.5f);
             var sources = manager.GetComponents<AudioSource>();
@@ -194,8 +194,24 @@ namespace RescueTeam.Tests
             Engine.RunSeconds(1.5f);
             Assert.Equal((siren.Sound, true, null), (sources[1].clip, sources[1].isPlaying, sources[2].clip));
             level.ModifyResourceCount(fire, 1);
+            // The stopped siren's source goes to the next sound, which plays once through without the siren's loop.
+            var horn = Sound("Horn", 2);
+            Assert.Same(sources[1], manager.PlaySound(horn));
             Engine.RunSeconds(1.5f);
+            Assert.Same(horn.Sound, sources[1].clip);
+            Assert.Equal(1.5f, sources[1].time, 1);
+            Engine.RunSeconds(1f);
             Assert.Equal((null, false), (sources[1].clip, sources[1].isPlaying));
+
+            // A sound stopped early leaves its source whole to the next one.
+            var sounds = truck.GetComponent<AudioComponent>();
+            sounds.PlaySound(horn);
+            Engine.RunSeconds(0.5f);
+            sounds.StopSound(horn);
+            var bell = Sound("Bell", 2);
+            Assert.Same(sources[1], manager.PlaySound(bell));
+            Engine.RunSeconds(1.8f);
+            Assert.Equal((bell.Sound, true), (sources[1].clip, sources[1].isPlaying));
         }
 
         [Fact]

@@ -17,6 +17,7 @@ namespace Belmera.Common.Audio
         /// </summary>
         protected Dictionary<AudioSource, float> _volumesBySounds;
         protected List<AudioSource> _audioSources;
+        private Dictionary<AudioSource, Coroutine> _coroutinesBySounds;
 
         private AudioSource _musicAudioSource;
         private float _musicVolume;
@@ -29,6 +30,7 @@ namespace Belmera.Common.Audio
             _profileSoundVolume = 1;
             _volumesBySounds = new Dictionary<AudioSource, float>();
             _audioSources = new List<AudioSource>();
+            _coroutinesBySounds = new Dictionary<AudioSource, Coroutine>();
         }
 
         /// <summary>
@@ -77,20 +79,21 @@ namespace Belmera.Common.Audio
             _volumesBySounds[audioSource] = audioData.Volume;
             audioSource.volume = _profileSoundVolume * audioData.Volume;
             audioSource.clip = audioData.Sound;
-            StartCoroutine(SoundCoroutine(audioSource, audioData.StartDelay, audioData.LoopDelay));
+            _coroutinesBySounds[audioSource] = StartCoroutine(SoundCoroutine(audioSource, audioData.StartDelay, audioData.LoopDelay));
             return audioSource;
         }
 
         /// <summary>
-        /// Clearing the clip both marks the source as free for reuse and ends any pending loop,
-        /// because the coroutine checks the clip. It does not call Stop, so audio already playing
-        /// continues.
+        /// Clearing the clip marks the source as free for reuse, and stopping its coroutine ends any
+        /// pending loop or wait before the source can be reused. It does not call Stop, so audio
+        /// already playing continues.
         /// </summary>
         public void StopSound(AudioSource source)
         {
             if (source != null)
             {
                 source.clip = null;
+                StopCoroutine(_coroutinesBySounds[source]);
             }
         }
 
@@ -137,7 +140,7 @@ namespace Belmera.Common.Audio
                 {
                     yield return new WaitForSeconds(loopDelay);
                     startDelay = 0;
-                    StartCoroutine(SoundCoroutine(source, startDelay, loopDelay));
+                    _coroutinesBySounds[source] = StartCoroutine(SoundCoroutine(source, startDelay, loopDelay));
                 }
             }
 
