@@ -57,7 +57,7 @@ namespace RescueTeam.Tests
         {
             var multi = Asset<MultiTrigger>();
             Engine.Set(multi, "_eventType", TriggerHandlerEventType.TriggerHandlerComplete);
-            Engine.Set(multi, "_neededCount", 1);
+            Engine.Set(multi, "_neededCount", 2);
             Engine.Set(multi, "_triggers", new List<BaseTrigger> { PlayedTrigger(1, 1), PlayedTrigger(2, 1) });
             var handler = multi.GetHandler();
             handler.Start();
@@ -67,6 +67,11 @@ namespace RescueTeam.Tests
             Assert.False(handler.IsComplete);
 
             Played(2, 1);
+            Assert.Equal(1, handler.CurrentCount);
+            Played(2, 1);
+            Assert.False(handler.IsComplete);
+
+            Played(1, 3);
             Assert.True(handler.IsComplete);
         }
     }

@@ -74,8 +74,17 @@ namespace Belmera.Common.Triggers
       }
 
       // A child completes only once per Start, so one full round of children adds exactly one to
-      // this count.
+      // this count; the children then start again for the next round.
       IncreaseCount();
+
+      if (!IsComplete)
+      {
+        foreach (var handler in _triggerHandlers)
+        {
+          handler.Stop();
+          handler.Start();
+        }
+      }
     }
     #endregion Methods 
   }
