@@ -143,6 +143,11 @@ namespace RescueTeam.Tests
                 File.Copy(Path.Combine(streamingAssets, "Splash", "publisher.png"), Path.Combine(assets, "Localization", "German", "button.png"));
                 Application.streamingAssetsPath = assets;
                 Application.systemLanguage = SystemLanguage.German;
+                var onLoad = new List<string>();
+                EventManager.Instance.AddEventListener<LocalizationEvent>(e =>
+                {
+                    if (e.EventSubtype == LocalizationEventType.StringsLoaded) onLoad.Add(LocalizationManager.Instance.GetString("[Play]"));
+                });
 
                 var text = Inactive("Exit", typeof(LocalizedText));
                 Engine.Set(text.GetComponent<LocalizedText>(), "_localizationKey", "[Exit]");
@@ -156,6 +161,7 @@ namespace RescueTeam.Tests
                 button.SetActive(true);
                 Engine.Run(5);
 
+                Assert.Equal(new[] { "Spielen" }, onLoad);
                 Assert.Equal("Spielen", LocalizationManager.Instance.GetString("[Play]"));
                 Assert.Equal("[Missing]", LocalizationManager.Instance.GetString("[Missing]"));
                 Assert.Equal("Ende\nJetzt", text.GetComponent<Text>().text);
@@ -170,6 +176,22 @@ namespace RescueTeam.Tests
             {
                 Application.streamingAssetsPath = streamingAssets;
                 Application.systemLanguage = language;
+            }
+        }
+
+        [Fact]
+        public void EditorLookupsFindNothingWithoutALocaleFile()
+        {
+            var streamingAssets = Application.streamingAssetsPath;
+            try
+            {
+                Application.streamingAssetsPath = DataFolder;
+                Assert.Equal("", LocalizationManager.GetStringInEditor("[Play]"));
+                Assert.Null(LocalizationManager.GetImageInEditor("button.png"));
+            }
+            finally
+            {
+                Application.streamingAssetsPath = streamingAssets;
             }
         }
     }

@@ -32,6 +32,14 @@ namespace Belmera.Common.Localization
                 return;
             }
             _currentLocale = locale.Item2;
+
+            // Dispatched once the strings are in place, so listeners can read them; only while
+            // playing, which keeps edit-mode loads from reaching the event manager.
+            if (Application.isPlaying)
+            {
+                EventManager.Instance.DispatchEvent(new LocalizationEvent(LocalizationEventType.StringsLoaded));
+            }
+
             // Images are picked by extension only, case-insensitive, so "logo.PNG" and "logo.jpeg"
             // both load while "locale.csv" is skipped.
             var files = Directory.GetFiles(locale.Item1, "*.*");
@@ -113,13 +121,6 @@ namespace Belmera.Common.Localization
                 Debug.LogError("Duplicates found: " + duplicates);
             }
 
-            // Dispatching only while playing keeps edit-mode loads from reaching the event
-            // manager.
-            if (Application.isPlaying)
-            {
-                EventManager.Instance.DispatchEvent(new LocalizationEvent(LocalizationEventType.StringsLoaded));
-            }
-
             return new Tuple<string, Locale>(languagePath, new Locale(loadedLanguage, stringsDictionary));
         }
 
@@ -179,7 +180,7 @@ namespace Belmera.Common.Localization
 
         /// <summary>
         /// Loads the locale and all its images into the editor cache once. Later calls return at
-        /// once.
+        /// once. Without a locale.csv the cache holds an empty locale.
         /// </summary>
         private static void CheckLocaleInEditor()
         {
@@ -189,6 +190,11 @@ namespace Belmera.Common.Localization
             }
             
             var locale = LoadLocale();
+            if (locale == null)
+            {
+                loadedLocale = new Locale(SystemLanguage.Unknown, new Dictionary<string, string>());
+                return;
+            }
             loadedLocale = locale.Item2;
             var files = Directory.GetFiles(locale.Item1, "*.*");
             var images = files
