@@ -82,15 +82,22 @@ namespace Belmera.Common.Profiles
         // file.
         var storePath = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), _storePath), "player.dat");
         Stream stream = File.Open(storePath, FileMode.Create);
-        var bFormatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter
+        try
         {
-          Binder = new VersionDeserializationBinder()
-        };
-        bFormatter.Serialize(stream, _profiles);
-        stream.Close();
+          var bFormatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter
+          {
+            Binder = new VersionDeserializationBinder()
+          };
+          bFormatter.Serialize(stream, _profiles);
+        }
+        finally
+        {
+          stream.Close();
+        }
       }
       catch (UnauthorizedAccessException)
       {
+        Debug.LogError("Profile save error: access denied");
       }
     }
 
@@ -135,6 +142,10 @@ namespace Belmera.Common.Profiles
             // An unreadable file, including one with types rejected by the binder, is deleted and
             // replaced by a new, empty collection.
             File.Delete(filePath);
+          }
+          finally
+          {
+            stream.Close();
           }
         }
         catch (IOException)
