@@ -27,11 +27,16 @@ namespace Belmera.Common.Events
                 _delegates.Add(type, null);
             }
 
+            // A delegate already registered is not added again, so it fires once and one removal
+            // takes it out.
+            if (_actions.ContainsKey(eventDelegate))
+            {
+                return;
+            }
+
             // Wraps the typed listener so it can sit in a shared Action<BaseEvent> chain. The
             // wrapper is keyed by the original delegate so that removal can find it.
             _actions[eventDelegate] = y => eventDelegate(y as T);
-            // Adding the same delegate twice replaces the stored wrapper but leaves the first one
-            // in the chain, so that copy can no longer be removed.
             _delegates[type] += _actions[eventDelegate];
         }
 
@@ -48,8 +53,9 @@ namespace Belmera.Common.Events
                 return;
             }
 
-            // The wrapper stays in _actions after removal. Only the chain entry is removed.
+            // The wrapper leaves _actions too, so it keeps neither the delegate nor its target alive.
             _delegates[type] -= _actions[eventDelegate];
+            _actions.Remove(eventDelegate);
         }
 
         public void DispatchEvent(BaseEvent baseEvent)

@@ -29,6 +29,12 @@ namespace Belmera.Common.UI
       UpdateButton();
     }
 
+    void OnDestroy()
+    {
+      // A listener still waiting for a missing sprite must not reach this component once it is gone.
+      EventManager.Instance?.RemoveEventListener<LocalizationEvent>(OnLocalizationEvent);
+    }
+
     void OnLocalizationEvent(LocalizationEvent localizationEvent)
     {
       if ( localizationEvent.EventSubtype == LocalizationEventType.ImageLoaded)

@@ -39,6 +39,12 @@ namespace Belmera.Common.UI
       UpdateImage();
     }
 
+    void OnDestroy()
+    {
+      // A listener still waiting for a missing sprite must not reach this component once it is gone.
+      EventManager.Instance?.RemoveEventListener<LocalizationEvent>(OnLocalizationEvent);
+    }
+
     void UpdateImage()
     {
       Image image = gameObject.GetComponent<Image>();
