@@ -74,5 +74,23 @@ namespace RescueTeam.Tests
             Played(1, 3);
             Assert.True(handler.IsComplete);
         }
+
+        [Fact]
+        public void MultiTriggerRoundNeedsItsEventChildAgainWhenAResourceChildStillHolds()
+        {
+            var water = LevelKit.Resource("Water");
+            LevelKit.Level().ModifyResourceCount(water, 1);
+            var multi = Asset<MultiTrigger>();
+            Engine.Set(multi, "_eventType", TriggerHandlerEventType.TriggerHandlerComplete);
+            Engine.Set(multi, "_neededCount", 2);
+            Engine.Set(multi, "_triggers", new List<BaseTrigger> { LevelKit.ResourceAtLeast(water, 1), PlayedTrigger(2, 1) });
+            var handler = multi.GetHandler();
+            handler.Start();
+
+            Played(2, 1);
+            Assert.Equal((1, false), (handler.CurrentCount, handler.IsComplete));
+            Played(2, 1);
+            Assert.True(handler.IsComplete);
+        }
     }
 }

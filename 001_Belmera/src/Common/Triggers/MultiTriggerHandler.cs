@@ -8,6 +8,7 @@ namespace Belmera.Common.Triggers
     #region Fields (1) 
 
     readonly List<ITriggerHandler> _triggerHandlers;
+    bool _restarting;
     #endregion Fields 
 
     #region Constructors (1) 
@@ -58,8 +59,10 @@ namespace Belmera.Common.Triggers
 
     protected override void OnEvent(TriggerHandlerEvent triggerEvent)
     {
-      // Ignores events from handlers that are not its own children.
-      if ( triggerEvent.EventSubtype != TriggerHandlerEventType.TriggerHandlerComplete
+      // Ignores events from handlers that are not its own children, and those of children that
+      // complete inside their restart, while the others still hold the last round's state.
+      if ( _restarting
+        || triggerEvent.EventSubtype != TriggerHandlerEventType.TriggerHandlerComplete
         || !_triggerHandlers.Contains(triggerEvent.Target) )
       {
         return;
@@ -79,11 +82,16 @@ namespace Belmera.Common.Triggers
 
       if (!IsComplete)
       {
+        _restarting = true;
         foreach (var handler in _triggerHandlers)
         {
           handler.Stop();
           handler.Start();
         }
+        _restarting = false;
+
+        // Children that completed inside their restart are counted once all are restarted.
+        OnEvent(triggerEvent);
       }
     }
     #endregion Methods 
