@@ -155,9 +155,13 @@ namespace RescueTeam.Tests
             var station = Prefab("Station", new[] { "station" }, State("On"));
             station.AddComponent<BonusActivatorComponent, BonusActivatorComponentState>(
                 Engine.Set(ComponentState<BonusActivatorComponentState>(BonusActivatorComponentStateType.OnlyActivate, "On"), "_bonuses", new List<Bonus> { bonus }));
+            var passing = Prefab("Post", new[] { "post" }, State("On", Transition(ResourceAtLeast(money, 1), "Off")), State("Off"));
+            passing.AddComponent<BonusActivatorComponent, BonusActivatorComponentState>(
+                Engine.Set(ComponentState<BonusActivatorComponentState>(BonusActivatorComponentStateType.OnlyActivate, "On"), "_bonuses", new List<Bonus> { bonus }));
             var aHouse = Place(house);
             var tree = Place(Prefab("Tree", new[] { "tree" }, State("Idle")));
             Place(station);
+            Place(passing);
             Engine.Run(3);
 
             var active = Assert.Single(level.GetBonuses<WorkSpeedBonus>());

@@ -16,6 +16,7 @@ namespace Belmera.Game.LevelObject.Components
         where TComponentStateType : struct, System.IConvertible
     {
         [SerializeField] private List<TComponentState> _componentStates;
+        private Coroutine _delayedActivation;
         
         protected abstract void ActivateCurrentState();
         protected abstract void OnActivationComplete();
@@ -114,8 +115,13 @@ namespace Belmera.Game.LevelObject.Components
             CurrentState = newState;
             ActivateCurrentState();
             // OnActivationComplete runs at the end of the frame, after other listeners have
-            // reacted to the same state change.
-            StartCoroutine(DelayedActivation());
+            // reacted to the same state change. A completion still pending for the state this
+            // one replaced is dropped.
+            if (_delayedActivation != null)
+            {
+                StopCoroutine(_delayedActivation);
+            }
+            _delayedActivation = StartCoroutine(DelayedActivation());
         }
 
         private IEnumerator DelayedActivation()
@@ -126,6 +132,11 @@ namespace Belmera.Game.LevelObject.Components
         
         private void Deactivate()
         {
+            // A state left, or a component disabled, in the frame it activated never completes.
+            if (_delayedActivation != null)
+            {
+                StopCoroutine(_delayedActivation);
+            }
             DeactivateCurrentState();
             Active = false;
             CurrentState = default(TComponentState);
