@@ -124,6 +124,7 @@ namespace RescueTeam.Tests
             var entered = config.Win(StateTrigger<LevelObjectStateTrigger>("house", "Burned"));
             var holds = config.Win(StateTrigger<LevelObjectStateConditionTrigger>("barn", "Burned"));
             var left = config.Win(Engine.Set(StateTrigger<LevelObjectStateTrigger>("house", "Idle"), "_onExitFromThatStates", true));
+            var gone = config.Win(Engine.Set(StateTrigger<LevelObjectStateConditionTrigger>("barn", "Idle"), "_onExitFromThatStates", true));
             var events = new List<LevelEventType>();
             var level = Level(config);
             EventManager.Instance.AddEventListener<LevelEvent>(e => events.Add(e.EventSubtype));
@@ -131,11 +132,11 @@ namespace RescueTeam.Tests
             Place(Prefab("House", new[] { "house" }, State("Idle", burn), State("Burned")));
             Place(Prefab("Barn", new[] { "barn" }, State("Idle", burn), State("Burned")), new Vector3(3, 0));
             Engine.Run(2);
-            Assert.False(entered.IsComplete || holds.IsComplete || left.IsComplete);
+            Assert.False(entered.IsComplete || holds.IsComplete || left.IsComplete || gone.IsComplete);
 
             level.ModifyResourceCount(fire, 1);
 
-            Assert.Equal((true, true, true), (entered.IsComplete, holds.IsComplete, left.IsComplete));
+            Assert.Equal((true, true, true, true), (entered.IsComplete, holds.IsComplete, left.IsComplete, gone.IsComplete));
             Assert.Equal(new[] { LevelEventType.LevelComplete }, events);
         }
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Belmera.Common.Triggers;
+using Belmera.Utils.Singleton;
 
 namespace Belmera.Game.LevelObject
 {
@@ -45,13 +46,21 @@ namespace Belmera.Game.LevelObject
 
         /// <summary>
         /// Checks the current scene state at once, so a condition that already holds counts without
-        /// waiting for an event.
+        /// waiting for an event; in exit mode the object already in a listed state is remembered.
         /// </summary>
         public override void Start()
         {
             base.Start();
             if (Trigger.EventFitsConditions(null, this))
             {
+                if (((LevelObjectStateConditionTrigger)Trigger).OnExitFromThatStates)
+                {
+                    _levelObjectsWaitingForExit.Add(SceneSingleton<Game.Level.Level>.Instance.GetLevelObjectByTags(
+                        ((LevelObjectStateConditionTrigger)Trigger).TatgerTags));
+
+                    return;
+                }
+
                 IncreaseCount();
             }
         }
