@@ -157,13 +157,14 @@ namespace RescueTeam.Tests
         public void UnitsBaseCountsRunnersArrivingAndLeavingAndItsTriggerComparesTheCount()
         {
             var alarm = Resource("Alarm");
+            var power = Resource("Power");
             var config = Config();
             var full = Trigger<UnitsBaseComponentTrigger>(UnitsBaseComponentEventType.UnitArrived);
             config.Win(Engine.Set(full, "_unitsCount", Engine.Set(new Belmera.Utils.ValueComparer(), "_value", 2f)));
             var level = Level(config);
             Road();
             Engine.Set(Way(new[] { "road" }, new Vector2(0, 0), new Vector2(6, 0))[1], "_tags", Tags("road", "far"));
-            var station = Prefab("Station", new[] { "station" }, State("On"));
+            var station = Prefab("Station", new[] { "station" }, State("Closed", Transition(ResourceAtLeast(power, 1), "On")), State("On"));
             var spot = Engine.Set(Spots<UnitsBaseWaypointComponentState>("_waypoint", Spot<UnitsBaseWaypoint>(0, 0, 0.5f, "road", "base"), "On"), "_canBeBlocked", false);
             station.AddComponent<UnitsBaseWaypointComponent, UnitsBaseWaypointComponentState>(spot);
             station.AddComponent<UnitsBaseComponent, UnitsBaseComponentState>(ComponentState<UnitsBaseComponentState>(UnitsBaseStateType.Idle, "On"));
@@ -175,6 +176,9 @@ namespace RescueTeam.Tests
                 Run(RunnerStateType.Idle, "Rest"), Run(RunnerStateType.TaggedWaypoint, "Go", 6, "far"));
 
             Place(scout, Vector3.zero);
+            Engine.Run(3);
+            Assert.Equal(0, units.UnitsOnBaseCount);
+            level.ModifyResourceCount(power, 1);
             Engine.Run(3);
             Assert.Equal(1, units.UnitsOnBaseCount);
             Assert.Empty(ends);

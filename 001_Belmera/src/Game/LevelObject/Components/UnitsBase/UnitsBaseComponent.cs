@@ -34,14 +34,17 @@ public class UnitsBaseComponent : BaseComponent<UnitsBaseComponentState, UnitsBa
         _runnersOnBase = new HashSet<RunnerComponent>();
 
         _unitsBaseWaypointComponent = GetComponent<UnitsBaseWaypointComponent>();
+
+        // Listens for the whole lifetime, so runners reported before a state exists are collected
+        // in the else-branch of OnRunnerComponentEvent.
+        EventManager.Instance.AddEventListener<RunnerComponentEvent>(OnRunnerComponentEvent);
     }
 
-    /// <summary>
-    /// The listener is added only on activation. Runners reported before a state exists are handled
-    /// in the else-branch of OnRunnerComponentEvent.
-    /// </summary>
+    private void OnDestroy() {
+        EventManager.Instance?.RemoveEventListener<RunnerComponentEvent>(OnRunnerComponentEvent);
+    }
+
     protected override void ActivateCurrentState() {
-        EventManager.Instance.AddEventListener<RunnerComponentEvent>(OnRunnerComponentEvent);
     }
 
     protected override void OnActivationComplete() {
@@ -51,7 +54,6 @@ public class UnitsBaseComponent : BaseComponent<UnitsBaseComponentState, UnitsBa
     }
 
     protected override void DeactivateCurrentState() {
-        EventManager.Instance?.RemoveEventListener<RunnerComponentEvent>(OnRunnerComponentEvent);
     }
 
     private void OnRunnerComponentEvent(RunnerComponentEvent runnerComponentEvent) {
