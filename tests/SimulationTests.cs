@@ -74,6 +74,16 @@ namespace RescueTeam.Tests
             foreach (var egg in eggs) PrefabsCache.Instance.FreeCachedInstance(egg.GetComponent<CachablePrefab>());
             Engine.RunSeconds(1.5f);
             Assert.Equal(2, Active("Egg").Count);
+
+            var rock = Place(Prefab("Rock", new[] { "rock" }, State("Lying")), new Vector3(-1, 5));
+            foreach (var egg in Active("Egg")) PrefabsCache.Instance.FreeCachedInstance(egg.GetComponent<CachablePrefab>());
+            Engine.RunSeconds(1.5f);
+            var alone = Assert.Single(Active("Egg"));
+            foreach (var gathered in new[] { alone, rock }) PrefabsCache.Instance.FreeCachedInstance(gathered.GetComponent<CachablePrefab>());
+            Engine.RunSeconds(0.7f);
+            Assert.Empty(Active("Egg"));
+            Engine.RunSeconds(0.5f);
+            Assert.Equal(2, Active("Egg").Count);
         }
 
         [Fact]

@@ -95,8 +95,8 @@ namespace Belmera.Game.LevelObject.Components.Producer
         }
 
         /// <summary>
-        /// Production never starts before the level has started; progress always restarts from
-        /// zero.
+        /// Production never starts before the level has started; a cycle still running is stopped
+        /// and progress always restarts from zero.
         /// </summary>
         protected virtual void StartProducing()
         {
@@ -104,6 +104,7 @@ namespace Belmera.Game.LevelObject.Components.Producer
             {
                 return;
             }
+            StopProducing();
             _progress = 0.0f;
             _producingCoroutine = StartCoroutine(Producing());
         }
