@@ -156,6 +156,34 @@ namespace RescueTeam.Tests
             Assert.Equal(new[] { (VisibilityComponentEventType.Hidden, inside), (VisibilityComponentEventType.Visible, inside) }, shown.Select(e => (e.EventSubtype, e.Target.LevelObject)));
         }
 
+        [Fact]
+        public void AnObjectThatLeavesAnAreaWhileItsHealthIsOffIsNotHurtThereOnceItIsBack()
+        {
+            var alarm = Resource("Alarm");
+            var level = Level();
+            Road();
+            Engine.Set(Way(new[] { "road" }, new Vector2(0, 0), new Vector2(6, 0))[1], "_tags", Tags("road", "far"));
+            var smoke = Prefab("Smoke", new[] { "smoke" }, State("Thick"));
+            smoke.AddComponent<HealthAreaComponent, HealthAreaComponentState>(Engine.Set(Engine.Set(Area<HealthAreaComponentState>("Thick"), "_healthModifier", -10f), "_timeInterval", 0.5f));
+            Place(smoke);
+            Engine.Step();
+            var person = Runner("Person", new[] { "victim" }, new[] { State("Idle", Transition(ResourceAtLeast(alarm, 1), "Flee")),
+                    State("Flee", Transition(Owner<RunnerComponentTrigger>(RunnerComponentEventType.CompleteRunning), "Rest")), State("Rest") },
+                Run(RunnerStateType.Idle, "Idle"), Run(RunnerStateType.TaggedWaypoint, "Flee", 6, "far"), Run(RunnerStateType.Idle, "Rest"));
+            person.AddComponent<HealthComponent, HealthComponentState>(Engine.Set(ComponentState<HealthComponentState>(HealthComponentStateType.BaseHealth, "Idle", "Rest"), "_maximumHealth", 100f));
+            var fleeing = Place(person);
+            var health = fleeing.GetComponent<HealthComponent>();
+            Engine.RunSeconds(1.1f);
+            Assert.True(health.CurrentHealth < 100f);
+
+            level.ModifyResourceCount(alarm, 1);
+            Assert.True(Engine.RunUntil(() => fleeing.CurrentStateName == "Rest", 5));
+            Engine.RunSeconds(1.1f);
+
+            Assert.InRange(fleeing.transform.position.x, 5f, 6f);
+            Assert.Equal(100f, health.CurrentHealth);
+        }
+
         /// <summary>An area state acting on "victim" objects within 2 of the area's owner.</summary>
         static T Area<T>(string state) where T : AbstractAreaComponentState, new()
         {

@@ -58,8 +58,8 @@ namespace Belmera.Game.LevelObject.Components.Common.Areas
         }
 
         /// <summary>
-        /// Lazily evaluated. Under AllObjects, inside objects come first and outside objects
-        /// follow; neither loop yields a component twice.
+        /// Lazily evaluated, active components only. Under AllObjects, inside objects come first
+        /// and outside objects follow; neither loop yields a component twice.
         /// </summary>
         protected IEnumerable<TAffectedComponent> AffectedComponents
         {
@@ -72,7 +72,7 @@ namespace Belmera.Game.LevelObject.Components.Common.Areas
                     {
                         var component = GetAffectedComponentOfLevelObject(levelObject);
 
-                        if (component != null)
+                        if (component != null && component.Active)
                         {
                             yield return component;
                         }
@@ -86,7 +86,7 @@ namespace Belmera.Game.LevelObject.Components.Common.Areas
                     {
                         var component = GetAffectedComponentOfLevelObject(levelObject);
 
-                        if (component != null)
+                        if (component != null && component.Active)
                         {
                             yield return component;
                         }
@@ -152,9 +152,10 @@ namespace Belmera.Game.LevelObject.Components.Common.Areas
         {
             var component = GetAffectedComponentOfLevelObject(levelObject);
 
-            // Inactive or untagged objects keep their previous set membership; they are not
-            // removed.
-            if (component == null || !component.Active || CurrentState == null)
+            // Inactive components are still placed by position, so their membership is right once
+            // they become active again; AffectedComponents skips them meanwhile. Untagged objects
+            // are not tracked.
+            if (component == null || CurrentState == null)
             {
                 return;
             }
