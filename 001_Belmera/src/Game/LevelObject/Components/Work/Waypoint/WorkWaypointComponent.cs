@@ -21,7 +21,7 @@ namespace Belmera.Game.LevelObject.Components.Work.Waypoint
             RunnerWaypointComponent runnerWaypoint = forLevelObject.GetComponent<RunnerWaypointComponent>();
             // Null means no search was possible: no current state, a blocked runner, or this
             // component blocked without allowBlocked.
-            if ((!allowBlocked && Blocked) || CurrentState == null || runnerWaypoint.Blocked)
+            if ((!allowBlocked && Blocked) || CurrentState == null || (runnerWaypoint != null && runnerWaypoint.Blocked))
             {
                 return null;
             }
