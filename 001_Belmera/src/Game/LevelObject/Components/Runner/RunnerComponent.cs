@@ -366,7 +366,7 @@ namespace Belmera.Game.LevelObject.Components.Runner
                                 // 1.
                                 if (nextWaypoint != null && distance < Waypoint.ToleranceRadius * 2f + nextNextWaypoint.ToleranceRadius)
                                 {
-                                    var value = ((distance - Waypoint.ToleranceRadius - nextNextWaypoint.ToleranceRadius) / (Waypoint.ToleranceRadius * 1f));
+                                    var value = ((Waypoint.ToleranceRadius * 2f + nextNextWaypoint.ToleranceRadius - distance) / (Waypoint.ToleranceRadius * 1f));
                                     targetRotationPoint = Vector3.Lerp(nextNextWaypoint.Position, nextWaypoint.Position, value) - Waypoint.Position;
                                 }
                                 // Eases the facing 20% toward its target on each step to smooth
