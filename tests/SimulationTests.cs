@@ -74,6 +74,16 @@ namespace RescueTeam.Tests
             foreach (var egg in eggs) PrefabsCache.Instance.FreeCachedInstance(egg.GetComponent<CachablePrefab>());
             Engine.RunSeconds(1.5f);
             Assert.Equal(2, Active("Egg").Count);
+
+            var rock = Place(Prefab("Rock", new[] { "rock" }, State("Lying")), new Vector3(-1, 5));
+            foreach (var egg in Active("Egg")) PrefabsCache.Instance.FreeCachedInstance(egg.GetComponent<CachablePrefab>());
+            Engine.RunSeconds(1.5f);
+            var alone = Assert.Single(Active("Egg"));
+            foreach (var gathered in new[] { alone, rock }) PrefabsCache.Instance.FreeCachedInstance(gathered.GetComponent<CachablePrefab>());
+            Engine.RunSeconds(0.7f);
+            Assert.Empty(Active("Egg"));
+            Engine.RunSeconds(0.5f);
+            Assert.Equal(2, Active("Egg").Count);
         }
 
         [Fact]
@@ -146,6 +156,34 @@ namespace RescueTeam.Tests
             Assert.Equal(new[] { (VisibilityComponentEventType.Hidden, inside), (VisibilityComponentEventType.Visible, inside) }, shown.Select(e => (e.EventSubtype, e.Target.LevelObject)));
         }
 
+        [Fact]
+        public void AnObjectThatLeavesAnAreaWhileItsHealthIsOffIsNotHurtThereOnceItIsBack()
+        {
+            var alarm = Resource("Alarm");
+            var level = Level();
+            Road();
+            Engine.Set(Way(new[] { "road" }, new Vector2(0, 0), new Vector2(6, 0))[1], "_tags", Tags("road", "far"));
+            var smoke = Prefab("Smoke", new[] { "smoke" }, State("Thick"));
+            smoke.AddComponent<HealthAreaComponent, HealthAreaComponentState>(Engine.Set(Engine.Set(Area<HealthAreaComponentState>("Thick"), "_healthModifier", -10f), "_timeInterval", 0.5f));
+            Place(smoke);
+            Engine.Step();
+            var person = Runner("Person", new[] { "victim" }, new[] { State("Idle", Transition(ResourceAtLeast(alarm, 1), "Flee")),
+                    State("Flee", Transition(Owner<RunnerComponentTrigger>(RunnerComponentEventType.CompleteRunning), "Rest")), State("Rest") },
+                Run(RunnerStateType.Idle, "Idle"), Run(RunnerStateType.TaggedWaypoint, "Flee", 6, "far"), Run(RunnerStateType.Idle, "Rest"));
+            person.AddComponent<HealthComponent, HealthComponentState>(Engine.Set(ComponentState<HealthComponentState>(HealthComponentStateType.BaseHealth, "Idle", "Rest"), "_maximumHealth", 100f));
+            var fleeing = Place(person);
+            var health = fleeing.GetComponent<HealthComponent>();
+            Engine.RunSeconds(1.1f);
+            Assert.True(health.CurrentHealth < 100f);
+
+            level.ModifyResourceCount(alarm, 1);
+            Assert.True(Engine.RunUntil(() => fleeing.CurrentStateName == "Rest", 5));
+            Engine.RunSeconds(1.1f);
+
+            Assert.InRange(fleeing.transform.position.x, 5f, 6f);
+            Assert.Equal(100f, health.CurrentHealth);
+        }
+
         /// <summary>An area state acting on "victim" objects within 2 of the area's owner.</summary>
         static T Area<T>(string state) where T : AbstractAreaComponentState, new()
         {
@@ -157,13 +195,14 @@ namespace RescueTeam.Tests
         public void UnitsBaseCountsRunnersArrivingAndLeavingAndItsTriggerComparesTheCount()
         {
             var alarm = Resource("Alarm");
+            var power = Resource("Power");
             var config = Config();
             var full = Trigger<UnitsBaseComponentTrigger>(UnitsBaseComponentEventType.UnitArrived);
             config.Win(Engine.Set(full, "_unitsCount", Engine.Set(new Belmera.Utils.ValueComparer(), "_value", 2f)));
             var level = Level(config);
             Road();
             Engine.Set(Way(new[] { "road" }, new Vector2(0, 0), new Vector2(6, 0))[1], "_tags", Tags("road", "far"));
-            var station = Prefab("Station", new[] { "station" }, State("On"));
+            var station = Prefab("Station", new[] { "station" }, State("Closed", Transition(ResourceAtLeast(power, 1), "On")), State("On"));
             var spot = Engine.Set(Spots<UnitsBaseWaypointComponentState>("_waypoint", Spot<UnitsBaseWaypoint>(0, 0, 0.5f, "road", "base"), "On"), "_canBeBlocked", false);
             station.AddComponent<UnitsBaseWaypointComponent, UnitsBaseWaypointComponentState>(spot);
             station.AddComponent<UnitsBaseComponent, UnitsBaseComponentState>(ComponentState<UnitsBaseComponentState>(UnitsBaseStateType.Idle, "On"));
@@ -175,6 +214,9 @@ namespace RescueTeam.Tests
                 Run(RunnerStateType.Idle, "Rest"), Run(RunnerStateType.TaggedWaypoint, "Go", 6, "far"));
 
             Place(scout, Vector3.zero);
+            Engine.Run(3);
+            Assert.Equal(0, units.UnitsOnBaseCount);
+            level.ModifyResourceCount(power, 1);
             Engine.Run(3);
             Assert.Equal(1, units.UnitsOnBaseCount);
             Assert.Empty(ends);
