@@ -57,6 +57,21 @@ namespace RescueTeam.Tests
         }
 
         [Fact]
+        public void RunnerOffTheRoadDrawsNoRandomTargetAndStaysOnTheRoadWhenMoved()
+        {
+            Level();
+            var road = Road();
+            var rover = Place(Runner("Rover", new[] { "unit" }, new[] { State("Roam") }, Run(RunnerStateType.Random, "Roam")), new Vector3(0, 5)).GetComponent<RunnerComponent>();
+            Engine.Run(2);
+
+            Assert.Null(rover.TargetWaypoint);
+            rover.transform.position = new Vector3(1, 5);
+            road.UpdateWaypoint(rover.Waypoint);
+            Assert.Empty(rover.Waypoint.Neighbors);
+            Assert.True(road.CheckRoadContainsWaypoint(rover.Waypoint));
+        }
+
+        [Fact]
         public void ShortestPathKeepsToTheGivenTagsAndBlockersCloseTheWay()
         {
             var saw = Resource("Saw");
@@ -76,6 +91,9 @@ namespace RescueTeam.Tests
             Assert.Equal(new IWaypoint[] { s, r1, r2, e }, path);
             Assert.Equal(4.123f, road.GetDistanceAndFillPath(s, e, Tags("road", "water"), ref path), 3);
             Assert.Equal(new IWaypoint[] { s, w, e }, path);
+            Assert.Equal(0, road.GetDistanceAndFillPath(e, e, Tags("road"), ref path));
+            Assert.Equal(new IWaypoint[] { e }, path);
+            Assert.Same(e, road.GetWaypointContainingTags(e, Tags("road"), Tags("goal")));
             Assert.Same(w, road.GetNearestWaypoint(new Vector3(1, 2.8f), Tags("water")));
             Assert.Same(r1, road.GetNearestWaypoint(new Vector3(1, 2.8f)));
             var rover = Place(Runner("Rover", new[] { "unit" }, new[] { State("Roam") }, Run(RunnerStateType.Random, "Roam")), Vector3.zero).GetComponent<RunnerComponent>();

@@ -226,9 +226,9 @@ namespace Belmera.Game.Road
 				}
 			}
 
-			// First and Last assume the waypoint has at least one neighbour. Otherwise they throw.
-			var pointA = waypoint.Neighbors.First();
-			var pointB = waypoint.Neighbors.Last();
+			// Both are null when the waypoint has no neighbour.
+			var pointA = waypoint.Neighbors.FirstOrDefault();
+			var pointB = waypoint.Neighbors.LastOrDefault();
 			if (_bestMatchingPointsOutOfRadius.Count > 0)
 			{
 				var checkPointA = _bestMatchingPointsOutOfRadius.First();
@@ -321,8 +321,10 @@ namespace Belmera.Game.Road
 			if (startPosition == null)
 				return null;
 			IWaypoint result = null;
-			// Keeps drawing until the pick is reachable and not a blocker. This never ends if no
-			// such waypoint exists.
+			// Keeps drawing until the pick is reachable and not a blocker. It is null when no such
+			// waypoint exists.
+			if (!_waypoints.Any(p => p.ReplaceConnections && !p.Blocker && HasPath(startPosition, p, withTags)))
+				return null;
 			while (result == null || (!result.ReplaceConnections || result.Blocker || !HasPath(startPosition, result, withTags)))
 				result = _waypoints.ElementAt(Random.Range(0, _waypoints.Count));
 			return result;
@@ -439,7 +441,7 @@ namespace Belmera.Game.Road
 			// When the start lies within 0.1 of the last edge into the target, the start is on
 			// that edge, so it goes straight to the target. For example, a start midway along a
 			// 2-unit edge costs 1, not 1 plus the trip back to the edge's far end.
-			if (startPoint.Neighbors.Contains(_dijkstraPointOrigin[endPoint]) && Vector3.Distance(GeometryUtils.ProjectPointOnLineSegment(_dijkstraPointOrigin[endPoint].Position, endPoint.Position, startPoint.Position), startPoint.Position) < 0.1f)
+			if (startPoint != endPoint && startPoint.Neighbors.Contains(_dijkstraPointOrigin[endPoint]) && Vector3.Distance(GeometryUtils.ProjectPointOnLineSegment(_dijkstraPointOrigin[endPoint].Position, endPoint.Position, startPoint.Position), startPoint.Position) < 0.1f)
 			{
 				_dijkstraDistances[endPoint] = Vector3.Distance(startPoint.Position, endPoint.Position);
 				_dijkstraPointOrigin[endPoint] = startPoint;
