@@ -83,6 +83,25 @@ namespace RescueTeam.Tests
         }
 
         [Fact]
+        public void TasksCompletedInTheSameFrameEachQueueTheirNextTask()
+        {
+            Level();
+            Road();
+            var extinguish = Engine.Set(Task("Extinguish"), "_nextTask", Task("Rebuild"));
+            var houses = new[] { Place(House(extinguish, 1, WorkStateType.WorkStartsWithOneWorker, Door), new Vector3(2, 1)), Place(House(extinguish, 1, WorkStateType.WorkStartsWithOneWorker, Door), new Vector3(6, 1)) };
+            var tasks = Heard<TaskInQueueEvent>();
+            Engine.Step();
+            TaskManager.Instance.AddTask(houses[0], extinguish);
+            TaskManager.Instance.AddTask(houses[1], extinguish);
+
+            TaskManager.Instance.CompleteTask(tasks[0].Target);
+            TaskManager.Instance.CompleteTask(tasks[1].Target);
+            Engine.Step();
+
+            Assert.Equal(houses, tasks.Where(e => e.EventSubtype == TaskManagerEventType.TaskQueued && e.Target.Task == extinguish.NextTask).Select(e => e.Target.Initiator));
+        }
+
+        [Fact]
         public void EachGivenWorkerTakesOneWorkerCostSoAllOfThemStartTheWork()
         {
             var fireman = Worker("Fireman");

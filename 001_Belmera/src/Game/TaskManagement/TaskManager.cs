@@ -163,12 +163,6 @@ namespace Belmera.Game.TaskManagement
                 TaskManagerEventType.TaskComplete, taskInQueue));
             if (taskInQueue.Task.NextTask != null)
             {
-                // Only one deferred chain can be pending; a second completion in the same frame
-                // replaces the first.
-                if (_deferrendNextTaskCoroutine != null)
-                {
-                    StopCoroutine(_deferrendNextTaskCoroutine);
-                }
                 _deferrendNextTaskCoroutine = StartCoroutine(
                     AddDeferredNextTask(taskInQueue, taskInQueue.Workers));
             }
