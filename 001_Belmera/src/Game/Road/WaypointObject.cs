@@ -131,8 +131,9 @@ namespace Belmera.Game.Road
 	                return;
                 }
 
-                // Takes the colour of the link from the first tag both points share.
-                Gizmos.color = _tags.GetIntersection(waypoint.Tags).First().GetHashCode().ToString().GetHashColor();
+                // Takes the colour of the link from the first tag both points share, or from an
+                // empty tag when they share none.
+                Gizmos.color = _tags.GetIntersection(waypoint.Tags).DefaultIfEmpty(string.Empty).First().GetHashCode().ToString().GetHashColor();
                 Gizmos.DrawLine(transform.position, waypoint.transform.position);
             }
 
