@@ -155,6 +155,12 @@ namespace RescueTeam.Tests
             Assert.Equal((2, 40), (ann.GetCurrentStar(), ann.GetCurrentCoins()));
             Assert.NotNull(ann.GetShopProfile("Hat"));
             Assert.False(ProfileManager.Instance.PlayerCorrupted);
+
+            // Deleting the active Ann, first in the list, leaves Bob to be loaded at the next start.
+            ProfileManager.Instance.DeleteProfile("Ann");
+            Restart();
+            Assert.False(ProfileManager.Instance.PlayerCorrupted);
+            Assert.Equal("Bob", Active.PlayerName);
         }
 
         [Fact]

@@ -166,9 +166,8 @@ namespace RescueTeam.Profiles
         {
             if (_profileCollection.ActiveProfileName == profileName)
             {
-                // Picks the first name before removing, so the replacement can be the profile that
-                // is being deleted.
-                _profileCollection.ActiveProfileName = _profileCollection.ProfileNames.Count > 0 ? _profileCollection.ProfileNames[0] : null;
+                // Picks the first other name, so the replacement is never the profile being deleted.
+                _profileCollection.ActiveProfileName = _profileCollection.ProfileNames.FirstOrDefault(p => p != profileName);
                 _activeProfile = null;
             }
 
