@@ -154,6 +154,12 @@ namespace RescueTeam.Tests
             Set(inventory.GetComponent<SettingsPlayer>(), ("_musicSlider", music2), ("_soundSlider", sound2));
             inventory.SetActive(true);
             Assert.Equal((0.2f, 0.32f), (music2.value, sound2.value));
+
+            // With no active player left, the sliders still set the audio.
+            ProfileManager.Instance.DeleteProfile("Ann");
+            music.value = 0.7f;
+            sound.value = 0.9f;
+            Assert.Equal(0.7f, Music(audio).volume, 3);
         }
 
         [Fact]

@@ -48,6 +48,8 @@ namespace RescueTeam
             if (SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>() == null) return;
 
             _musicSlider.value = SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>().MusicVolume;
+            // Seeded before the slider moves, so loading the stored volume plays no preview sound.
+            _currentVolume = (float)Math.Round(SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>().SoundVolume, 1);
             _soundSlider.value = SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>().SoundVolume;
             // Seeds the rounded-step comparison in ChangeSoundVolume so the first drag can play
             // the preview sound.
@@ -60,13 +62,13 @@ namespace RescueTeam
         private void ChangeMusicVolume(float volume)
         {
             SceneSingleton<AudioManager>.Instance.SetMusicVolume(volume);
-            SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>().MusicVolume = volume;    
+            SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>()?.MusicVolume = volume;    
         }
 
         private void ChangeSoundVolume(float volume)
         {
             SceneSingleton<AudioManager>.Instance.SetSoundVolume(volume);
-            SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>().SoundVolume = volume;
+            SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>()?.SoundVolume = volume;
 
             // Rounds to one decimal so the preview sound plays once per 0.1 step, not on every
             // slider tick; 0.43 and 0.41 both give 0.4.
