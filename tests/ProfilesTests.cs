@@ -60,14 +60,21 @@ namespace RescueTeam.Tests
             Set(nameWindow.GetComponent<CreatePlayerHotKey>(), ("_namePlayer", input.textComponent), ("_inputField", input));
             AnimationWindow.Instance.Open(nameWindow);
             Settle();
+            void Enter()
+            {
+                Input.SetKey(KeyCode.Return, true);
+                Engine.Step();
+                Input.SetKey(KeyCode.Return, false);
+                Settle();
+            }
             input.text = " ";
             Assert.False(ok.interactable);
+            Enter();
+            Assert.Single(ProfileManager.Instance.GetProfileNames());
+            Assert.Same(nameWindow, AnimationWindow.Instance.CurrentWindow);
             input.text = "Bob";
             Assert.True(ok.interactable);
-            Input.SetKey(KeyCode.Return, true);
-            Engine.Step();
-            Input.SetKey(KeyCode.Return, false);
-            Settle();
+            Enter();
             Assert.Equal("Bob", ProfileManager.Instance.ActiveProfileName);
             Assert.Equal("", input.text);
             Assert.Same(_playersWindow, AnimationWindow.Instance.CurrentWindow);
