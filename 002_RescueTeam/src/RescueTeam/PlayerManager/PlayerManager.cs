@@ -72,7 +72,7 @@ namespace RescueTeam.PlayerManager
             CurrentNamePlayer = oldPlayer;
             SceneSingleton<ProfileManager>.Instance.SetActiveProfile<PlayerProfile>(CurrentNamePlayer);
 
-            // playerNames was read before deletion, so the count still includes the removed
+            // playerNames is the manager's own list, so the count no longer includes the removed
             // profile.
             if (playerNames.Count <= 15) btnCreate.interactable = true;
             else btnCreate.interactable = false;
