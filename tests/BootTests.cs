@@ -43,7 +43,7 @@ namespace RescueTeam.Tests
 
             Assert.Equal(0, exitCode);
             var order = new[] { "Scene 'ScreenSizeManager' is active", "splash shows a 512x256", "splash shows a 1024x768",
-                "Scene 'Loader' is active", "Scene 'MainMenu' is active", "window event Close from Preloader",
+                "Scene 'Loader' is active", "Scene 'MainMenu' is active; window 'Rescue Team' at (0, 0)", "window event Close from Preloader",
                 "Main menu is up: its first window asks for a player name." };
             var at = 0;
             foreach (var step in order)

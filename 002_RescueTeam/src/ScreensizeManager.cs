@@ -99,8 +99,8 @@ public class ScreensizeManager : MonoBehaviour
 
         yield return wait;
 
-        // Centres the window; a null profile also takes this path here, unlike the check above.
-        if (SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>()?.Fullscreen != true)
+        // Centres the window; a null profile counts as fullscreen here too, as in the check above.
+        if (SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>()?.Fullscreen == false)
         {
             SetPosition((Screen.currentResolution.width - windowWidth) / 2, (Screen.currentResolution.height - windowHeight) / 2);
         }
