@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using Belmera.Common.Events;
 using Belmera.Common.Localization;
@@ -78,7 +79,17 @@ namespace RescueTeam.Tests
             var splash = go.AddComponent<global::Splash>();
             Engine.Set(splash, "NextScene", SceneName("Next"));
             Engine.Set(splash, "Logo", logo);
-            go.SetActive(true);
+            // The config is read alike under a locale with a decimal comma.
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                go.SetActive(true);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
 
             var shown = new List<(int Width, float Time)>();
             Engine.RunUntil(() =>

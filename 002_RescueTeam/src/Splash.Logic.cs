@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using Belmera.Common.Localization;
 using Belmera.Common.SceneManagement;
@@ -46,9 +47,9 @@ public class Splash : MonoBehaviour
             var splash = new SplashImage();
 
             splash.ImageName = values[0];
-            // float.Parse uses the current culture, so the decimal separator follows the system
-            // locale.
-            splash.Duration = float.Parse(values[1]);
+            // Parsed with the invariant culture, as the shipped config writes a dot whatever the
+            // system locale.
+            splash.Duration = float.Parse(values[1], CultureInfo.InvariantCulture);
             splash.Stretch = bool.Parse(values[2]);
 
             Splashes.Add(splash);
