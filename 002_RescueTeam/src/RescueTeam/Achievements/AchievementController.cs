@@ -49,7 +49,7 @@ namespace RescueTeam.Achievements
         protected override void OnDestroy()
         {
             base.OnDestroy();
-            Achievements.AchievementList.ForEach(achievement => achievement.StopListen());
+            Achievements?.AchievementList.ForEach(achievement => achievement.StopListen());
         }
     }
 }
