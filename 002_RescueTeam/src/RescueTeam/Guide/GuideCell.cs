@@ -17,8 +17,7 @@ namespace RescueTeam.Guide
 		public Guide GuideInfo { get; set; }
 
 		/// <summary>
-		/// Adds a click listener on every enable and never removes it, so a re-enabled cell loads
-		/// its guide once per enable.
+		/// Adds the click listener on every enable; OnDisable removes it, so a click loads the guide once.
 		/// </summary>
 		private void OnEnable()
 		{
@@ -31,6 +30,7 @@ namespace RescueTeam.Guide
 		/// </summary>
 		private void OnDisable()
 		{
+			GetComponent<Button>().onClick.RemoveListener(LoadGuide);
 			GetComponent<Button>().interactable = true;
 			_lockIcon.gameObject.SetActive(false);
 		}
