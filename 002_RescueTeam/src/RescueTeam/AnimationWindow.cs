@@ -49,7 +49,7 @@ namespace RescueTeam
         {
             if (_openSequence != null)
                 return;
-            _currentWindow = _windowStack.Peek();
+            _currentWindow = _windowStack.Count > 0 ? _windowStack.Peek() : null;
             if (_currentWindow == null)
                 return;
             _currentWindow.SetActive(true);
