@@ -40,7 +40,6 @@ public class TakeScreenshot : MonoBehaviour
     private IEnumerator MakeScreenshot()
     {
         _levelUI.gameObject.SetActive(false);
-        // Appends to the same list without clearing it, so it grows with each press.
         GetGameObjectForDeactivate();
 
         if (_gameObjectsForDeactivate != null)
@@ -76,6 +75,8 @@ public class TakeScreenshot : MonoBehaviour
     private void GetGameObjectForDeactivate()
     {
         List<LevelObject> levelObjects = SceneSingleton<Level>.Instance.LevelObjects.ToList();
+        // Each press gathers afresh, so objects destroyed since the last one are not kept.
+        _gameObjectsForDeactivate.Clear();
 
         foreach (var item in levelObjects)
         {
