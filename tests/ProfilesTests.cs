@@ -71,7 +71,9 @@ namespace RescueTeam.Tests
             Assert.False(ok.interactable);
             Enter();
             Assert.Single(ProfileManager.Instance.GetProfileNames());
-            Assert.Same(nameWindow, AnimationWindow.Instance.CurrentWindow);
+            Assert.Equal("Enter a name", _warning.GetComponent<Text>().text);
+            AnimationWindow.Instance.CloseWindow();
+            Settle();
             input.text = "Bob";
             Assert.True(ok.interactable);
             Enter();

@@ -132,7 +132,7 @@ namespace RescueTeam.PlayerManager
                 SetWarningWindow("ErrorPlayerExist");
                 return false;
             }
-            else if (Name.text.Length <= 0)
+            else if (string.IsNullOrWhiteSpace(Name.text))
             {
                 SetWarningWindow("ErrorEmptyPlayerName");
                 return false;

@@ -14,10 +14,6 @@ namespace RescueTeam.UI
             // Both main Enter and keypad Enter confirm.
             if (!Input.GetKeyDown(KeyCode.Return) && !Input.GetKeyDown(KeyCode.KeypadEnter))
                 return;
-
-            // A blank name is not confirmed, as Create and Ok stay disabled for it.
-            if (string.IsNullOrWhiteSpace(_inputField.text))
-                return;
             
             SceneSingleton<PlayerManager.PlayerManager>.Instance.CreatePlayer(_namePlayer);
             
