@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using Belmera.Common.Events;
 using Belmera.Common.Localization;
@@ -43,7 +44,7 @@ namespace RescueTeam.Tests
 
             Assert.Equal(0, exitCode);
             var order = new[] { "Scene 'ScreenSizeManager' is active", "splash shows a 512x256", "splash shows a 1024x768",
-                "Scene 'Loader' is active", "Scene 'MainMenu' is active", "window event Close from Preloader",
+                "Scene 'Loader' is active", "Scene 'MainMenu' is active; window 'Rescue Team' at (0, 0)", "window event Close from Preloader",
                 "Main menu is up: its first window asks for a player name." };
             var at = 0;
             foreach (var step in order)
@@ -78,7 +79,17 @@ namespace RescueTeam.Tests
             var splash = go.AddComponent<global::Splash>();
             Engine.Set(splash, "NextScene", SceneName("Next"));
             Engine.Set(splash, "Logo", logo);
-            go.SetActive(true);
+            // The config is read alike under a locale with a decimal comma.
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                go.SetActive(true);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
 
             var shown = new List<(int Width, float Time)>();
             Engine.RunUntil(() =>

@@ -60,14 +60,23 @@ namespace RescueTeam.Tests
             Set(nameWindow.GetComponent<CreatePlayerHotKey>(), ("_namePlayer", input.textComponent), ("_inputField", input));
             AnimationWindow.Instance.Open(nameWindow);
             Settle();
+            void Enter()
+            {
+                Input.SetKey(KeyCode.Return, true);
+                Engine.Step();
+                Input.SetKey(KeyCode.Return, false);
+                Settle();
+            }
             input.text = " ";
             Assert.False(ok.interactable);
+            Enter();
+            Assert.Single(ProfileManager.Instance.GetProfileNames());
+            Assert.Equal("Enter a name", _warning.GetComponent<Text>().text);
+            AnimationWindow.Instance.CloseWindow();
+            Settle();
             input.text = "Bob";
             Assert.True(ok.interactable);
-            Input.SetKey(KeyCode.Return, true);
-            Engine.Step();
-            Input.SetKey(KeyCode.Return, false);
-            Settle();
+            Enter();
             Assert.Equal("Bob", ProfileManager.Instance.ActiveProfileName);
             Assert.Equal("", input.text);
             Assert.Same(_playersWindow, AnimationWindow.Instance.CurrentWindow);
@@ -155,6 +164,12 @@ namespace RescueTeam.Tests
             Assert.Equal((2, 40), (ann.GetCurrentStar(), ann.GetCurrentCoins()));
             Assert.NotNull(ann.GetShopProfile("Hat"));
             Assert.False(ProfileManager.Instance.PlayerCorrupted);
+
+            // Deleting the active Ann, first in the list, leaves Bob to be loaded at the next start.
+            ProfileManager.Instance.DeleteProfile("Ann");
+            Restart();
+            Assert.False(ProfileManager.Instance.PlayerCorrupted);
+            Assert.Equal("Bob", Active.PlayerName);
         }
 
         [Fact]
