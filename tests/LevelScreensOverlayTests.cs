@@ -10,6 +10,7 @@ namespace RescueTeam.Tests
     using Belmera.Game.LevelObject.Components.UIElementsPositions;
     using Belmera.Game.LevelObject.Components.UnitsBase;
     using Belmera.Game.LevelObject.Components.UnitsBase.Waypoint;
+    using Belmera.Utils.Cache;
     using Belmera.Utils.Tags;
     using RescueTeam.Common;
     using RescueTeam.Common.ResourceProducerPoppup;
@@ -138,6 +139,69 @@ namespace RescueTeam.Tests
             Engine.Run(2);
 
             Assert.Same(icon, Taken(repair).Single());
+        }
+
+        [Fact]
+        public void EveryAnimalIconLeavesWithTheStateThatPlacedItAndNoneHandedOnSince()
+        {
+            var trust = Resource("Trust");
+            Scene(Config(Stock(trust, 0)));
+            GameObject animal = Pooled("Animal"), paw = Pooled("Paw");
+            var den = Prefab("Den", new[] { "den" }, State("Wild", Transition(ResourceAtLeast(trust, 1), "Tamed")), State("Tamed", Transition(ResourceAtLeast(trust, 2), "Gone")), State("Gone"));
+            den.AddComponent<UIElementsPositionsComponent, UIElementsPositionsComponentState>(Marks("Wild", At(animal, 0, 1), At(paw, 1, 1)));
+            var lair = Prefab("Lair", new[] { "lair" }, State("Wild"));
+            lair.AddComponent<UIElementsPositionsComponent, UIElementsPositionsComponentState>(Marks("Wild", At(animal, 0, 1)));
+            Place(den);
+            Ui<AnimalsIcons>(("_animalsIcons", new List<GameObject> { animal, paw }));
+            Engine.Run(2);
+            Assert.Equal(new[] { new Vector3(0, 1), new Vector3(1, 1) }, new[] { animal, paw }.Select(Where));
+
+            Level.ModifyResourceCount(trust, 1);
+            Engine.Run(2);
+            Assert.Empty(new[] { animal, paw }.SelectMany(Taken));
+            Place(lair, new Vector3(5, 0));
+            Engine.Run(2);
+            Level.ModifyResourceCount(trust, 1); // the den changes again after its icon went to the lair
+            Engine.Run(2);
+            Assert.Equal(new Vector3(5, 1), Where(animal));
+        }
+
+        [Fact]
+        public void IconsOfAnObjectPlacedAfterTheDrawersLeaveWithTheStateThatPlacedThem()
+        {
+            var trust = Resource("Trust");
+            Scene(Config(Stock(trust, 0)));
+            GameObject animal = Pooled("Animal"), blocked = Pooled("Blocked", typeof(Animator));
+            Ui<AnimalsIcons>(("_animalsIcons", new List<GameObject> { animal }));
+            Ui<HumanBlockedIcons>(("_humanBlockedIcon", blocked));
+            var prefab = Prefab("Den", new[] { "den" }, State("Wild", Transition(ResourceAtLeast(trust, 1), "Tamed")), State("Tamed"));
+            prefab.AddComponent<UIElementsPositionsComponent, UIElementsPositionsComponentState>(Marks("Wild", At(animal, 0, 1), At(blocked, 0, 2)));
+            Place(prefab);
+            Engine.Run(2);
+            Assert.Equal(2, new[] { animal, blocked }.SelectMany(Taken).Count());
+
+            Level.ModifyResourceCount(trust, 1);
+            Engine.Run(2);
+
+            Assert.Empty(new[] { animal, blocked }.SelectMany(Taken));
+        }
+
+        [Fact]
+        public void APooledObjectTakenAgainInAnotherBlockedStateHoldsOneBlockedIconWhereItNowStands()
+        {
+            Scene(Config());
+            var blocked = Pooled("Blocked", typeof(Animator));
+            Ui<HumanBlockedIcons>(("_humanBlockedIcon", blocked));
+            var prefab = Prefab("Nest", new[] { "nest" }, State("Stuck"), State("Jammed"));
+            prefab.AddComponent<UIElementsPositionsComponent, UIElementsPositionsComponentState>(Marks("Stuck", At(blocked, 0, 1)), Marks("Jammed", At(blocked, 0, 2)));
+            var nest = Place(prefab, new Vector3(1, 0));
+            Engine.Run(2);
+
+            PrefabsCache.Instance.FreeCachedInstance(nest.GetComponent<CachablePrefab>());
+            Place(prefab, new Vector3(-1, 0)).CurrentStateName = "Jammed";
+            Engine.Run(2);
+
+            Assert.Equal((true, new Vector3(-1, 2)), (nest.gameObject.activeSelf, Where(blocked)));
         }
 
         [Fact]

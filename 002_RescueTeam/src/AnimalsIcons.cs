@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Belmera.Common.Events;
@@ -15,14 +16,14 @@ public class AnimalsIcons : MonoBehaviour
 {
     [SerializeField] private List<GameObject> _animalsIcons;
 
-    private Dictionary<LevelObject, GameObject> _objectsWithIcon;
+    private Dictionary<LevelObject, List<GameObject>> _objectsWithIcon;
 
     #region Unity events
 
     private void Awake()
     {
         SceneSingleton<EventManager>.Instance.AddEventListener<LevelObjectEvent>(OnLevelObjectEvent);
-        _objectsWithIcon = new Dictionary<LevelObject, GameObject>();
+        _objectsWithIcon = new Dictionary<LevelObject, List<GameObject>>();
     }
 
     private void OnDestroy()
@@ -55,12 +56,22 @@ public class AnimalsIcons : MonoBehaviour
                 if (!_objectsWithIcon.Keys.Contains(levelObjectEvent.Target))
                     return;
                 
-                CheckLevelObjectNewState(levelObjectEvent.Target);
+                StartCoroutine(CheckLevelObjectNewStateAtFrameEnd(levelObjectEvent.Target));
                 break;
         }
     }
 
     #endregion
+
+    /// <summary>
+    /// Waits to frame end so the object's layout component has taken the new state before it is
+    /// read; it may hear the change after this drawer does.
+    /// </summary>
+    private IEnumerator CheckLevelObjectNewStateAtFrameEnd(LevelObject levelObject)
+    {
+        yield return new WaitForEndOfFrame();
+        CheckLevelObjectNewState(levelObject);
+    }
 
     private void GetAnimalsIcon(LevelObject levelObject)
     {
@@ -78,25 +89,28 @@ public class AnimalsIcons : MonoBehaviour
             icon.transform.position = levelObject.transform.rotation * uiElementPosition.ElementPosition + levelObject.transform.position;
             icon.transform.localScale = uiElementPosition.ElementScale;
             
-            // The map keeps one icon per object, so when several icon prefabs match the same
-            // object only the last one found is tracked and later freed.
+            // The map keeps every icon placed on the object, so when several icon prefabs match
+            // the same object all of them are later freed.
             if (!_objectsWithIcon.Keys.Contains(levelObject))
-                _objectsWithIcon.Add(levelObject, icon.gameObject);
+                _objectsWithIcon.Add(levelObject, new List<GameObject> { icon.gameObject });
             else
-                _objectsWithIcon[levelObject] = icon.gameObject;
+                _objectsWithIcon[levelObject].Add(icon.gameObject);
         }
     }
 
     private void CheckLevelObjectNewState(LevelObject levelObject)
     {
-        // The lookup uses the placed icon instance rather than its prefab, and when it still
-        // resolves to a position the icon is left in place.
-        if (levelObject.GetComponent<UIElementsPositionsComponent>().GetUIElementPositionFor(_objectsWithIcon[levelObject]) != null) 
+        // The lookup uses the placed icon instances rather than their prefabs, and when one still
+        // resolves to a position the icons are left in place.
+        if (_objectsWithIcon[levelObject].Any(icon => levelObject.GetComponent<UIElementsPositionsComponent>().GetUIElementPositionFor(icon) != null)) 
             return;
 
-        // The old icon goes back to the cache before the markers are rebuilt, so a repeated change
-        // cannot leave two icons on one object.
-        SceneSingleton<PrefabsCache>.Instance?.FreeCachedInstance(_objectsWithIcon[levelObject].GetComponent<CachablePrefab>());
+        // The old icons go back to the cache and leave the object's list before the markers are
+        // rebuilt, so a repeated change cannot leave two icons on one object nor free an icon now
+        // used elsewhere.
+        foreach (GameObject icon in _objectsWithIcon[levelObject])
+            SceneSingleton<PrefabsCache>.Instance?.FreeCachedInstance(icon.GetComponent<CachablePrefab>());
+        _objectsWithIcon[levelObject].Clear();
         GetAnimalsIcon(levelObject);
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Belmera.Common.Events;
@@ -43,13 +44,34 @@ public class HumanBlockedIcons : MonoBehaviour
                 {
                     return;
                 }
-                CheckLevelObjectNewState(levelObjectEvent.Target);
+                StartCoroutine(CheckLevelObjectNewStateAtFrameEnd(levelObjectEvent.Target));
                 break;
+        }
+    }
+
+    /// <summary>
+    /// Waits to frame end so the object's layout component has taken the new state before it is
+    /// read; it may hear the change after this drawer does.
+    /// </summary>
+    private IEnumerator CheckLevelObjectNewStateAtFrameEnd(LevelObject levelObject)
+    {
+        yield return new WaitForEndOfFrame();
+
+        if (_objectsWithIcon.ContainsKey(levelObject))
+        {
+            CheckLevelObjectNewState(levelObject);
         }
     }
 
     private void GetHumanBlockedObjects(LevelObject levelObject)
     {
+        // An object enabled again while it still holds an icon gives that icon back first.
+        if (_objectsWithIcon.ContainsKey(levelObject))
+        {
+            PrefabsCache.Instance?.FreeCachedInstance(_objectsWithIcon[levelObject].GetComponent<CachablePrefab>());
+            _objectsWithIcon.Remove(levelObject);
+        }
+
         UIElementPosition uiElementsPosition = levelObject.GetComponent<UIElementsPositionsComponent>()?.GetUIElementPositionFor(_humanBlockedIcon);
         if (uiElementsPosition == null)
         {
@@ -67,8 +89,6 @@ public class HumanBlockedIcons : MonoBehaviour
             return;
         }
         
-        // Add throws if the same object is enabled twice without its icon being freed in
-        // between.
         _objectsWithIcon.Add(levelObject, elementInstance.gameObject);
         
         // Animation speed is 1 divided by icon count: the third icon plays at one third speed;
