@@ -142,5 +142,29 @@ namespace RescueTeam.Tests
             Assert.NotEmpty(Taken(firework));
             Assert.Single(Taken(check));
         }
+
+        [Fact]
+        public void TheProgressDrawerDisabledAndEnabledAgainStillDrawsTheBars()
+        {
+            var wood = Resource("Wood");
+            var build = Task("Build", Cost(wood, 2));
+            Scene(Config(Stock(wood, 9)), ModeType.Relax);
+            var bar = Pooled("Bar", typeof(ProgressBar));
+            Engine.Set(bar.GetComponent<ProgressBar>(), "_filledImage", Child<Image>(bar));
+            var drawer = Ui<TaskProgressDrawer>(("_progressBar", bar), ("_levelObjectException", new List<LevelObject>()), ("exceptionCachableID", new List<long>()));
+            var started = Trigger<TaskTrigger>(TaskManagerEventType.TaskQueued, 1, "house");
+            var prefab = Prefab("House", new[] { "house" }, State("Idle", new[] { build }, Transition(started, "Building")), State("Building"));
+            var work = ComponentState<WorkComponentState>(WorkStateType.WorkStartsWithoutWorkers, "Building");
+            prefab.AddComponent<WorkComponent, WorkComponentState>(Engine.Set(work, "_workTime", 1f));
+            var house = Place(prefab, new Vector3(3, 1));
+            Engine.Step();
+
+            drawer.gameObject.SetActive(false);
+            drawer.gameObject.SetActive(true);
+            TaskManager.Instance.AddTask(house, build);
+            Engine.RunSeconds(0.5f);
+
+            Assert.InRange(Taken(bar).Single().GetComponent<ProgressBar>().NormalizedProgress, 0.3f, 0.7f);
+        }
     }
 }

@@ -34,8 +34,8 @@ namespace RescueTeam.Level
         {
             _existingProgressBars = new Dictionary<LevelObject, GameObject>();
             _progressBarCachable = _progressBar.GetComponent<CachablePrefab>();
-            // Subscribes in Awake but unsubscribes in OnDisable, so re-enabling the object does
-            // not subscribe again.
+            // Subscribes in Awake and unsubscribes in OnDestroy, so the bars keep up while the
+            // drawer is disabled and enabled again.
             SceneSingleton<EventManager>.Instance.AddEventListener<TaskInQueueEvent>(OnTaskManagerEvent);
             SceneSingleton<EventManager>.Instance.AddEventListener<WorkComponentEvent>(OnWorkEvent);
             foreach (LevelObject levelObject in _levelObjectException)
@@ -45,7 +45,7 @@ namespace RescueTeam.Level
             }
         }
     
-        private void OnDisable()
+        private void OnDestroy()
         {
             SceneSingleton<EventManager>.Instance?.RemoveEventListener<TaskInQueueEvent>(OnTaskManagerEvent);
             SceneSingleton<EventManager>.Instance?.RemoveEventListener<WorkComponentEvent>(OnWorkEvent);
