@@ -205,6 +205,24 @@ namespace RescueTeam.Tests
         }
 
         [Fact]
+        public void AWorkFireworkTakenAgainFromThePoolEmitsAgain()
+        {
+            Scene(Config());
+            var firework = Pooled("Burst", typeof(ParticleSystem), typeof(WorkFirework));
+            Engine.Set(firework.GetComponent<WorkFirework>(), "_particleSystem", firework.GetComponent<ParticleSystem>());
+            var shown = PrefabsCache.Instance.GetCachedInstanceForPrefab(firework.GetComponent<CachablePrefab>());
+            shown.GetComponent<WorkFirework>().Show();
+            Engine.RunSeconds(10.5f);
+            Assert.Empty(Taken(firework));
+
+            var again = PrefabsCache.Instance.GetCachedInstanceForPrefab(firework.GetComponent<CachablePrefab>());
+            again.GetComponent<WorkFirework>().Show();
+
+            Assert.Same(shown, again);
+            Assert.True(again.GetComponent<ParticleSystem>().enableEmission);
+        }
+
+        [Fact]
         public void AProducedObjectSparklesAtTheProducersExitAndWhereItAppears()
         {
             Scene(Config());

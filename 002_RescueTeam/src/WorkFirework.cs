@@ -8,11 +8,13 @@ public class WorkFirework : MonoBehaviour
     private ParticleSystem _particleSystem;
 
     /// <summary>
-    /// Emission runs for 0.2 s, then the instance is returned to the cache 10 s later, which leaves
-    /// time for the particles already out to fade.
+    /// Emission is switched on here, so a reused instance emits again. It runs for 0.2 s, then
+    /// the instance is returned to the cache 10 s later, which leaves time for the particles
+    /// already out to fade.
     /// </summary>
     public void Show()
     {
+        _particleSystem.enableEmission = true;
         StartCoroutine(StopEmit());
     }
 
