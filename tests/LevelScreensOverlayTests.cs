@@ -3,6 +3,7 @@ namespace RescueTeam.Tests
     using System.Collections.Generic;
     using System.Linq;
     using Belmera.Common.Audio;
+    using Belmera.Game.LevelObject.Components.Common.Areas;
     using Belmera.Game.LevelObject.Components.Producer;
     using Belmera.Game.LevelObject.Components.Producer.ObjectProducer;
     using Belmera.Game.LevelObject.Components.Producer.ObjectProducer.Waypoint;
@@ -10,6 +11,7 @@ namespace RescueTeam.Tests
     using Belmera.Game.LevelObject.Components.UIElementsPositions;
     using Belmera.Game.LevelObject.Components.UnitsBase;
     using Belmera.Game.LevelObject.Components.UnitsBase.Waypoint;
+    using Belmera.Game.LevelObject.Components.VisibilityArea;
     using Belmera.Utils.Cache;
     using Belmera.Utils.Tags;
     using RescueTeam.Common;
@@ -220,6 +222,28 @@ namespace RescueTeam.Tests
 
             Assert.Same(shown, again);
             Assert.True(again.GetComponent<ParticleSystem>().enableEmission);
+        }
+
+        [Fact]
+        public void TheFogMaskKeepsEachClearingsMiddleClearAndOpensNoHoleAcrossTheMapsEdge()
+        {
+            Scene(Config());
+            var fog = Inactive("Fog", typeof(SpriteRenderer));
+            var mask = fog.AddComponent(typeof(AnimalsIcons).Assembly.GetType("RescueTeam.Level.GeneratorMask"));
+            Engine.Set(mask, "exceptionAreas", new List<VisibilityAreaComponent>());
+            fog.SetActive(true);
+            var clearing = Prefab("Clearing", new[] { "clearing" }, State("On"));
+            var area = Engine.Set(ComponentState<VisibilityAreaComponentState>(AbstractAreaComponentStateType.AllObjectsInArea, "On"), "_affectedObjectsTags", new TagCollection(new[] { "victim" }));
+            clearing.AddComponent<VisibilityAreaComponent, VisibilityAreaComponentState>(Engine.Set(area, "_areas", new List<Area> { Engine.Set(new Area(), "_areaRadius", 1f) }));
+
+            Place(clearing, new Vector3(0, 0));
+            Place(clearing, new Vector3(0.8f, 0)); // 8 pixels apart, each middle within the other's edge
+            Place(clearing, new Vector3(-6.5f, 0)); // 3 pixels from the left edge, its circle reaching 7 pixels past it
+            Engine.Run(2);
+
+            var texture = (Texture2D)mask.GetType().GetField("_maskTexture", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(mask);
+            Assert.Equal((0f, 0f), (texture.GetPixel(68, 38).a, texture.GetPixel(76, 38).a));
+            Assert.Equal(1f, texture.GetPixel(133, 38).a); // the right edge stays fogged
         }
 
         [Fact]

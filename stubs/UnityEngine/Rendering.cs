@@ -42,6 +42,8 @@ namespace UnityEngine
 
         public void SetPixel(int x, int y, Color color) => _pixels[Index(x, y)] = Quantize(color);
 
+        public Color GetPixel(int x, int y) => _pixels[Index(x, y)];
+
         /// <summary>Sets every pixel, row by row from the bottom left; the array must hold width * height colors.</summary>
         public void SetPixels(Color[] colors)
         {

@@ -148,14 +148,24 @@ namespace RescueTeam.Level {
                     var fromY = cy + y;
                     var minusY = cy - y;
 
-                    // Pixels outside the texture may be written here; SetPixel behavior for them
-                    // follows the texture's wrap mode.
-                    tex.SetPixel (fromX, fromY, color);
-                    tex.SetPixel (minusX,  fromY, color);
-                    tex.SetPixel (fromX, minusY, color);
-                    tex.SetPixel (minusX, minusY, color);
+                    SetMaskPixel (tex, fromX, fromY, color);
+                    SetMaskPixel (tex, minusX,  fromY, color);
+                    SetMaskPixel (tex, fromX, minusY, color);
+                    SetMaskPixel (tex, minusX, minusY, color);
                 }
             }
+        }
+
+        /// <summary>
+        /// Pixels outside the texture are skipped rather than wrapped to its far side, and where
+        /// areas overlap the clearer pixel is kept.
+        /// </summary>
+        void SetMaskPixel(Texture2D tex, int x, int y, Color color) {
+            if (x < 0 || y < 0 || x >= tex.width || y >= tex.height || tex.GetPixel(x, y).a <= color.a)
+            {
+                return;
+            }
+            tex.SetPixel (x, y, color);
         }
     }
 }
