@@ -207,6 +207,27 @@ namespace RescueTeam.Tests
         }
 
         [Fact]
+        public void PooledTaggedObjectsGetTheThermometerAndEachProductionCountsOnce()
+        {
+            var heat = Resource("Heat");
+            Scene(Config(Stock(heat, 0)));
+            var gauge = Engine.CreatePrefab("Gauge", typeof(RectTransform), typeof(ProgressBar));
+            Engine.Set(gauge.GetComponent<ProgressBar>(), "_filledImage", Child<Image>(gauge)).NormalizedProgress = 1;
+            var thermometer = Engine.Set(Engine.Set(new Thermometer(), "_thermometerPrefab", gauge), "_tags", new TagCollection(new[] { "stove" }));
+            var cold = Ui<ThermometerNegativeDrawer>(("_resource", heat), ("_thermometer", Engine.Set(Engine.Set(thermometer, "_warningValue", 10f), "_workTime", 10f)));
+
+            Place(Producer("stove", heat, 2), new Vector3(4, 0)); // the cache's spares are disabled before they are ever enabled
+            Engine.Run(2);
+            Assert.Equal(new Vector3(4, 0), cold.GetComponentInChildren<ProgressBar>().transform.position);
+            Place(Producer("stove", heat, 2), new Vector3(-4, 0));
+            Engine.Run(2);
+            Level.Started = true;
+            Engine.RunSeconds(1.1f);
+
+            Assert.Equal(0.6f, cold.GetComponentsInChildren<ProgressBar>().Last().NormalizedProgress, 3); // 2 from each stove over a work time of 10
+        }
+
+        [Fact]
         public void AWorkFireworkTakenAgainFromThePoolEmitsAgain()
         {
             Scene(Config());

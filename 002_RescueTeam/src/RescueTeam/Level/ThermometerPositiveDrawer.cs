@@ -25,7 +25,6 @@ namespace RescueTeam.Level
             if (_levelObject != resourceValueProducerComponent.LevelObject)
             {
                 SceneSingleton<Belmera.Game.Level.Level>.Instance.ModifyResourceCount(_resource, -int.MaxValue);
-                SceneSingleton<AudioManager>.Instance.PlaySound(_stopSound);
                 _thermometerIcon.GetComponent<ProgressBar>().NormalizedProgress = 0f;
                 _progress = 0f;
                 

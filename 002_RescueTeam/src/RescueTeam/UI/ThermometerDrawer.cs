@@ -86,13 +86,18 @@ namespace RescueTeam.UI
             switch (baseEvent.EventSubtype)
             {
                 case LevelObjectEventType.Enabled:
-                    // Each enable creates a new icon and adds the producer listener again; the
-                    // previous icon is not destroyed.
+                    // Each enable replaces the icon with a new one and subscribes the producer
+                    // listener once.
                     InstantiateThermometer(_thermometer.ThermometerPrefab, baseEvent.Target);
                     _levelObject = baseEvent.Target;
                     break;
                 case LevelObjectEventType.Disabled:
-                    DisableThermometer();
+                    // Only the followed object's disable hides the gauge; another tagged object,
+                    // such as a pooled spare never enabled, has no icon here.
+                    if (baseEvent.Target == _levelObject)
+                    {
+                        DisableThermometer();
+                    }
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();
@@ -101,14 +106,13 @@ namespace RescueTeam.UI
 
         private void DisableThermometer()
         {
-            // Throws if a disable arrives before any enable, because the icon is only created on
-            // enable.
             _thermometerIcon.SetActive(false);
             SceneSingleton<EventManager>.Instance?.RemoveEventListener<ResourceValueProducerComponentEvent>(OnResourceValueProducerEvent);
         }
 
         private void InstantiateThermometer(GameObject thermometerPrefab, LevelObject levelObject)
         {
+            Destroy(_thermometerIcon);
             _thermometerIcon = Instantiate(thermometerPrefab);
             _thermometerIcon.transform.SetParent(transform, false);
             _thermometerIcon.transform.position = levelObject.transform.position;
@@ -116,6 +120,7 @@ namespace RescueTeam.UI
             // from.
             _thermometer.StartTemperature = _thermometerIcon.GetComponent<ProgressBar>().NormalizedProgress;
 
+            SceneSingleton<EventManager>.Instance.RemoveEventListener<ResourceValueProducerComponentEvent>(OnResourceValueProducerEvent);
             SceneSingleton<EventManager>.Instance.AddEventListener<ResourceValueProducerComponentEvent>(OnResourceValueProducerEvent);
         }
         
@@ -211,14 +216,12 @@ namespace RescueTeam.UI
         protected abstract bool CheckWarningValue();
 
         /// <summary>
-        /// Default fill: each event adds the first resource entry's count divided by WorkTime, e.g.
+        /// Default fill: each event adds the tracked resource's count divided by WorkTime, e.g.
         /// a count of 2 with WorkTime 20 adds 0.1.
         /// </summary>
         protected virtual void SetTemperature(ResourceValueProducerComponent resourceValueProducerComponent)
         {
-            // Reads the first resource value whatever its resource type, unlike
-            // GetResourceTemperature.
-            _progress += resourceValueProducerComponent.ResourceValues.FirstOrDefault().Count / _thermometer.WorkTime;
+            _progress += GetResourceTemperature(resourceValueProducerComponent.ResourceValues) / _thermometer.WorkTime;
             _thermometerIcon.GetComponent<ProgressBar>().NormalizedProgress = _thermometer.StartTemperature + _progress;
 
             if (isPlayedStartSound)
