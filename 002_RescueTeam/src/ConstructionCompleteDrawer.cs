@@ -73,8 +73,6 @@ public class ConstructionCompleteDrawer : MonoBehaviour
             
             yield return new WaitForSeconds(0.5f);
         }
-        
-        StopCoroutine(_showFirework);
     }
 
     #endregion
