@@ -3,6 +3,7 @@ namespace RescueTeam.Tests
     using System.Collections.Generic;
     using System.Linq;
     using Belmera.Common.Audio;
+    using Belmera.Game.LevelObject.Components.Common.Areas;
     using Belmera.Game.LevelObject.Components.Producer;
     using Belmera.Game.LevelObject.Components.Producer.ObjectProducer;
     using Belmera.Game.LevelObject.Components.Producer.ObjectProducer.Waypoint;
@@ -10,6 +11,8 @@ namespace RescueTeam.Tests
     using Belmera.Game.LevelObject.Components.UIElementsPositions;
     using Belmera.Game.LevelObject.Components.UnitsBase;
     using Belmera.Game.LevelObject.Components.UnitsBase.Waypoint;
+    using Belmera.Game.LevelObject.Components.VisibilityArea;
+    using Belmera.Utils.Cache;
     using Belmera.Utils.Tags;
     using RescueTeam.Common;
     using RescueTeam.Common.ResourceProducerPoppup;
@@ -138,6 +141,130 @@ namespace RescueTeam.Tests
             Engine.Run(2);
 
             Assert.Same(icon, Taken(repair).Single());
+        }
+
+        [Fact]
+        public void EveryAnimalIconLeavesWithTheStateThatPlacedItAndNoneHandedOnSince()
+        {
+            var trust = Resource("Trust");
+            Scene(Config(Stock(trust, 0)));
+            GameObject animal = Pooled("Animal"), paw = Pooled("Paw");
+            var den = Prefab("Den", new[] { "den" }, State("Wild", Transition(ResourceAtLeast(trust, 1), "Tamed")), State("Tamed", Transition(ResourceAtLeast(trust, 2), "Gone")), State("Gone"));
+            den.AddComponent<UIElementsPositionsComponent, UIElementsPositionsComponentState>(Marks("Wild", At(animal, 0, 1), At(paw, 1, 1)));
+            var lair = Prefab("Lair", new[] { "lair" }, State("Wild"));
+            lair.AddComponent<UIElementsPositionsComponent, UIElementsPositionsComponentState>(Marks("Wild", At(animal, 0, 1)));
+            Place(den);
+            Ui<AnimalsIcons>(("_animalsIcons", new List<GameObject> { animal, paw }));
+            Engine.Run(2);
+            Assert.Equal(new[] { new Vector3(0, 1), new Vector3(1, 1) }, new[] { animal, paw }.Select(Where));
+
+            Level.ModifyResourceCount(trust, 1);
+            Engine.Run(2);
+            Assert.Empty(new[] { animal, paw }.SelectMany(Taken));
+            Place(lair, new Vector3(5, 0));
+            Engine.Run(2);
+            Level.ModifyResourceCount(trust, 1); // the den changes again after its icon went to the lair
+            Engine.Run(2);
+            Assert.Equal(new Vector3(5, 1), Where(animal));
+        }
+
+        [Fact]
+        public void IconsOfAnObjectPlacedAfterTheDrawersLeaveWithTheStateThatPlacedThem()
+        {
+            var trust = Resource("Trust");
+            Scene(Config(Stock(trust, 0)));
+            GameObject animal = Pooled("Animal"), blocked = Pooled("Blocked", typeof(Animator));
+            Ui<AnimalsIcons>(("_animalsIcons", new List<GameObject> { animal }));
+            Ui<HumanBlockedIcons>(("_humanBlockedIcon", blocked));
+            var prefab = Prefab("Den", new[] { "den" }, State("Wild", Transition(ResourceAtLeast(trust, 1), "Tamed")), State("Tamed"));
+            prefab.AddComponent<UIElementsPositionsComponent, UIElementsPositionsComponentState>(Marks("Wild", At(animal, 0, 1), At(blocked, 0, 2)));
+            Place(prefab);
+            Engine.Run(2);
+            Assert.Equal(2, new[] { animal, blocked }.SelectMany(Taken).Count());
+
+            Level.ModifyResourceCount(trust, 1);
+            Engine.Run(2);
+
+            Assert.Empty(new[] { animal, blocked }.SelectMany(Taken));
+        }
+
+        [Fact]
+        public void APooledObjectTakenAgainInAnotherBlockedStateHoldsOneBlockedIconWhereItNowStands()
+        {
+            Scene(Config());
+            var blocked = Pooled("Blocked", typeof(Animator));
+            Ui<HumanBlockedIcons>(("_humanBlockedIcon", blocked));
+            var prefab = Prefab("Nest", new[] { "nest" }, State("Stuck"), State("Jammed"));
+            prefab.AddComponent<UIElementsPositionsComponent, UIElementsPositionsComponentState>(Marks("Stuck", At(blocked, 0, 1)), Marks("Jammed", At(blocked, 0, 2)));
+            var nest = Place(prefab, new Vector3(1, 0));
+            Engine.Run(2);
+
+            PrefabsCache.Instance.FreeCachedInstance(nest.GetComponent<CachablePrefab>());
+            Place(prefab, new Vector3(-1, 0)).CurrentStateName = "Jammed";
+            Engine.Run(2);
+
+            Assert.Equal((true, new Vector3(-1, 2)), (nest.gameObject.activeSelf, Where(blocked)));
+        }
+
+        [Fact]
+        public void PooledTaggedObjectsGetTheThermometerAndEachProductionCountsOnce()
+        {
+            var heat = Resource("Heat");
+            Scene(Config(Stock(heat, 0)));
+            var gauge = Engine.CreatePrefab("Gauge", typeof(RectTransform), typeof(ProgressBar));
+            Engine.Set(gauge.GetComponent<ProgressBar>(), "_filledImage", Child<Image>(gauge)).NormalizedProgress = 1;
+            var thermometer = Engine.Set(Engine.Set(new Thermometer(), "_thermometerPrefab", gauge), "_tags", new TagCollection(new[] { "stove" }));
+            var cold = Ui<ThermometerNegativeDrawer>(("_resource", heat), ("_thermometer", Engine.Set(Engine.Set(thermometer, "_warningValue", 10f), "_workTime", 10f)));
+
+            Place(Producer("stove", heat, 2), new Vector3(4, 0)); // the cache's spares are disabled before they are ever enabled
+            Engine.Run(2);
+            Assert.Equal(new Vector3(4, 0), cold.GetComponentInChildren<ProgressBar>().transform.position);
+            Place(Producer("stove", heat, 2), new Vector3(-4, 0));
+            Engine.Run(2);
+            Level.Started = true;
+            Engine.RunSeconds(1.1f);
+
+            Assert.Equal(0.6f, cold.GetComponentsInChildren<ProgressBar>().Last().NormalizedProgress, 3); // 2 from each stove over a work time of 10
+        }
+
+        [Fact]
+        public void AWorkFireworkTakenAgainFromThePoolEmitsAgain()
+        {
+            Scene(Config());
+            var firework = Pooled("Burst", typeof(ParticleSystem), typeof(WorkFirework));
+            Engine.Set(firework.GetComponent<WorkFirework>(), "_particleSystem", firework.GetComponent<ParticleSystem>());
+            var shown = PrefabsCache.Instance.GetCachedInstanceForPrefab(firework.GetComponent<CachablePrefab>());
+            shown.GetComponent<WorkFirework>().Show();
+            Engine.RunSeconds(10.5f);
+            Assert.Empty(Taken(firework));
+
+            var again = PrefabsCache.Instance.GetCachedInstanceForPrefab(firework.GetComponent<CachablePrefab>());
+            again.GetComponent<WorkFirework>().Show();
+
+            Assert.Same(shown, again);
+            Assert.True(again.GetComponent<ParticleSystem>().enableEmission);
+        }
+
+        [Fact]
+        public void TheFogMaskKeepsEachClearingsMiddleClearAndOpensNoHoleAcrossTheMapsEdge()
+        {
+            Scene(Config());
+            var fog = Inactive("Fog", typeof(SpriteRenderer));
+            var mask = fog.AddComponent(typeof(AnimalsIcons).Assembly.GetType("RescueTeam.Level.GeneratorMask"));
+            Engine.Set(mask, "exceptionAreas", new List<VisibilityAreaComponent>());
+            fog.SetActive(true);
+            var clearing = Prefab("Clearing", new[] { "clearing" }, State("On"));
+            var area = Engine.Set(ComponentState<VisibilityAreaComponentState>(AbstractAreaComponentStateType.AllObjectsInArea, "On"), "_affectedObjectsTags", new TagCollection(new[] { "victim" }));
+            clearing.AddComponent<VisibilityAreaComponent, VisibilityAreaComponentState>(Engine.Set(area, "_areas", new List<Area> { Engine.Set(new Area(), "_areaRadius", 1f) }));
+
+            Place(clearing, new Vector3(0, 0));
+            Place(clearing, new Vector3(0.8f, 0)); // 8 pixels apart, each middle within the other's edge
+            Place(clearing, new Vector3(-6.5f, 0)); // 3 pixels from the left edge, its circle reaching 7 pixels past it
+            Engine.Run(2);
+
+            var texture = (Texture2D)mask.GetType().GetField("_maskTexture", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(mask);
+            Assert.Equal((0f, 0f), (texture.GetPixel(68, 38).a, texture.GetPixel(76, 38).a));
+            Assert.Equal(1f, texture.GetPixel(133, 38).a); // the right edge stays fogged
         }
 
         [Fact]
