@@ -63,6 +63,27 @@ namespace RescueTeam.Tests
         }
     
         [Fact]
+        public void TheMenuFanTurnsOnlyWhenAnIconWouldCrossTheCanvasEdgeAndItsButtonsStandUpright()
+        {
+            var dig = Task("Dig");
+            var burn = Task("Burn");
+            Scene(Config(), ModeType.Relax, false, dig, burn);
+            var canvas = (RectTransform)Menu.transform;
+            canvas.sizeDelta = new Vector2(250, 600);
+            Site("Camp", new Vector3(2, 0), dig, burn);
+            Engine.Step();
+
+            foreach (var (width, turn) in new[] { (250f, 0f), (190f, 90f) }) // icons at ±25 degrees reach 46 past the centre
+            {
+                canvas.sizeDelta = new Vector2(width, 600);
+                Click(new Vector3(2, 0));
+                var icons = UnityEngine.Object.FindObjectsOfType<TaskIconUI>();
+                Assert.Equal(turn, icons[0].transform.parent.eulerAngles.z, 3);
+                Assert.All(icons, icon => Assert.Equal(0f, icon.GetComponentInChildren<Button>().transform.rotation.z, 4));
+            }
+        }
+
+        [Fact]
         public void HoverShowsTheTooltipWithItsPriceAndHighlightsAClickThatCantBeDoneSaysWhy()
         {
             var money = Resource("Money");

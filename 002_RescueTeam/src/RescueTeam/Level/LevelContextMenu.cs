@@ -247,6 +247,7 @@ namespace RescueTeam.Level
                 PrefabsCache.Instance?.FreeCachedInstance(spawnedIcon);
             }
 
+            _spawnedIcons.Clear();
             _instantiateIcons.Clear();
         }
 
@@ -340,7 +341,7 @@ namespace RescueTeam.Level
                     }
                 }
 
-                currentIcon.GetComponent<TaskIconUI>().Init(this._tooltip, this.currentTaskIcon, levelObject, allowedTasks[i], -(currentIcon.transform.rotation.z));
+                currentIcon.GetComponent<TaskIconUI>().Init(this._tooltip, this.currentTaskIcon, levelObject, allowedTasks[i], -(currentIcon.transform.eulerAngles.z));
                 _instantiateIcons.Add(currentIcon);
             }
 
@@ -352,10 +353,9 @@ namespace RescueTeam.Level
                 var rTransformIcon = icon.GetComponent<RectTransform>();
                 var rTransformImage = icon.GetComponentInChildren<RectTransform>();
 
-                // Mathf.Sin takes radians while eulerAngles gives degrees, so this is not the sine
-                // of the angle in degrees; 110 is the radial distance that is also used in the
-                // vertical check.
-                float iconRotation = Mathf.Sin(rTransformImage.eulerAngles.z) * 110F;
+                // Mathf.Sin takes radians while eulerAngles gives degrees, so the angle is converted
+                // first; 110 is the radial distance that is also used in the vertical check.
+                float iconRotation = Mathf.Sin(rTransformImage.eulerAngles.z * Mathf.Deg2Rad) * 110F;
 
                 float iconCenterX = taskParentRectTransform.anchoredPosition3D.x;
                 float iconCenterY = taskParentRectTransform.anchoredPosition3D.y;

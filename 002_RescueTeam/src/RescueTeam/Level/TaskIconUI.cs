@@ -138,8 +138,9 @@ namespace RescueTeam.Level
             _icon.sprite = setTask.IsTaskAvailable() ? task.ActiveIcon : task.DisableIcon;
             _icon.SetNativeSize();
 
-            // Sets the absolute angle around the menu; SetRotatin then rotates relative to it.
-            _button.transform.rotation = UnityEngine.Quaternion.Euler(0,0,angle);
+            // Turns the button against its icon's angle so it stands upright; SetRotatin then
+            // rotates relative to it.
+            _button.transform.localRotation = UnityEngine.Quaternion.Euler(0,0,angle);
         }
 
         public void SetRotatin(float angle)
