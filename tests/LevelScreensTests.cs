@@ -6,8 +6,10 @@ namespace RescueTeam.Tests
     using Belmera.Game.LevelObject.Components.UIElementsPositions;
     using Belmera.Game.LevelObject.Components.Work;
     using Belmera.Game.TaskManagement;
+    using Belmera.Utils.Tags;
     using RescueTeam.Common;
     using RescueTeam.Level;
+    using RescueTeam.Level.Tutorial;
     using RescueTeam.Profiles;
     using UnityEngine;
     using UnityEngine.UI;
@@ -125,6 +127,34 @@ namespace RescueTeam.Tests
             Assert.Null(UnityEngine.Object.FindObjectOfType<HighlightLevelObject>());
         }
     
+        [Fact]
+        public void WhileAnArrowTutorialShowsAnotherHoveredObjectStaysUnhighlightedAsResourcesChange()
+        {
+            var money = Resource("Money");
+            var config = Config(Stock(money, 1));
+            var arrow = Engine.Set(new LevelTutorial(), "_trigger", ResourceAtLeast(money, 2));
+            Engine.Set(Engine.Set(arrow, "_tag", new TagCollection(new[] { "house" })), "_textKey", "ClickTheHouse");
+            config.Tutorial.Add(arrow);
+            Scene(config, ModeType.Relax, true);
+            var highlight = Pooled("Highlight", typeof(HighlightLevelObject));
+            Child<SpriteRenderer>(highlight);
+            Ui<LevelObjectSelection>(("_canSelect", Picture()), ("_cantSelect", Picture()), ("_highlightGameObject", highlight),
+                ("_restrictedLevelObjects", new List<LevelObject>()), ("_restrictedTasks", new List<Task>()));
+            Site("Ruins", new Vector3(-2, 0), Task("Fix"));
+            Site("House", new Vector3(2, 0), Task("Fix"));
+            Engine.Step();
+            Level.ModifyResourceCount(money, 1);
+            Assert.Equal(arrow, TutorialController.Instance.CurrentTutorial);
+
+            PointAt(new Vector3(-2, 0));
+            Engine.Step();
+            Level.ModifyResourceCount(money, 1);
+            Assert.Empty(Taken(highlight));
+            PointAt(new Vector3(2, 0));
+            Engine.Step();
+            Assert.Equal(new Vector3(2, 0), Taken(highlight).Single().transform.position);
+        }
+
         [Fact]
         public void AQueuedTaskGetsACheckMarkThenAProgressBarWhileItsWorkRunsAllFromThePool()
         {

@@ -99,6 +99,11 @@ namespace RescueTeam.Level
                 return;
             }
 
+            if (this.CheckForRestrictedLevelObjects())
+            {
+                return;
+            }
+
             if (workWaypointComponentEvent.Target == this._currentLevelObject.GetComponent<WorkWaypointComponent>() && workWaypointComponentEvent.EventSubtype == WaypointsComponentEventType.Unblocked)
             {
                 this.UpdateHighlight();
@@ -125,9 +130,8 @@ namespace RescueTeam.Level
                 return;
             }
 
-            // Every rejection below clears _currentLevelObject, except the tutorial and
-            // restricted-object checks; after those, later resource events still refresh an
-            // existing highlight.
+            // Every rejection below clears _currentLevelObject, except the restricted-object
+            // check; resource and waypoint events check that again themselves.
             if (levelMouseEvent.EventSubtype == LevelMouseEventType.MouseOver)
             {
                 this._currentLevelObject = levelMouseEvent.Target as LevelObject.LevelObject;
@@ -139,6 +143,7 @@ namespace RescueTeam.Level
                 
                 if (TutorialController.Instance.CurrentTutorial != null && TutorialController.Instance.CurrentTutorial.TutorialType == Tutorial.LevelTutorial.TypeOftutorial.WithArrow && !TutorialController.Instance.CurrentTutorial.Tag.HasIntersection(this._currentLevelObject.TagCollection))
                 {
+                    this._currentLevelObject = null;
                     return;
                 }
 
@@ -270,9 +275,8 @@ namespace RescueTeam.Level
                 return;
             }
 
-            // The pooled instance is released, but _spawnedHighlight keeps its reference, so a
-            // later hide releases it again.
             PrefabsCache.Instance?.FreeCachedInstance(this._spawnedHighlight.GetComponent<CachablePrefab>());
+            this._spawnedHighlight = null;
 
             this._currentLevelObject = null;
         }
