@@ -2,6 +2,7 @@ namespace RescueTeam.Tests
 {
     using System.Collections.Generic;
     using System.Linq;
+    using Belmera.Common.Triggers;
     using Belmera.Game.TaskManagement;
     using Belmera.Utils.Tags;
     using RescueTeam.Level.Dialog;
@@ -23,6 +24,14 @@ namespace RescueTeam.Tests
             var comic = Engine.Set(new LevelComics(), "_level", SceneName("Level01"));
             Engine.Set(comic, "_beforeLevel", beforeLevel);
             return Engine.Set(comic, "_dialogKeys", captions.ToList());
+        }
+
+        static LevelTutorial Hint(BaseTrigger open, LevelTutorial.TypeOftutorial type, string key, params string[] tags)
+        {
+            var hint = Engine.Set(new LevelTutorial(), "_trigger", open);
+            Engine.Set(hint, "_typeOftutorial", type);
+            Engine.Set(hint, "_tag", new TagCollection(tags));
+            return Engine.Set(hint, "_textKey", key);
         }
 
         /// <summary>The level UI that LevelUIAnimation opens after the screens before the level.</summary>
@@ -168,6 +177,45 @@ namespace RescueTeam.Tests
             Click(new Vector3(-2, 0));
             Assert.Null(TutorialController.Instance.CurrentTutorial);
             Assert.False(hint.gameObject.activeInHierarchy);
+        }
+
+        [Fact]
+        public void AnArrowHintWhoseObjectIsAbsentLeavesTheNextHintFreeToOpen()
+        {
+            var money = Resource("Money");
+            var config = Config(Stock(money, 1));
+            var lost = Hint(ResourceAtLeast(money, 2), LevelTutorial.TypeOftutorial.WithArrow, "ClickTheShed", "shed");
+            var next = Hint(ResourceAtLeast(money, 3), LevelTutorial.TypeOftutorial.WithoutArrow, "WellDone");
+            config.Tutorial.AddRange(new[] { lost, next });
+            Scene(config, Profiles.ModeType.Relax, true);
+            Engine.Step();
+
+            Level.ModifyResourceCount(money, 1);
+            Assert.Null(TutorialController.Instance.CurrentTutorial);
+            Level.ModifyResourceCount(money, 1);
+            Assert.Equal(next, TutorialController.Instance.CurrentTutorial);
+        }
+
+        [Fact]
+        public void AHintStartedTwiceCompletesOnceAndOneWithOnlyACloseTriggerStopsWhenTheLevelCloses()
+        {
+            var money = Resource("Money");
+            var config = Config(Stock(money, 1));
+            var welcome = Engine.Set(Hint(null, LevelTutorial.TypeOftutorial.WithoutArrow, "Hello"), "_closeTrigger", ResourceAtLeast(money, 3));
+            var once = Hint(ResourceAtLeast(money, 2), LevelTutorial.TypeOftutorial.WithoutArrow, "WellDone");
+            config.Tutorial.AddRange(new[] { welcome, once });
+            Scene(config, Profiles.ModeType.Relax, true);
+            var completed = Heard<TutorialEvent>();
+            Engine.Step();
+            Assert.Equal(welcome, TutorialController.Instance.CurrentTutorial);
+
+            once.StartListen(); // already listening since the level began
+            Level.ModifyResourceCount(money, 1);
+            Assert.Single(completed, e => e.Target == once && e.EventSubtype == TutorialEventType.Completed);
+            Level.ModifyResourceCount(money, 1);
+            Assert.Equal(once, TutorialController.Instance.CurrentTutorial);
+            Object.Destroy(TutorialController.Instance.gameObject);
+            Engine.Step();
         }
     }
 }

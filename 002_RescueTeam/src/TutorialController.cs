@@ -62,14 +62,12 @@ public class TutorialController : SceneSingleton<TutorialController>, ArtControl
 
         _tutorialQueue = new List<LevelTutorial>();
 
-        // The profile's tutorial flag is read before the level config check, so OnDestroy sees the
-        // same value that decided whether listeners were added.
         _showTutorial = ProfileManager.Instance.GetActiveProfile<PlayerProfile>().Tutorial;
         
         var levelConfig = (RescueTeamLevelConfig) Level.Instance.LevelConfig;
 
         // Listeners are added only when the level has tutorials and the profile shows them.
-        // OnDestroy relies on the same flag to skip removing them.
+        // OnDestroy removes them only when _tutorialOnLevel was set below.
         if (levelConfig.Tutorial == null)
             return;
         
@@ -176,7 +174,7 @@ public class TutorialController : SceneSingleton<TutorialController>, ArtControl
     protected override void OnDestroy()
     {
         base.OnDestroy();
-        if(!_showTutorial)
+        if(_tutorialOnLevel == null)
             return;
 
         EventManager.Instance?.RemoveEventListener<TutorialEvent>(OnTutorialEvent);
@@ -304,6 +302,8 @@ public class TutorialController : SceneSingleton<TutorialController>, ArtControl
             if (navTargetObject == null)
             {
                 _currentTutorial = null;
+
+                _tutorialOpened = false;
 
                 return;
             }

@@ -50,9 +50,8 @@ namespace RescueTeam.Level.Tutorial
 
 		public override void StartListen()
 		{
-			// Returns early only when both handlers exist. A tutorial without a close trigger sets
-			// up again on each call and adds its listener once more.
-			if (_triggerHandler != null && _closeTriggerHandler != null)
+			// Returns early while either handler exists, so a second call adds no listener.
+			if (_triggerHandler != null || _closeTriggerHandler != null)
 			{
 				return;
 			}
@@ -85,7 +84,7 @@ namespace RescueTeam.Level.Tutorial
 				return;
 			}
 
-			_triggerHandler.Stop();
+			_triggerHandler?.Stop();
 			_closeTriggerHandler?.Stop();
 
 			_triggerHandler = null;
