@@ -125,6 +125,18 @@ namespace RescueTeam.Tests
         }
 
         [Fact]
+        public void TheWinScoreCountsEachResultUpToItsOwnValueEvenPastTheScore()
+        {
+            var board = new GameObject("Score", typeof(RectTransform));
+            var score = On<WinScore>(board, ("_scoreText", Child<Text>(board)), ("_timeText", Child<Text>(board)),
+                ("_resourcesText", Child<Text>(board)), ("_goldText", Child<Text>(board)));
+
+            score.ShowScore(3, 12, 2, 30);
+            Engine.RunSeconds(2);
+            Assert.Equal(new[] { "3", "12", "2", "30" }, board.GetComponentsInChildren<Text>().Select(t => t.text));
+        }
+
+        [Fact]
         public void ACompletedLoseConditionPausesTheLevelAndOpensTheLoseWindowWithItsText()
         {
             var fire = Resource("Fire");

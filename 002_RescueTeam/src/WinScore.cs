@@ -59,9 +59,8 @@ public class WinScore : MonoBehaviour
 
         int counter = 0;
 
-        // The loop runs until the score is reached. Time, resources and gold stop at their own
-        // values, but any of them above the score never reaches its final number.
-        while (counter <= _score)
+        // The loop runs until the largest value is reached; each text stops at its own value.
+        while (counter <= _score || counter <= _time || counter <= _resources || counter <= _gold)
         {
             yield return wait;
 
