@@ -60,6 +60,7 @@ namespace RescueTeam.Level
                 // out.
                 if(!_threeStarPlayed)
                 {
+                    _meterThreeStar.fillAmount = 0;
                     SceneSingleton<AudioManager>.Instance.PlaySound(_alarm);
                     _threeStarPlayed = true;
                 }
