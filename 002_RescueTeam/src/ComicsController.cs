@@ -247,7 +247,7 @@ public class ComicsController : SceneSingleton<ComicsController>, ArtController
         }
         else
         {
-            StartCoroutine(FadeTextToZeroAlpha(0.1F));
+            _fadeCoroutine = StartCoroutine(FadeTextToZeroAlpha(0.1F));
         }
     }
 
@@ -266,7 +266,7 @@ public class ComicsController : SceneSingleton<ComicsController>, ArtController
             
             // Zero fade time makes the first fade step subtract infinity, so the caption
             // disappears at once and then fades in.
-            StartCoroutine(FadeTextToZeroAlpha(0F));
+            _fadeCoroutine = StartCoroutine(FadeTextToZeroAlpha(0F));
         }
     }
     
