@@ -273,12 +273,9 @@ namespace RescueTeam.Level
 						}
 					}
 				}
-
-				// Prefixed once per task, so two tasks give "NeedMore: NeedMore: ..." around the
-				// second task's text.
-				total = needMore + ": " + total;
 			}
 
+			total = needMore + ": " + total;
 			return total;
 		}
 
@@ -455,6 +452,7 @@ namespace RescueTeam.Level
 			foreach (Task task in tasks)
 			{
 				var costs = task.GetCurrentCosts();
+				total += "\n" + priceKey + ": ";
 				foreach (TaskCost cost in costs)
 				{
 					if (!(cost.Resource is WorkerResource))
@@ -465,8 +463,6 @@ namespace RescueTeam.Level
 							  $"<color=#ff0000ff>{cost.ResourceCount}</color>";
 					}
 				}
-
-				total = "\n" + priceKey + ": " + total;
 			}
 
 			return total;
