@@ -97,6 +97,7 @@ namespace RescueTeam.Level
             foreach (var cost in taskCost)
             {
                 if (cost.Resource is WorkerResource) continue;
+                if (resources.Length > 0) resources += " ";
 
                 if (cost.IsAvailable())
                 {
