@@ -6,8 +6,10 @@ namespace RescueTeam.Tests
     using Belmera.Game.LevelObject.Components.UIElementsPositions;
     using Belmera.Game.LevelObject.Components.Work;
     using Belmera.Game.TaskManagement;
+    using Belmera.Utils.Tags;
     using RescueTeam.Common;
     using RescueTeam.Level;
+    using RescueTeam.Level.Tutorial;
     using RescueTeam.Profiles;
     using UnityEngine;
     using UnityEngine.UI;
@@ -63,6 +65,27 @@ namespace RescueTeam.Tests
         }
     
         [Fact]
+        public void TheMenuFanTurnsOnlyWhenAnIconWouldCrossTheCanvasEdgeAndItsButtonsStandUpright()
+        {
+            var dig = Task("Dig");
+            var burn = Task("Burn");
+            Scene(Config(), ModeType.Relax, false, dig, burn);
+            var canvas = (RectTransform)Menu.transform;
+            canvas.sizeDelta = new Vector2(250, 600);
+            Site("Camp", new Vector3(2, 0), dig, burn);
+            Engine.Step();
+
+            foreach (var (width, turn) in new[] { (250f, 0f), (190f, 90f) }) // icons at ±25 degrees reach 46 past the centre
+            {
+                canvas.sizeDelta = new Vector2(width, 600);
+                Click(new Vector3(2, 0));
+                var icons = UnityEngine.Object.FindObjectsOfType<TaskIconUI>();
+                Assert.Equal(turn, icons[0].transform.parent.eulerAngles.z, 3);
+                Assert.All(icons, icon => Assert.Equal(0f, icon.GetComponentInChildren<Button>().transform.rotation.z, 4));
+            }
+        }
+
+        [Fact]
         public void HoverShowsTheTooltipWithItsPriceAndHighlightsAClickThatCantBeDoneSaysWhy()
         {
             var money = Resource("Money");
@@ -104,6 +127,34 @@ namespace RescueTeam.Tests
             Assert.Null(UnityEngine.Object.FindObjectOfType<HighlightLevelObject>());
         }
     
+        [Fact]
+        public void WhileAnArrowTutorialShowsAnotherHoveredObjectStaysUnhighlightedAsResourcesChange()
+        {
+            var money = Resource("Money");
+            var config = Config(Stock(money, 1));
+            var arrow = Engine.Set(new LevelTutorial(), "_trigger", ResourceAtLeast(money, 2));
+            Engine.Set(Engine.Set(arrow, "_tag", new TagCollection(new[] { "house" })), "_textKey", "ClickTheHouse");
+            config.Tutorial.Add(arrow);
+            Scene(config, ModeType.Relax, true);
+            var highlight = Pooled("Highlight", typeof(HighlightLevelObject));
+            Child<SpriteRenderer>(highlight);
+            Ui<LevelObjectSelection>(("_canSelect", Picture()), ("_cantSelect", Picture()), ("_highlightGameObject", highlight),
+                ("_restrictedLevelObjects", new List<LevelObject>()), ("_restrictedTasks", new List<Task>()));
+            Site("Ruins", new Vector3(-2, 0), Task("Fix"));
+            Site("House", new Vector3(2, 0), Task("Fix"));
+            Engine.Step();
+            Level.ModifyResourceCount(money, 1);
+            Assert.Equal(arrow, TutorialController.Instance.CurrentTutorial);
+
+            PointAt(new Vector3(-2, 0));
+            Engine.Step();
+            Level.ModifyResourceCount(money, 1);
+            Assert.Empty(Taken(highlight));
+            PointAt(new Vector3(2, 0));
+            Engine.Step();
+            Assert.Equal(new Vector3(2, 0), Taken(highlight).Single().transform.position);
+        }
+
         [Fact]
         public void AQueuedTaskGetsACheckMarkThenAProgressBarWhileItsWorkRunsAllFromThePool()
         {

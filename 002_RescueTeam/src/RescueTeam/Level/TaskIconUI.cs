@@ -97,6 +97,7 @@ namespace RescueTeam.Level
             foreach (var cost in taskCost)
             {
                 if (cost.Resource is WorkerResource) continue;
+                if (resources.Length > 0) resources += " ";
 
                 if (cost.IsAvailable())
                 {
@@ -138,8 +139,9 @@ namespace RescueTeam.Level
             _icon.sprite = setTask.IsTaskAvailable() ? task.ActiveIcon : task.DisableIcon;
             _icon.SetNativeSize();
 
-            // Sets the absolute angle around the menu; SetRotatin then rotates relative to it.
-            _button.transform.rotation = UnityEngine.Quaternion.Euler(0,0,angle);
+            // Turns the button against its icon's angle so it stands upright; SetRotatin then
+            // rotates relative to it.
+            _button.transform.localRotation = UnityEngine.Quaternion.Euler(0,0,angle);
         }
 
         public void SetRotatin(float angle)
