@@ -129,8 +129,10 @@ namespace RescueTeam.Tests
             var level = Level(config);
             EventManager.Instance.AddEventListener<LevelEvent>(e => events.Add(e.EventSubtype));
             var burn = Transition(ResourceAtLeast(fire, 1), "Burned");
-            Place(Prefab("House", new[] { "house" }, State("Idle", burn), State("Burned")));
             Place(Prefab("Barn", new[] { "barn" }, State("Idle", burn), State("Burned")), new Vector3(3, 0));
+            Engine.Run(2);
+            // The house comes after the level has started, so its triggers have no fixed target.
+            Place(Prefab("House", new[] { "house" }, State("Idle", burn), State("Burned")));
             Engine.Run(2);
             Assert.False(entered.IsComplete || holds.IsComplete || left.IsComplete || gone.IsComplete);
 

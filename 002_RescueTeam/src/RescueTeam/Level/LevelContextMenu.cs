@@ -309,7 +309,7 @@ namespace RescueTeam.Level
 
                 // Icons alternate sides, and the offset grows by 50 after each even index. With an
                 // odd count of 3 the angles are 0, -50 and +50. With an even count of 4 they are
-                // 25, -25, 75 and -25, centred on a 25 degree base.
+                // 25, -25, 75 and -75, centred on a 25 degree base.
                 int idx = (i % 2 == 0) ? +1 : -1;
 
                 if (allowedTasks.Count % 2 == 0)
