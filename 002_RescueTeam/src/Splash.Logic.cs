@@ -83,6 +83,7 @@ public class Splash : MonoBehaviour
             var tmp = localFile.texture;
 
             splash.Image = Sprite.Create(tmp as Texture2D, new Rect(0, 0, tmp.width, tmp.height), Vector2.zero);
+            localFile.Dispose();
         }
 
         Coroutine = StartCoroutine(ShowNextSplash());

@@ -38,6 +38,11 @@ namespace UnityEngine
 
         public override bool keepWaiting => false;
 
+        /// <summary>The stand-in holds no native request, so there is nothing to free.</summary>
+        public void Dispose()
+        {
+        }
+
         /// <summary>A new texture of the image's size on each read; 8x8 when the data is not a PNG or JPEG, as Unity's "?" image.</summary>
         public Texture2D texture
         {
