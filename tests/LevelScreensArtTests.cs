@@ -2,9 +2,7 @@ namespace RescueTeam.Tests
 {
     using System.Collections.Generic;
     using System.Linq;
-    using Belmera.Common.Triggers;
     using Belmera.Game.TaskManagement;
-    using Belmera.Utils.Tags;
     using RescueTeam.Level.Dialog;
     using RescueTeam.Level.Tutorial;
     using RescueTeam.UI;
@@ -24,14 +22,6 @@ namespace RescueTeam.Tests
             var comic = Engine.Set(new LevelComics(), "_level", SceneName("Level01"));
             Engine.Set(comic, "_beforeLevel", beforeLevel);
             return Engine.Set(comic, "_dialogKeys", captions.ToList());
-        }
-
-        static LevelTutorial Hint(BaseTrigger open, LevelTutorial.TypeOftutorial type, string key, params string[] tags)
-        {
-            var hint = Engine.Set(new LevelTutorial(), "_trigger", open);
-            Engine.Set(hint, "_typeOftutorial", type);
-            Engine.Set(hint, "_tag", new TagCollection(tags));
-            return Engine.Set(hint, "_textKey", key);
         }
 
         /// <summary>The level UI that LevelUIAnimation opens after the screens before the level.</summary>
@@ -147,15 +137,9 @@ namespace RescueTeam.Tests
             var money = Resource("Money");
             var fix = Task("Fix", Cost(money, 1));
             var config = Config(Stock(money, 1));
-            var arrow = Engine.Set(new LevelTutorial(), "_trigger", ResourceAtLeast(money, 2));
             var onHouse = Trigger<TaskTrigger>(TaskManagerEventType.TaskQueued, 1, "house");
-            Engine.Set(arrow, "_closeTrigger", onHouse);
-            Engine.Set(arrow, "_tag", new TagCollection(new[] { "house" }));
-            Engine.Set(arrow, "_textKey", "ClickTheHouse");
-            var note = Engine.Set(new LevelTutorial(), "_trigger", onHouse);
-            Engine.Set(note, "_typeOftutorial", LevelTutorial.TypeOftutorial.WithoutArrow);
-            Engine.Set(note, "_tag", new TagCollection());
-            Engine.Set(note, "_textKey", "WellDone");
+            var arrow = Engine.Set(Hint(ResourceAtLeast(money, 2), LevelTutorial.TypeOftutorial.WithArrow, "ClickTheHouse", "house"), "_closeTrigger", onHouse);
+            var note = Hint(onHouse, LevelTutorial.TypeOftutorial.WithoutArrow, "WellDone");
             config.Tutorial.AddRange(new[] { arrow, note });
             Scene(config, Profiles.ModeType.Relax, true);
             Site("Ruins", new Vector3(-2, 0), fix);

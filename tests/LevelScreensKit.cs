@@ -5,6 +5,7 @@ namespace RescueTeam.Tests
     using System.Linq;
     using Belmera.Common.Audio;
     using Belmera.Common.SceneManagement;
+    using Belmera.Common.Triggers;
     using Belmera.Game.LevelObject.Components.Tooltip;
     using Belmera.Game.LevelObject.Components.UIElementsPositions;
     using Belmera.Game.LevelObject.Components.Work;
@@ -13,9 +14,11 @@ namespace RescueTeam.Tests
     using Belmera.Game.Resources;
     using Belmera.Game.TaskManagement;
     using Belmera.Utils.Cache;
+    using Belmera.Utils.Tags;
     using RescueTeam.Level;
     using RescueTeam.Level.Dialog;
     using RescueTeam.Level.GlobalMap;
+    using RescueTeam.Level.Tutorial;
     using RescueTeam.Level.Win;
     using RescueTeam.Profiles;
     using RescueTeam.UI;
@@ -121,6 +124,15 @@ namespace RescueTeam.Tests
         /// <summary>Where the object's icons go in a level-object state.</summary>
         protected static UIElementsPositionsComponentState Marks(string state, params UIElementPosition[] marks) =>
             Engine.Set(ComponentState<UIElementsPositionsComponentState>(UIElementsPositionsComponentStateType.Basic, state), "_elementsPositions", marks.ToList());
+
+        /// <summary>A level tutorial that opens on the trigger, with its text key and the tags of the objects it points at.</summary>
+        protected static LevelTutorial Hint(BaseTrigger open, LevelTutorial.TypeOftutorial type, string key, params string[] tags)
+        {
+            var hint = Engine.Set(new LevelTutorial(), "_trigger", open);
+            Engine.Set(hint, "_typeOftutorial", type);
+            Engine.Set(hint, "_tag", new TagCollection(tags));
+            return Engine.Set(hint, "_textKey", key);
+        }
 
         /// <summary>Leaves the map for the level at index of the map's story line, as the map's marker does.</summary>
         protected static void FromMap(int index, string map = "MapGlobalScene")

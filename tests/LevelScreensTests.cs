@@ -6,7 +6,6 @@ namespace RescueTeam.Tests
     using Belmera.Game.LevelObject.Components.UIElementsPositions;
     using Belmera.Game.LevelObject.Components.Work;
     using Belmera.Game.TaskManagement;
-    using Belmera.Utils.Tags;
     using RescueTeam.Common;
     using RescueTeam.Level;
     using RescueTeam.Level.Tutorial;
@@ -132,8 +131,7 @@ namespace RescueTeam.Tests
         {
             var money = Resource("Money");
             var config = Config(Stock(money, 1));
-            var arrow = Engine.Set(new LevelTutorial(), "_trigger", ResourceAtLeast(money, 2));
-            Engine.Set(Engine.Set(arrow, "_tag", new TagCollection(new[] { "house" })), "_textKey", "ClickTheHouse");
+            var arrow = Hint(ResourceAtLeast(money, 2), LevelTutorial.TypeOftutorial.WithArrow, "ClickTheHouse", "house");
             config.Tutorial.Add(arrow);
             Scene(config, ModeType.Relax, true);
             var highlight = Pooled("Highlight", typeof(HighlightLevelObject));
