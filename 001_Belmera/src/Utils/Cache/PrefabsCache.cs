@@ -147,13 +147,13 @@ namespace Belmera.Utils.Cache
         return;
       }
 
-      CachedObject newChacheObject = new CachedObject
+      CachedObject newCachedObject = new CachedObject
       {
         IsFree = true,
         CachedInstance = cachablePrefab
       };
 
-      cachedInstances.Add(newChacheObject);
+      cachedInstances.Add(newCachedObject);
     }
 
     void CacheInstancePrefab(CachablePrefab cachablePrefab, int priority)
@@ -164,13 +164,13 @@ namespace Belmera.Utils.Cache
         return;
       }
       
-      QueuedObject cacheObject = new QueuedObject
+      QueuedObject queuedObject = new QueuedObject
       {
         Priority = priority,
         Prefab = cachablePrefab
       };
 
-      _cacheQueue.Add(cacheObject);
+      _cacheQueue.Add(queuedObject);
       _resortQueue = true;
     }
 
@@ -192,10 +192,10 @@ namespace Belmera.Utils.Cache
         if (_cacheQueue.Count > 0)
         {
           // Takes the last entry, which after sorting has the lowest Priority.
-          QueuedObject cacheObject = _cacheQueue.Last();
-          CreateInstance(cacheObject.Prefab);
+          QueuedObject queuedObject = _cacheQueue.Last();
+          CreateInstance(queuedObject.Prefab);
 
-          _cacheQueue.Remove(cacheObject);
+          _cacheQueue.Remove(queuedObject);
           // WaitForSeconds uses scaled time, so with Time.timeScale at 0 the queue stops
           // advancing.
           yield return new WaitForSeconds(1);
