@@ -80,8 +80,8 @@ namespace Belmera.Common.Profiles
       {
         // Writes to ApplicationData/_storePath/player.dat. FileMode.Create truncates any existing
         // file.
-        var storePath = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), _storePath), "player.dat");
-        Stream stream = File.Open(storePath, FileMode.Create);
+        var filePath = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), _storePath), "player.dat");
+        Stream stream = File.Open(filePath, FileMode.Create);
         try
         {
           var bFormatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter
