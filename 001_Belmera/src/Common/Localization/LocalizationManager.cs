@@ -86,12 +86,12 @@ namespace Belmera.Common.Localization
                 return null;
             }
 
-            var locales = File.ReadAllLines(localePath);
+            var localeLines = File.ReadAllLines(localePath);
 
             var duplicates = "";
             var stringsDictionary = new Dictionary<string, string>();
 
-            foreach (var localeString in locales)
+            foreach (var localeString in localeLines)
             {
                 // Each line is "key;value". Only the first two fields are used, so a value cannot
                 // itself contain ';'.
