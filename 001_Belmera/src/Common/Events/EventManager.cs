@@ -36,7 +36,7 @@ namespace Belmera.Common.Events
 
             // Wraps the typed listener so it can sit in a shared Action<BaseEvent> chain. The
             // wrapper is keyed by the original delegate so that removal can find it.
-            _actions[eventDelegate] = y => eventDelegate(y as T);
+            _actions[eventDelegate] = baseEvent => eventDelegate(baseEvent as T);
             _delegates[type] += _actions[eventDelegate];
         }
 
