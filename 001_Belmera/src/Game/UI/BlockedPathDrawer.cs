@@ -64,14 +64,14 @@ namespace Belmera.Game.UI
             {
                 return;
             }
-            WorkWaypointComponent component = levelObject.GetComponent<WorkWaypointComponent>();
+            WorkWaypointComponent workWaypointComponent = levelObject.GetComponent<WorkWaypointComponent>();
             // Only blocked targets get a path; a missing visibility component counts as visible.
-            if (component == null || !component.Blocked)
+            if (workWaypointComponent == null || !workWaypointComponent.Blocked)
             {
                 return;
             }
-            VisibilityComponent component2 = levelObject.GetComponent<VisibilityComponent>();
-            if (component2 != null && !component2.Visible)
+            VisibilityComponent visibilityComponent = levelObject.GetComponent<VisibilityComponent>();
+            if (visibilityComponent != null && !visibilityComponent.Visible)
             {
                 return;
             }
@@ -101,7 +101,7 @@ namespace Belmera.Game.UI
             // last one tried, so it is only meaningful when start is non-null.
             foreach (WorkWaypoint workWaypoint in waypoints)
             {
-                start = (SceneSingleton<Road.Road>.Instance.GetWaypointContainingTags(workWaypoint, workWaypointComponent.PossibleWayTags, workWaypointComponent.BaseTags, true) as IWaypoint);
+                start = SceneSingleton<Road.Road>.Instance.GetWaypointContainingTags(workWaypoint, workWaypointComponent.PossibleWayTags, workWaypointComponent.BaseTags, true);
                 waypointEnd = workWaypoint;
                 if (start != null)
                 {
@@ -166,10 +166,10 @@ namespace Belmera.Game.UI
                 yield return wait;
             }
             yield return wait;
-            GameObject cachedInstanceForPrefab = SceneSingleton<PrefabsCache>.Instance.GetCachedInstanceForPrefab(this._crossIconCachable, null);
-            cachedInstanceForPrefab.transform.SetParent(base.transform, false);
-            cachedInstanceForPrefab.transform.position = waypointEnd.Position;
-            this._points.Add(cachedInstanceForPrefab.GetComponent<CachablePrefab>());
+            GameObject crossIcon = SceneSingleton<PrefabsCache>.Instance.GetCachedInstanceForPrefab(this._crossIconCachable, null);
+            crossIcon.transform.SetParent(base.transform, false);
+            crossIcon.transform.position = waypointEnd.Position;
+            this._points.Add(crossIcon.GetComponent<CachablePrefab>());
             yield return new WaitForSeconds(0.5f);
             // Replaces the handle with the hide coroutine, so a later click stops the hiding
             // instead of this finished coroutine.
