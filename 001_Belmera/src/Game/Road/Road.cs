@@ -298,34 +298,34 @@ namespace Belmera.Game.Road
 
 		public IWaypoint GetNearestWaypoint(Vector3 fromPosition, IReadOnlyCollection<string> withTags = null)
 		{
-			var minSqrt = float.MaxValue;
+			var minDistance = float.MaxValue;
 			IWaypoint result = null;
 			foreach (var p in _waypoints)
 			{
 				// The distance check runs before the tag filter only to skip work. The result is
 				// still the nearest point with a matching tag.
 				var distance = Vector3.Distance(fromPosition, p.Position);
-				if (!(distance < minSqrt))
+				if (!(distance < minDistance))
 					continue;
 				if (withTags != null && !p.Tags.HasIntersection(withTags))
 					continue;
-				minSqrt = distance;
+				minDistance = distance;
 				result = p;
 			}
 
 			return result;
 		}
 
-		public IWaypoint GetRandomWaypoint(IWaypoint startPosition, IReadOnlyCollection<string> withTags)
+		public IWaypoint GetRandomWaypoint(IWaypoint startPoint, IReadOnlyCollection<string> withTags)
 		{
-			if (startPosition == null)
+			if (startPoint == null)
 				return null;
 			IWaypoint result = null;
 			// Keeps drawing until the pick is reachable and not a blocker. It is null when no such
 			// waypoint exists.
-			if (!_waypoints.Any(p => p.ReplaceConnections && !p.Blocker && HasPath(startPosition, p, withTags)))
+			if (!_waypoints.Any(p => p.ReplaceConnections && !p.Blocker && HasPath(startPoint, p, withTags)))
 				return null;
-			while (result == null || (!result.ReplaceConnections || result.Blocker || !HasPath(startPosition, result, withTags)))
+			while (result == null || (!result.ReplaceConnections || result.Blocker || !HasPath(startPoint, result, withTags)))
 				result = _waypoints.ElementAt(Random.Range(0, _waypoints.Count));
 			return result;
 		}
@@ -334,9 +334,9 @@ namespace Belmera.Game.Road
 		/// Returns the nearest non-blocker carrying a target tag, measured by path distance. It is
 		/// null when none can be reached.
 		/// </summary>
-		public IWaypoint GetWaypointContainingTags(IWaypoint startPosition, IReadOnlyCollection<string> restrictWayTo, IReadOnlyCollection<string> targetPointTags, bool allowBlocked = false)
+		public IWaypoint GetWaypointContainingTags(IWaypoint startPoint, IReadOnlyCollection<string> restrictWayTo, IReadOnlyCollection<string> targetPointTags, bool allowBlocked = false)
 		{
-			if (startPosition == null)
+			if (startPoint == null)
 				return null;
 			var distance = float.MaxValue;
 			IWaypoint result = null;
@@ -346,7 +346,7 @@ namespace Belmera.Game.Road
 			{
 				if (p.Blocker || !p.Tags.HasIntersection(targetPointTags))
 					continue;
-				var potentialDistance = GetDistanceAndFillPath(startPosition, p, restrictWayTo, ref path, allowBlocked);
+				var potentialDistance = GetDistanceAndFillPath(startPoint, p, restrictWayTo, ref path, allowBlocked);
 				if (potentialDistance >= distance)
 					continue;
 				distance = potentialDistance;
@@ -419,17 +419,17 @@ namespace Belmera.Game.Road
 				//Поточна точка обрахована, тому переходимо на іншу
 				_dijkstraVisitedPoints.Add(currentPoint);
 				currentPoint = null;
-				foreach (var dd in _dijkstraDistances.Keys)
+				foreach (var point in _dijkstraDistances.Keys)
 				{
-					if (_dijkstraVisitedPoints.Contains(dd))
+					if (_dijkstraVisitedPoints.Contains(point))
 						continue;
 
 					//Обрріваємо алгоритм, якщо вже знайшли відстань до ціливої точки і знайдені точки від неї мають більшу відстань
-					if (_dijkstraDistances.ContainsKey(endPoint) && _dijkstraDistances[dd] > _dijkstraDistances[endPoint])
+					if (_dijkstraDistances.ContainsKey(endPoint) && _dijkstraDistances[point] > _dijkstraDistances[endPoint])
 						continue;
 
-					if (currentPoint == null || _dijkstraDistances[dd] < _dijkstraDistances[currentPoint])
-						currentPoint = dd;
+					if (currentPoint == null || _dijkstraDistances[point] < _dijkstraDistances[currentPoint])
+						currentPoint = point;
 				}
 			}
 
@@ -501,13 +501,13 @@ namespace Belmera.Game.Road
 
 			_debugMenuRect = GUILayout.Window(1001, _debugMenuRect, DrawDebugMenu, "Road debug");
 
-			var style1 = new GUIStyle
+			var textStyle = new GUIStyle
 			{
 				fontStyle = FontStyle.Bold,
 				fontSize = 18,
 				normal = {textColor = Color.red}
 			};
-			var style2 = new GUIStyle
+			var outlineStyle = new GUIStyle
 			{
 				fontStyle = FontStyle.Bold,
 				fontSize = 18,
@@ -517,7 +517,7 @@ namespace Belmera.Game.Road
 			foreach (var p in _dijkstraDistances.Keys)
 			{
 				var guiPoint = Camera.main.WorldToScreenPoint(p.Position);
-				GUIExtend.LabelOutlined(new Rect(guiPoint.x, Screen.height - guiPoint.y, 100, 100), _dijkstraDistances[p].ToString(), style1, style2);
+				GUIExtend.LabelOutlined(new Rect(guiPoint.x, Screen.height - guiPoint.y, 100, 100), _dijkstraDistances[p].ToString(), textStyle, outlineStyle);
 			}
 		}
 
