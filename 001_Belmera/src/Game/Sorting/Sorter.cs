@@ -80,9 +80,9 @@ namespace Belmera.Game.Sorting
 				// Inactive parts are still taken out of the list but use up no sorting orders.
 				if (farPart.isActiveAndEnabled)
 				{
-					foreach (var part in farPart.AffectedRenderers)
+					foreach (var renderer in farPart.AffectedRenderers)
 					{
-						part.sortingOrder = sortingOrder;
+						renderer.sortingOrder = sortingOrder;
 						sortingOrder++;
 					}
 				}
