@@ -263,11 +263,11 @@ namespace Belmera.Game.TaskManagement
         /// <summary>
         /// Matches the exact resource reference, unlike CanActAS used when assigning workers.
         /// </summary>
-        public bool HasFreeWorkers(WorkerResource WorkerResource)
+        public bool HasFreeWorkers(WorkerResource workerResource)
         {
             foreach (var worker in _taskWorkers)
             {
-                if (worker.WorkerResource == WorkerResource && worker.IsFree())
+                if (worker.WorkerResource == workerResource && worker.IsFree())
                 {
                     return true;
                 }
