@@ -56,7 +56,7 @@ namespace Belmera.Game.LevelObject
                 if (((LevelObjectStateConditionTrigger)Trigger).OnExitFromThatStates)
                 {
                     _levelObjectsWaitingForExit.Add(SceneSingleton<Game.Level.Level>.Instance.GetLevelObjectByTags(
-                        ((LevelObjectStateConditionTrigger)Trigger).TatgerTags));
+                        ((LevelObjectStateConditionTrigger)Trigger).TargetTags));
 
                     return;
                 }

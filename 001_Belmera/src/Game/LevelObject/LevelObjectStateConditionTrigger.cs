@@ -41,7 +41,7 @@ namespace Belmera.Game.LevelObject
                        && _targetLevelObjectState.Contains(GetEventLevelObject(triggerEvent).CurrentStateName);
             }
 
-            var target = SceneSingleton<Game.Level.Level>.Instance.GetLevelObjectByTags(TatgerTags);
+            var target = SceneSingleton<Game.Level.Level>.Instance.GetLevelObjectByTags(TargetTags);
 
             return target != null
                    && _targetLevelObjectState.Contains(target.CurrentStateName);

@@ -33,7 +33,7 @@ namespace Belmera.Game.LevelObject
                 NeededCount,
                 EventType,
                 this,
-                SceneSingleton<Game.Level.Level>.Instance?.GetLevelObjectByTags(TatgerTags)
+                SceneSingleton<Game.Level.Level>.Instance?.GetLevelObjectByTags(TargetTags)
             );
         }
 

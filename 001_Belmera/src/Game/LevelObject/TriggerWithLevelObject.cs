@@ -20,7 +20,7 @@ namespace Belmera.Game.LevelObject
 
         protected abstract LevelObject GetEventLevelObject(TEvent triggerEvent);
 
-        public TagCollection TatgerTags => _targetTags;
+        public TagCollection TargetTags => _targetTags;
 
         public TriggerWithLevelObjectType TargetType => _targetType;
 
