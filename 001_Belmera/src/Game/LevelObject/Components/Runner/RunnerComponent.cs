@@ -300,39 +300,39 @@ namespace Belmera.Game.LevelObject.Components.Runner
                     // waypoint first.
                     global::Belmera.Utils.Singleton.SceneSingleton<global::Belmera.Game.Road.Road>.Instance.GetDistanceAndFillPath(Waypoint, TargetWaypoint, CurrentState.AvailableTags,
                         ref _runnerWay, CurrentState.RunToBlocker);
-                    var firstBlocker = true;
-                    IWaypoint nextWaypoint = null;
-                    var nextNextWaypoint = _runnerWay.Pop();
+                    var nextWaypointInReach = true;
+                    IWaypoint waypointAfterNext = null;
+                    var nextWaypoint = _runnerWay.Pop();
                     var currentBlockerReached = false;
                     var distance = 0f;
                     // A single bar, not double: both sides are always evaluated. The loop keeps
                     // popping while the waypoint is already visited or still within reach.
-                    while (_runnerWay.Count > 0 && _lastVisitedPoints.Contains(nextNextWaypoint) | firstBlocker)
+                    while (_runnerWay.Count > 0 && _lastVisitedPoints.Contains(nextWaypoint) | nextWaypointInReach)
                     {
-                        nextNextWaypoint = _runnerWay.Pop();
+                        nextWaypoint = _runnerWay.Pop();
                         if (_runnerWay.Count > 0)
                         {
-                            nextWaypoint = _runnerWay.Peek();
+                            waypointAfterNext = _runnerWay.Peek();
                         }
-                        distance = Vector3.Distance(Waypoint.Position, nextNextWaypoint.Position);
+                        distance = Vector3.Distance(Waypoint.Position, nextWaypoint.Position);
                         // Within reach means the centre distance is under the sum of both
                         // tolerance radii. With radii 0.5 and 0.5, a distance of 0.9 counts as
                         // reached.
-                        firstBlocker = distance < Waypoint.ToleranceRadius + nextNextWaypoint.ToleranceRadius;
+                        nextWaypointInReach = distance < Waypoint.ToleranceRadius + nextWaypoint.ToleranceRadius;
                         // Each waypoint raises WaypointReached only once per run, because it is
                         // recorded in the visited set.
-                        if (!_lastVisitedPoints.Contains(nextNextWaypoint) & firstBlocker)
+                        if (!_lastVisitedPoints.Contains(nextWaypoint) & nextWaypointInReach)
                         {
-                            _lastVisitedPoints.Add(nextNextWaypoint);
-                            LastReachedWaypoint = nextNextWaypoint;
+                            _lastVisitedPoints.Add(nextWaypoint);
+                            LastReachedWaypoint = nextWaypoint;
                             SceneSingleton<EventManager>.Instance.DispatchEvent(new RunnerComponentEvent(RunnerComponentEventType.WaypointReached, this));
                         }
 
                         // A reached blocker ends this step without moving. The runner waits there
                         // and the path is rebuilt on the next step.
-                        if (nextNextWaypoint.Blocker)
+                        if (nextWaypoint.Blocker)
                         {
-                            if (firstBlocker)
+                            if (nextWaypointInReach)
                             {
                                 currentBlockerReached = true;
                                 break;
@@ -344,7 +344,7 @@ namespace Belmera.Game.LevelObject.Components.Runner
                     {
                         // The run completes only when the path is used up and its last waypoint is
                         // within reach.
-                        if (_runnerWay.Count == 0 & firstBlocker)
+                        if (_runnerWay.Count == 0 & nextWaypointInReach)
                         {
                             RunComplete();
                         }
@@ -353,21 +353,21 @@ namespace Belmera.Game.LevelObject.Components.Runner
                             // A time scale above 1 speeds up the step on top of the scaled wait.
                             // Below 1 only the wait slows it. A waypoint whose tags match no speed
                             // entry gives speed 0, so the runner does not move.
-                            var speedstep = CurrentState.GetSpeedForTags(nextNextWaypoint.Tags) * UpdateRate *
+                            var speedstep = CurrentState.GetSpeedForTags(nextWaypoint.Tags) * UpdateRate *
                                             (Time.timeScale > 1.0f ? Time.timeScale : 1f) * _resultSpeedBonus;
                             // Subtracting RelativePosition turns the runner waypoint's position
                             // back into the object's transform position.
-                            var movePoint = Vector3.MoveTowards(Waypoint.Position, nextNextWaypoint.Position, speedstep) - Waypoint.RelativePosition;
+                            var movePoint = Vector3.MoveTowards(Waypoint.Position, nextWaypoint.Position, speedstep) - Waypoint.RelativePosition;
                             if (animator != null)
                             {
-                                var targetRotationPoint = nextNextWaypoint.Position - Waypoint.Position;
+                                var targetRotationPoint = nextWaypoint.Position - Waypoint.Position;
                                 // Near the next waypoint, the facing blends toward the one after
-                                // it. Within one extra tolerance radius, value goes from 0 up to
+                                // it. Within one extra tolerance radius, turnBlend goes from 0 up to
                                 // 1.
-                                if (nextWaypoint != null && distance < Waypoint.ToleranceRadius * 2f + nextNextWaypoint.ToleranceRadius)
+                                if (waypointAfterNext != null && distance < Waypoint.ToleranceRadius * 2f + nextWaypoint.ToleranceRadius)
                                 {
-                                    var value = ((Waypoint.ToleranceRadius * 2f + nextNextWaypoint.ToleranceRadius - distance) / (Waypoint.ToleranceRadius * 1f));
-                                    targetRotationPoint = Vector3.Lerp(nextNextWaypoint.Position, nextWaypoint.Position, value) - Waypoint.Position;
+                                    var turnBlend = ((Waypoint.ToleranceRadius * 2f + nextWaypoint.ToleranceRadius - distance) / (Waypoint.ToleranceRadius * 1f));
+                                    targetRotationPoint = Vector3.Lerp(nextWaypoint.Position, waypointAfterNext.Position, turnBlend) - Waypoint.Position;
                                 }
                                 // Eases the facing 20% toward its target on each step to smooth
                                 // turns.
@@ -384,7 +384,7 @@ namespace Belmera.Game.LevelObject.Components.Runner
 
                                 foreach (var animatorParameterForTag in _animatorParametersForTags)
                                 {
-                                    if (nextNextWaypoint.Tags.HasIntersection(animatorParameterForTag.Yield()))
+                                    if (nextWaypoint.Tags.HasIntersection(animatorParameterForTag.Yield()))
                                     {
                                         // On the first step onto a tag, while the last reached
                                         // waypoint lacks it, the parameter stays 0 until a
