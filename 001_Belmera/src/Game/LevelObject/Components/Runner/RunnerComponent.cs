@@ -158,7 +158,7 @@ namespace Belmera.Game.LevelObject.Components.Runner
                 case RunnerStateType.TaggedWaypoint:
                     // A null result raises TargetWaypointNotFound instead of StartRunning. The
                     // running loop then stays idle with a zero move vector.
-                    TargetWaypoint = global::Belmera.Utils.Singleton.SceneSingleton<global::Belmera.Game.Road.Road>.Instance.GetWaypointContainingTags(Waypoint,
+                    TargetWaypoint = SceneSingleton<Road.Road>.Instance.GetWaypointContainingTags(Waypoint,
                         CurrentState.AvailableTags, CurrentState.TargetWaypointTags, CurrentState.RunToBlocker);
                     SceneSingleton<EventManager>.Instance.DispatchEvent(TargetWaypoint != null
                         ? new RunnerComponentEvent(RunnerComponentEventType.StartRunning, this)
@@ -170,7 +170,7 @@ namespace Belmera.Game.LevelObject.Components.Runner
                     SceneSingleton<EventManager>.Instance.DispatchEvent(new RunnerComponentEvent(RunnerComponentEventType.StartRunning, this));
                     break;
                 case RunnerStateType.Random:
-                    TargetWaypoint = global::Belmera.Utils.Singleton.SceneSingleton<global::Belmera.Game.Road.Road>.Instance.GetRandomWaypoint(Waypoint,
+                    TargetWaypoint = SceneSingleton<Road.Road>.Instance.GetRandomWaypoint(Waypoint,
                         CurrentState.AvailableTags);
                     SceneSingleton<EventManager>.Instance.DispatchEvent(new RunnerComponentEvent(RunnerComponentEventType.StartRunning, this));
                     break;
@@ -182,7 +182,7 @@ namespace Belmera.Game.LevelObject.Components.Runner
             }
         }
 
-        private void OnBonusEvent(global::Belmera.Game.Bonuses.BonusEvent bonusEvent)
+        private void OnBonusEvent(Bonuses.BonusEvent bonusEvent)
         {
             // Any bonus change recomputes the whole product rather than applying a delta, so
             // adding or removing a bonus stays consistent.
@@ -202,11 +202,11 @@ namespace Belmera.Game.LevelObject.Components.Runner
             // The modifiers multiply together: 1.5 and 0.8 give 1.2. With no level or no matching
             // bonus the result is 1.
             _resultSpeedBonus = 1.0f;
-            if (SceneSingleton<global::Belmera.Game.Level.Level>.Instance == null)
+            if (SceneSingleton<Level.Level>.Instance == null)
             {
                 return;
             }
-            foreach (var runnerSpeedBonus in  SceneSingleton<global::Belmera.Game.Level.Level>.Instance.GetBonuses<RunnerSpeedBonus>())
+            foreach (var runnerSpeedBonus in  SceneSingleton<Level.Level>.Instance.GetBonuses<RunnerSpeedBonus>())
             {
                 if (runnerSpeedBonus.IsLevelObjectAffected(LevelObject))
                 {
@@ -238,7 +238,7 @@ namespace Belmera.Game.LevelObject.Components.Runner
             LevelObject.GetComponent<Animator>().SetFloat(AnimatorStringsHashesCache.GetStringHash(_animatorBackpackParameter), 0f);
             foreach (var resourceValue in _backpack)
             {
-                SceneSingleton<global::Belmera.Game.Level.Level>.Instance.ModifyResourceCount(resourceValue);
+                SceneSingleton<Level.Level>.Instance.ModifyResourceCount(resourceValue);
             }
             // Listeners get the backpack list itself, then it is cleared right after. Anyone
             // keeping the reference sees it empty.
@@ -291,14 +291,14 @@ namespace Belmera.Game.LevelObject.Components.Runner
                 }
                 else
                 {
-                    if (_repeatedSearchTargetWaypoint && !global::Belmera.Utils.Singleton.SceneSingleton<global::Belmera.Game.Road.Road>.Instance.CheckRoadContainsWaypoint(TargetWaypoint))
+                    if (_repeatedSearchTargetWaypoint && !SceneSingleton<Road.Road>.Instance.CheckRoadContainsWaypoint(TargetWaypoint))
                     {
-                        TargetWaypoint = global::Belmera.Utils.Singleton.SceneSingleton<global::Belmera.Game.Road.Road>.Instance.GetWaypointContainingTags(Waypoint,
+                        TargetWaypoint = SceneSingleton<Road.Road>.Instance.GetWaypointContainingTags(Waypoint,
                             CurrentState.AvailableTags, CurrentState.TargetWaypointTags, CurrentState.RunToBlocker);
                     }
                     // Refills _runnerWay with the path to the target. Pop gives the nearest
                     // waypoint first.
-                    global::Belmera.Utils.Singleton.SceneSingleton<global::Belmera.Game.Road.Road>.Instance.GetDistanceAndFillPath(Waypoint, TargetWaypoint, CurrentState.AvailableTags,
+                    SceneSingleton<Road.Road>.Instance.GetDistanceAndFillPath(Waypoint, TargetWaypoint, CurrentState.AvailableTags,
                         ref _runnerWay, CurrentState.RunToBlocker);
                     var nextWaypointInReach = true;
                     IWaypoint waypointAfterNext = null;

@@ -163,7 +163,7 @@ namespace Belmera.Game.LevelObject.Components.Transport
                         passengerComponent.transform.position = transform.rotation * CurrentState.LandingPoint + transform.position;
                         break;
                     case PassengerExitPointType.RoadPointWithTag:
-                        passengerComponent.transform.position = SceneSingleton<global::Belmera.Game.Road.Road>.Instance.GetNearestWaypoint(passengerComponent.transform.position, passengerComponent.DropPointTags).Position;
+                        passengerComponent.transform.position = SceneSingleton<Road.Road>.Instance.GetNearestWaypoint(passengerComponent.transform.position, passengerComponent.DropPointTags).Position;
                         break;
                     case PassengerExitPointType.WithoutChange:
                         break;
