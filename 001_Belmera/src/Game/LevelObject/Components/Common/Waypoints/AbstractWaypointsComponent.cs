@@ -29,7 +29,7 @@ namespace Belmera.Game.LevelObject.Components.Common.Waypoints
         /// <summary>
         /// Null when there is no current state.
         /// </summary>
-        public ITagCollection BaseTags => (CurrentState as AbstractWaypointsComponentState<TComponentWaypoint>)?.BasePointTagCollection;
+        public ITagCollection BaseTags => CurrentState?.BasePointTagCollection;
 
         public bool Blocked => _blocked;
 
