@@ -35,8 +35,8 @@ public class VisibilityAreaComponent : AbstractAreaComponent<VisibilityAreaCompo
     protected override void DeactivateCurrentState() {
         base.DeactivateCurrentState();
         // Every component covered at deactivation is detached from this area.
-        foreach (VisibilityComponent i in _lastAffectedComponents) {
-            i.RemoveArea(this);
+        foreach (VisibilityComponent component in _lastAffectedComponents) {
+            component.RemoveArea(this);
         }
         EventManager.Instance?.DispatchEvent(new VisibilityAreComponentEvent(VisibilityAreComponentEventType.Diactivate, this));
     }
@@ -54,8 +54,8 @@ public class VisibilityAreaComponent : AbstractAreaComponent<VisibilityAreaCompo
     private void UpdateAffectedObjects() {
         _lastAffectedComponents.ExceptWith(AffectedComponents);
 
-        foreach (VisibilityComponent i in _lastAffectedComponents) {
-            i.RemoveArea(this);
+        foreach (VisibilityComponent component in _lastAffectedComponents) {
+            component.RemoveArea(this);
         }
 
         _lastAffectedComponents.Clear();
