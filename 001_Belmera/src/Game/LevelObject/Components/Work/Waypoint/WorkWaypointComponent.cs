@@ -18,10 +18,10 @@ namespace Belmera.Game.LevelObject.Components.Work.Waypoint
 
         public Tuple<WorkWaypoint, float> GetNearestFreeWaypointWithDistance(Game.LevelObject.LevelObject forLevelObject, bool allowBlocked = false)
         {
-            RunnerWaypointComponent runnerWaypoint = forLevelObject.GetComponent<RunnerWaypointComponent>();
+            RunnerWaypointComponent runnerWaypointComponent = forLevelObject.GetComponent<RunnerWaypointComponent>();
             // Null means no search was possible: no current state, a blocked runner, or this
             // component blocked without allowBlocked.
-            if ((!allowBlocked && Blocked) || CurrentState == null || (runnerWaypoint != null && runnerWaypoint.Blocked))
+            if ((!allowBlocked && Blocked) || CurrentState == null || (runnerWaypointComponent != null && runnerWaypointComponent.Blocked))
             {
                 return null;
             }
