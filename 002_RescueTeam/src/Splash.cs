@@ -80,9 +80,9 @@ public class Splash : MonoBehaviour
 
             yield return localFile;
 
-            var tmp = localFile.texture;
+            var texture = localFile.texture;
 
-            splash.Image = Sprite.Create(tmp as Texture2D, new Rect(0, 0, tmp.width, tmp.height), Vector2.zero);
+            splash.Image = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
             localFile.Dispose();
         }
 
