@@ -40,10 +40,10 @@ public class BaseHats : MonoBehaviour
     /// </summary>
     public void ShowHat()
     {
-        var scu = _unitsBaseComponent.UnitsOnBaseCount;
-        if (scu > _spawnedHats.Count)
+        var unitsOnBaseCount = _unitsBaseComponent.UnitsOnBaseCount;
+        if (unitsOnBaseCount > _spawnedHats.Count)
         {
-            for (int i = _spawnedHats.Count; i < scu; i++)
+            for (int i = _spawnedHats.Count; i < unitsOnBaseCount; i++)
             {
                 var hat = SceneSingleton<PrefabsCache>.Instance.GetCachedInstanceForPrefab(_cachableHatPrefab);
                 hat.GetComponent<Image>().sprite = _hatSprite;
@@ -53,7 +53,7 @@ public class BaseHats : MonoBehaviour
         }
         else
         {
-            var amountOfExtra = _spawnedHats.Count - scu;
+            var amountOfExtra = _spawnedHats.Count - unitsOnBaseCount;
             for (int i = 0; i < amountOfExtra; i++)
             {
                 // The null-conditional call covers a cache already destroyed during teardown.
