@@ -78,16 +78,16 @@ public class GlobalMapTooltip : SceneSingleton<GlobalMapTooltip>
     {
         string seconds;
         
-        var seconds1 = (int)time % 60;
+        var remainingSeconds = (int)time % 60;
         int minutes = (int)time / 60;
 
-        if (seconds1 < 10)
+        if (remainingSeconds < 10)
         {
-            seconds = "0" + seconds1;
+            seconds = "0" + remainingSeconds;
         }
         else
         {
-            seconds = seconds1 == 0 ? "00" : seconds1.ToString();
+            seconds = remainingSeconds == 0 ? "00" : remainingSeconds.ToString();
         }
         
         return minutes + ":" + seconds;
