@@ -46,7 +46,7 @@ public class GlobalMapController : SceneSingleton<GlobalMapController>
         var levelResults = SceneManager.GetActiveScene().name == "MapGlobalScene"
             ? playerProfile.GetCurrentLevelResult()
             : playerProfile.GetCurrentLevelCollectorResult();
-        LevelResult firstLevelResult = new LevelResult();
+        LevelResult openLevelResult = new LevelResult();
         
         _starsCountText.text = playerProfile.GetCurrentStar().ToString();
         _coinsCountText.text = playerProfile.GetCurrentCoins().ToString();
@@ -55,8 +55,8 @@ public class GlobalMapController : SceneSingleton<GlobalMapController>
         // are skipped.
         if (levelResults == null)
         {
-            firstLevelResult.LevelNumber = 1;
-            _levels[0].SetLevelInfo(firstLevelResult);
+            openLevelResult.LevelNumber = 1;
+            _levels[0].SetLevelInfo(openLevelResult);
             _currentLevel = _levels[0];
             return;
         }
@@ -94,10 +94,10 @@ public class GlobalMapController : SceneSingleton<GlobalMapController>
         // (index 7) as open.
         if (levelResults.Count != maxLevel)
         {
-            firstLevelResult.LevelNumber = levelResults.Count + 1;
+            openLevelResult.LevelNumber = levelResults.Count + 1;
             if (i < _levels.Count)
             {
-                _levels[levelResults.Count].SetLevelInfo(firstLevelResult);
+                _levels[levelResults.Count].SetLevelInfo(openLevelResult);
             }
         }
 
