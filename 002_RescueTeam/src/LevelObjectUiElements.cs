@@ -60,15 +60,15 @@ public class LevelObjectUiElements : MonoBehaviour
         // Keys are copied first so the dictionary can be read safely during the loop.
         var levelObjectsWithShowedElementsList = _levelObjectsWithShowedElements.Keys.ToList();
 
-        foreach (var levelObjectsWithShowedElements in levelObjectsWithShowedElementsList)
+        foreach (var levelObject in levelObjectsWithShowedElementsList)
         {
-            if (levelObjectsWithShowedElements == null)
+            if (levelObject == null)
             {
                 continue;
             }
             // Icon is redrawn from two checks: all tasks available, and whether the waypoint is
             // blocked.
-            _levelObjectsWithShowedElements[levelObjectsWithShowedElements].UpdateIcon(CheckTaskAvailable(levelObjectsWithShowedElements), CheckRoadAvailable(levelObjectsWithShowedElements));
+            _levelObjectsWithShowedElements[levelObject].UpdateIcon(CheckTaskAvailable(levelObject), CheckRoadAvailable(levelObject));
 
         }
     }
@@ -96,9 +96,9 @@ public class LevelObjectUiElements : MonoBehaviour
         
         UIElementPosition uiElementPosition = null;
         // First prefab in list order that the object places wins; the rest are not shown.
-        foreach (var _ui in _UIElements)
+        foreach (var uiElement in _UIElements)
         {
-            uiElementPosition = levelObjectUiElementsPosition.GetUIElementPositionFor(_ui);
+            uiElementPosition = levelObjectUiElementsPosition.GetUIElementPositionFor(uiElement);
             if (uiElementPosition != null)
             {
                 break;
@@ -144,14 +144,14 @@ public class LevelObjectUiElements : MonoBehaviour
     /// </summary>
     private bool CheckTaskAvailable(LevelObject levelObject)
     {
-        var _levelObjectStateTask = levelObject.CurrentState.Tasks;
+        var tasks = levelObject.CurrentState.Tasks;
 
         if (Level.Instance == null)
         {
             return false;
         }
 
-        foreach (var task in _levelObjectStateTask)
+        foreach (var task in tasks)
         {
             if (!task.IsTaskAvailable())
             {
