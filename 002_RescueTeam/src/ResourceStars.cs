@@ -78,16 +78,16 @@ public class ResourceStars : MonoBehaviour
         var uiElementPosition = uiElementsPositionsComponent?.GetUIElementPositionFor(_starPrefab);
         if (uiElementPosition == null)
             return;
-        var iconPrefab = SceneSingleton<PrefabsCache>.Instance.GetCachedInstanceForPrefab(uiElementPosition.ElementPrefab.GetComponent<CachablePrefab>()).GetComponent<CachablePrefab>();
+        var iconInstance = SceneSingleton<PrefabsCache>.Instance.GetCachedInstanceForPrefab(uiElementPosition.ElementPrefab.GetComponent<CachablePrefab>()).GetComponent<CachablePrefab>();
         // The offset is rotated by the object's rotation, then added to its position, so the star
         // stays in the same spot relative to the object when it turns.
-        iconPrefab.transform.position = levelObject.transform.rotation * uiElementPosition.ElementPosition + levelObject.transform.position;
-        iconPrefab.transform.localScale = uiElementPosition.ElementScale;
+        iconInstance.transform.position = levelObject.transform.rotation * uiElementPosition.ElementPosition + levelObject.transform.position;
+        iconInstance.transform.localScale = uiElementPosition.ElementScale;
 
-        var animator = iconPrefab.gameObject.GetComponent<Animator>();
+        var animator = iconInstance.gameObject.GetComponent<Animator>();
         // Add throws if the same object is cached after spawn twice without being disabled in
         // between.
-        _objectsWithIcon.Add(levelObject, iconPrefab.gameObject);
+        _objectsWithIcon.Add(levelObject, iconInstance.gameObject);
         // Each new star plays slower as more stars are tracked: 1 star gives 1.0, 4 stars give
         // 0.25. Stars already shown keep their speed.
         animator.SetFloat("Speed", 1.0f / (float)_objectsWithIcon.Count);
