@@ -82,12 +82,12 @@ public class SearchRuinsIcons : MonoBehaviour
         var uiElementPosition = uiElementsPositionsComponent.GetUIElementPositionFor(_searchRuinsIcon);
         if (uiElementPosition == null)
             return;
-        var iconPrefab = SceneSingleton<PrefabsCache>.Instance.GetCachedInstanceForPrefab(uiElementPosition.ElementPrefab.GetComponent<CachablePrefab>()).GetComponent<CachablePrefab>();
+        var iconInstance = SceneSingleton<PrefabsCache>.Instance.GetCachedInstanceForPrefab(uiElementPosition.ElementPrefab.GetComponent<CachablePrefab>()).GetComponent<CachablePrefab>();
         // The offset is rotated with the ruin, then added to its position.
-        iconPrefab.transform.position = levelObjectEvent.Target.transform.rotation * uiElementPosition.ElementPosition + levelObjectEvent.Target.transform.position;
-        iconPrefab.transform.localScale = uiElementPosition.ElementScale;
+        iconInstance.transform.position = levelObjectEvent.Target.transform.rotation * uiElementPosition.ElementPosition + levelObjectEvent.Target.transform.position;
+        iconInstance.transform.localScale = uiElementPosition.ElementScale;
 
-        _objectsWithIcon.Add(levelObjectEvent.Target, iconPrefab.gameObject);
+        _objectsWithIcon.Add(levelObjectEvent.Target, iconInstance.gameObject);
         // Sets the icon's visibility right after it is added, so the icon does not wait for a
         // waypoint event.
         CheckLevelObjectOnBlocked(levelObject);
