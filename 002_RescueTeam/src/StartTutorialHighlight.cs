@@ -20,7 +20,7 @@ public class StartTutorialHighlight : MonoBehaviour
         SceneSingleton<EventManager>.Instance?.RemoveEventListener<LevelUIEvent>(OnLevelUIEvent);
     }
 
-    private void OnLevelUIEvent(LevelUIEvent obj)
+    private void OnLevelUIEvent(LevelUIEvent levelUIEvent)
     {
         // Any level UI event subtype fires the trigger.
         _animator.SetTrigger("Show");
