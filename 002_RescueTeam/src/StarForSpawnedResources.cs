@@ -62,7 +62,7 @@ public class StarForSpawnedResources : MonoBehaviour
         if (uiElementPosition == null)
             return;
 
-        ShowStarsForObjectProducer(levelObject);
+        ShowStarsForLevelObject(levelObject);
     }
 
     private void OnDestroy()
@@ -79,7 +79,7 @@ public class StarForSpawnedResources : MonoBehaviour
     /// <summary>
     /// Each call takes a new instance from the cache; it is freed by WorkStars.
     /// </summary>
-    private void ShowStarsForObjectProducer(LevelObject levelObject)
+    private void ShowStarsForLevelObject(LevelObject levelObject)
     {
         var effectObject = SceneSingleton<PrefabsCache>.Instance.GetCachedInstanceForPrefab(_cachableStar);
         effectObject.GetComponent<WorkStars>().Show();
