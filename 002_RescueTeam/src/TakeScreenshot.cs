@@ -78,12 +78,12 @@ public class TakeScreenshot : MonoBehaviour
         // Each press gathers afresh, so objects destroyed since the last one are not kept.
         _gameObjectsForDeactivate.Clear();
 
-        foreach (var item in levelObjects)
+        foreach (var levelObject in levelObjects)
         {
             // Only level objects whose tags contain _tags are hidden.
-            if(item.TagCollection.Contains(_tags))
+            if(levelObject.TagCollection.Contains(_tags))
             {
-                _gameObjectsForDeactivate.Add(item.gameObject);
+                _gameObjectsForDeactivate.Add(levelObject.gameObject);
             }
         }
     }
