@@ -429,9 +429,7 @@ public class TutorialController : SceneSingleton<TutorialController>, ArtControl
             {
                 var child = levelObject.transform.GetChild(i);
                 
-                Vector3 size = child.GetComponent<SpriteRenderer>().sprite.bounds.size;
-                
-                return size;
+                return child.GetComponent<SpriteRenderer>().sprite.bounds.size;
             }
         }
         
