@@ -247,9 +247,9 @@ public class TutorialController : SceneSingleton<TutorialController>, ArtControl
 
         RectTransform rt = _arrow.GetComponent<RectTransform>();
 
-        float tutorialPositionX = rt.anchoredPosition.x + rt.rect.width / 2;
+        float arrowRightEdgeX = rt.anchoredPosition.x + rt.rect.width / 2;
 
-        if (tutorialPositionX <= winWidth)
+        if (arrowRightEdgeX <= winWidth)
             return;
 
         _arrow.GetComponent<RectTransform>().Rotate(new Vector3(0, 0, 90));
