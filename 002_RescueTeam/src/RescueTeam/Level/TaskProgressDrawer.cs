@@ -64,22 +64,22 @@ namespace RescueTeam.Level
                     var progressBar = SceneSingleton<PrefabsCache>.Instance.GetCachedInstanceForPrefab(_progressBarCachable);
                     progressBar.transform.SetParent(transform, false);
 
-                    UIElementPosition pos = null;
+                    UIElementPosition uiElementPosition = null;
                     
-                    var pos1 = taskManagerEvent.Target.Target.GetComponent<UIElementsPositionsComponent>();
+                    var uiElementsPositionsComponent = taskManagerEvent.Target.Target.GetComponent<UIElementsPositionsComponent>();
                     
                     // Uses the per-prefab offset for the bar if the target defines one; otherwise
                     // the bar sits at the target's origin.
-                    if (pos1 != null) pos = pos1.GetUIElementPositionFor(_progressBar);
+                    if (uiElementsPositionsComponent != null) uiElementPosition = uiElementsPositionsComponent.GetUIElementPositionFor(_progressBar);
                     
-                    var nano = progressBar.GetComponent<ProgressBar>();
+                    var progressBarComponent = progressBar.GetComponent<ProgressBar>();
                     // A pooled instance may keep progress from its last use, so it is reset to
                     // zero.
-                    nano.NormalizedProgress = 0;
+                    progressBarComponent.NormalizedProgress = 0;
 
-                    if (pos != null)
+                    if (uiElementPosition != null)
                     {
-                        progressBar.transform.position =  taskManagerEvent.Target.Target.transform.position + pos.ElementPosition;
+                        progressBar.transform.position =  taskManagerEvent.Target.Target.transform.position + uiElementPosition.ElementPosition;
                     }
                     else
                     {
