@@ -199,9 +199,7 @@ namespace RescueTeam.Level
         /// </summary>
         private bool CheckForTasks()
         {
-            bool found = this._currentLevelObject?.CurrentState.Tasks.Count > 0;
-
-            return found;
+            return this._currentLevelObject?.CurrentState.Tasks.Count > 0;
         }
 
         /// <summary>
@@ -318,17 +316,13 @@ namespace RescueTeam.Level
 
         Vector3 GetScale()
         {
-            Sprite sprite = null;
-
-            sprite = this._currentLevelObjectChild.GetComponent<SpriteRenderer>().sprite;
+            Sprite sprite = this._currentLevelObjectChild.GetComponent<SpriteRenderer>().sprite;
 
             // Scales the highlight to the target sprite's height plus a 10% margin. For example, a
             // 200 px sprite over a 100 px _canSelect gives 2.1.
-            float scale = (float)sprite.rect.height / this._canSelect.rect.height + 0.1f;
+            float scale = sprite.rect.height / this._canSelect.rect.height + 0.1f;
 
-            var vector3 = new Vector3(scale, scale, 0);
-            
-            return vector3;
+            return new Vector3(scale, scale, 0);
         }
     }
 }
