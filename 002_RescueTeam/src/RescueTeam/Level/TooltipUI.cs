@@ -92,8 +92,8 @@ namespace RescueTeam.Level
 			{
 				// Hidden objects get no hover or click hint. MouseOut is not filtered, so a
 				// tooltip can still close when the pointer leaves a hidden object.
-				var objectViewComponent = levelObject.GetComponent<VisibilityComponent>();
-				if (objectViewComponent != null && !objectViewComponent.Visible)
+				var visibilityComponent = levelObject.GetComponent<VisibilityComponent>();
+				if (visibilityComponent != null && !visibilityComponent.Visible)
 				{
 					return;
 				}
@@ -393,8 +393,7 @@ namespace RescueTeam.Level
 				receivedResources = GetReceivedResources(levelObject);
 			}
 
-			var result = string.Format("{0} {1} {2}", tooltipText, neededResources, receivedResources);
-			return result;
+			return string.Format("{0} {1} {2}", tooltipText, neededResources, receivedResources);
 		}
 
 		/// <summary>
