@@ -66,9 +66,9 @@ namespace RescueTeam.Level
                 costType = cost.ResourceCount > 0 ? "Price" : "Profit"; 
             }
             
-            var resourceCount = GetNeededResources();
+            var neededResources = GetNeededResources();
             // Removes minus signs so profits show as positive numbers.
-            resourceCount = resourceCount.Replace("-", string.Empty);
+            neededResources = neededResources.Replace("-", string.Empty);
             var nameKey = _task.name;
             
             // A localized name entry for this task replaces the default asset name.
@@ -83,7 +83,7 @@ namespace RescueTeam.Level
             var taskName = SceneSingleton<LocalizationManager>.Instance.GetString(nameKey);
             var costTitle = SceneSingleton<LocalizationManager>.Instance.GetString(costType);
 
-            return $"{taskName}\n{costTitle}: {resourceCount}";
+            return $"{taskName}\n{costTitle}: {neededResources}";
         }
 
         /// <summary>
@@ -127,7 +127,7 @@ namespace RescueTeam.Level
             _tooltip.CloseTooltip();
         }
 
-        public void Init(TooltipUI tooltip, TaskIcon task, LevelObject setObject, Task setTask,  float angle)
+        public void Init(TooltipUI tooltip, TaskIcon taskIcon, LevelObject setObject, Task setTask,  float angle)
         {
             _levelObject = setObject;
             _task = setTask;
@@ -136,7 +136,7 @@ namespace RescueTeam.Level
 
             // Chooses the sprite once at Init; later changes in availability update
             // interactability only.
-            _icon.sprite = setTask.IsTaskAvailable() ? task.ActiveIcon : task.DisableIcon;
+            _icon.sprite = setTask.IsTaskAvailable() ? taskIcon.ActiveIcon : taskIcon.DisableIcon;
             _icon.SetNativeSize();
 
             // Turns the button against its icon's angle so it stands upright; SetRotatin then
