@@ -126,14 +126,14 @@ namespace RescueTeam.Level
                 CloseContextMenu();
             }
 
-            var works = levelObject.GetComponent<WorkWaypointComponent>();
+            var waypointComponent = levelObject.GetComponent<WorkWaypointComponent>();
 
-            if (works == null)
+            if (waypointComponent == null)
             {
                 return;
             }
 
-            if (works.Blocked)
+            if (waypointComponent.Blocked)
             {
                 return;
             }
@@ -310,11 +310,11 @@ namespace RescueTeam.Level
                 // Icons alternate sides, and the offset grows by 50 after each even index. With an
                 // odd count of 3 the angles are 0, -50 and +50. With an even count of 4 they are
                 // 25, -25, 75 and -75, centred on a 25 degree base.
-                int idx = (i % 2 == 0) ? +1 : -1;
+                int side = (i % 2 == 0) ? +1 : -1;
 
                 if (allowedTasks.Count % 2 == 0)
                 {
-                    currentIcon.transform.rotation = Quaternion.Euler(0, 0, 25 + (idx * currentOffsetValue));
+                    currentIcon.transform.rotation = Quaternion.Euler(0, 0, 25 + (side * currentOffsetValue));
 
                     if (i % 2 == 0)
                     {
@@ -323,7 +323,7 @@ namespace RescueTeam.Level
                 }
                 else
                 {
-                    currentIcon.transform.rotation = Quaternion.Euler(0, 0, (idx * currentOffsetValue));
+                    currentIcon.transform.rotation = Quaternion.Euler(0, 0, (side * currentOffsetValue));
 
                     if (i % 2 == 0)
                     {
@@ -355,14 +355,14 @@ namespace RescueTeam.Level
 
                 // Mathf.Sin takes radians while eulerAngles gives degrees, so the angle is converted
                 // first; 110 is the radial distance that is also used in the vertical check.
-                float iconRotation = Mathf.Sin(rTransformImage.eulerAngles.z * Mathf.Deg2Rad) * 110F;
+                float iconOffsetX = Mathf.Sin(rTransformImage.eulerAngles.z * Mathf.Deg2Rad) * 110F;
 
                 float iconCenterX = taskParentRectTransform.anchoredPosition3D.x;
                 float iconCenterY = taskParentRectTransform.anchoredPosition3D.y;
 
                 if (iconCenterX > 0)
                 {
-                    iconCenterX += iconRotation;
+                    iconCenterX += iconOffsetX;
 
                     if (iconCenterX + (rTransformIcon.rect.width / 2) > canvasHalfWidth)
                     {
@@ -371,7 +371,7 @@ namespace RescueTeam.Level
                 }
                 else
                 {
-                    iconCenterX -= iconRotation;
+                    iconCenterX -= iconOffsetX;
 
                     if (iconCenterX - (rTransformIcon.rect.width / 2) < -canvasHalfWidth)
                     {
