@@ -51,8 +51,8 @@ namespace RescueTeam.Level.Goals
             var resourceCount = SceneSingleton<global::Belmera.Game.Level.Level>.Instance.GetResourceCount(trigger.Resource);
             // Remaining amount is target minus collected, clamped so it never shows below 0, e.g.
             // 10 target and 12 collected shows 0.
-            var targetCount = trigger.ResourceCount - resourceCount;
-            _text.text = description.Replace("%i", Mathf.Clamp(targetCount, 0, int.MaxValue).ToString());
+            var remainingCount = trigger.ResourceCount - resourceCount;
+            _text.text = description.Replace("%i", Mathf.Clamp(remainingCount, 0, int.MaxValue).ToString());
         }
 
         private void OnDestroy()
@@ -94,8 +94,8 @@ namespace RescueTeam.Level.Goals
                 if (_levelGoal.Trigger is ResourceValueTrigger) {
                     ResourceValueTrigger trigger = (ResourceValueTrigger) _levelGoal.Trigger;
                     var resourceCount = SceneSingleton<global::Belmera.Game.Level.Level>.Instance.GetResourceCount(trigger.Resource);
-                    var targetCount = trigger.ResourceCount - resourceCount;
-                    description = description.Replace("%i", Mathf.Clamp(targetCount, 0, int.MaxValue).ToString());
+                    var remainingCount = trigger.ResourceCount - resourceCount;
+                    description = description.Replace("%i", Mathf.Clamp(remainingCount, 0, int.MaxValue).ToString());
                 }else{
                     description = description.Replace("%i", _levelGoal.RemainingCount.ToString());
                 }
