@@ -30,7 +30,7 @@ namespace RescueTeam.Level {
     	int _offsetY;
 
    	    /// <summary>
-   	    /// Set but never read in the code shown.
+   	    /// Set but never read.
    	    /// </summary>
    	    float _maskThreshold = 2;
    	    Material _material;
