@@ -7,9 +7,9 @@ namespace RescueTeam.LevelObjectSorter
     /// </summary>
     public static class CheckComponentOnGameObject
     {
-        public static bool HasComponent<T>(this GameObject flag) where T : Component
+        public static bool HasComponent<T>(this GameObject gameObject) where T : Component
         {
-            return flag.GetComponent<T>() != null;
+            return gameObject.GetComponent<T>() != null;
         }
     }
 }
