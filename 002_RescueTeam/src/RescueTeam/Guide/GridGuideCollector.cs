@@ -24,13 +24,13 @@ namespace RescueTeam.Guide
         public void GenerateGridCollectorLevel()
         {
             _gridCollectorLevel = new List<GameObject>();
-            var levelResult = SceneSingleton<GuideUI>.Instance.CollectorLevelGuides;
-            foreach (var level in levelResult)
+            var guides = SceneSingleton<GuideUI>.Instance.CollectorLevelGuides;
+            foreach (var guide in guides)
             {
                 var guideInstance = Instantiate(_guidCell);
                 
                 guideInstance.transform.SetParent(gameObject.transform, false);
-                guideInstance.GetComponent<GuideCell>().GuideInfo = level;
+                guideInstance.GetComponent<GuideCell>().GuideInfo = guide;
                 guideInstance.SetActive(true);
 
                 // Adds the template rather than the new instance, as in GridGuide.
