@@ -116,11 +116,10 @@ namespace RescueTeam.Guide
             _levelName.text = levelName;
 
             _levelImage.sprite = guide.LevelImage;
-            // Assumes the level config lists at least as many resources as there are text fields,
-            // each being a ResourceValue.
+            // Assumes the level config lists at least as many resources as there are text fields.
             for (int i = 0; i < resourceText.Count; i++)
             {
-                resourceText[i].text = (guide.LeveConfig.OnLevelResources[i] as ResourceValue).Count.ToString();
+                resourceText[i].text = guide.LeveConfig.OnLevelResources[i].Count.ToString();
             }
 
             // The localized text stores line breaks as a literal backslash-n, which is turned into
