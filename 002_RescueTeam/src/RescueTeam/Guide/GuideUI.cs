@@ -191,9 +191,7 @@ namespace RescueTeam.Guide
                 secondText = "" + secund;
             }
 
-            string resultTime = minute + ":" + secondText;
-
-            return resultTime;
+            return minute + ":" + secondText;
         }
     }
 }
