@@ -76,15 +76,15 @@ namespace RescueTeam.Shop
         {
             foreach (var shopElement in shopElements)
             {
-                var shopElementGameObject = Instantiate(_shopElementPrefab).GetComponent<ShopElementUI>();
+                var shopElementUI = Instantiate(_shopElementPrefab).GetComponent<ShopElementUI>();
                 
                 // worldPositionStays false lets the entry take the layout of its window and not
                 // its prefab's world position.
-                shopElementGameObject.transform.SetParent(shopWindow, false);
+                shopElementUI.transform.SetParent(shopWindow, false);
                 
-                shopElementGameObject.SetElement(shopElement);
+                shopElementUI.SetElement(shopElement);
 
-                _shopElements.Add(shopElementGameObject);
+                _shopElements.Add(shopElementUI);
             }
         }
     }
