@@ -75,17 +75,17 @@ namespace RescueTeam.Menu
         }
 
         /// <summary>
-        /// Index is a relative step; the callers pick it so the result stays within 0..2.
+        /// Step is relative; the callers pick it so the result stays within 0..2.
         /// </summary>
-        private void SwitchMode(int index)
+        private void SwitchMode(int step)
         {
             // Bonus is locked first and unlocked again only if the new mode's level results number
             // exactly 50.
             _lockIcon.gameObject.SetActive(true);
             _bonus.interactable = false;
-            int mode = (int)SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>().Mode + index;
-            var currentMode = modes[mode];
-            _modeName.text = SceneSingleton<LocalizationManager>.Instance.GetString(currentMode);
+            int mode = (int)SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>().Mode + step;
+            var modeNameKey = modes[mode];
+            _modeName.text = SceneSingleton<LocalizationManager>.Instance.GetString(modeNameKey);
             SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>().Mode = (ModeType)mode;
 
             // Achievements are reloaded because they depend on the newly set mode.
