@@ -25,8 +25,8 @@ namespace RescueTeam.Achievements
                 // The locked icon is the default. It is swapped only when the profile has an entry
                 // marked completed.
                 var sprite = achievement.IconLock;
-                var achieve = SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>().GetAchievementProfile(achievement.Name);
-                if (achieve != null && achieve.IsCompleted)
+                var achievementProfile = SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>().GetAchievementProfile(achievement.Name);
+                if (achievementProfile != null && achievementProfile.IsCompleted)
                 {
                     sprite = achievement.IconUnlock;
                 }
