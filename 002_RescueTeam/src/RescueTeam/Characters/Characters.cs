@@ -31,7 +31,7 @@ namespace RescueTeam.Characters
         /// Localization key prefixes. The character index is appended, e.g. "personage3".
         /// </summary>
         private string _iconBigKey = "persimage";
-        private string _description = "persdesctext";
+        private string _descriptionKey = "persdesctext";
         private string _personageName = "personage";
 
         private int currentIndex;
@@ -85,7 +85,7 @@ namespace RescueTeam.Characters
             _image.sprite = _images[currentIndex];
             _name.text = SceneSingleton<LocalizationManager>.Instance.GetString(_personageName + currentIndex);
             // Each literal backslash-n in the text becomes a blank line.
-            _descr.text = SceneSingleton<LocalizationManager>.Instance.GetString(_description + currentIndex).Replace("\\n", "\n\n");
+            _descr.text = SceneSingleton<LocalizationManager>.Instance.GetString(_descriptionKey + currentIndex).Replace("\\n", "\n\n");
         }
     }
 }
