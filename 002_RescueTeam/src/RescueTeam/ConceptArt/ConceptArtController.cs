@@ -48,8 +48,8 @@ namespace RescueTeam.ConceptArt
             // on-screen order.
             foreach (var art in _conceptArts)
             {
-                var gameObject = Instantiate(_conceptArtPrefab, _conceptArtParent);
-                var conceptArtUI = gameObject.GetComponent<ConceptArtUI>();
+                var conceptArtObject = Instantiate(_conceptArtPrefab, _conceptArtParent);
+                var conceptArtUI = conceptArtObject.GetComponent<ConceptArtUI>();
                 conceptArtUI.Init(art.icon, art.ArtName);
             }
         }

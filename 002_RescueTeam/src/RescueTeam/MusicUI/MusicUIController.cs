@@ -45,8 +45,8 @@ namespace RescueTeam.MusicUI
         {
             foreach (var music in _music)
             {
-                var gameObject = Instantiate(_musicPrefab, _musicParent);
-                var musicElem = gameObject.GetComponent<MusicUIelement>();
+                var musicObject = Instantiate(_musicPrefab, _musicParent);
+                var musicElem = musicObject.GetComponent<MusicUIelement>();
                 musicElem.Init(music.AudioClipName);
             }
         }
