@@ -70,15 +70,15 @@ namespace RescueTeam.Common.ResourceProducerPoppup
             resorucePoppupIsnstance.GetComponent<ResourcePoppup>().Poppup(resourceText);
         }
 
-        private string GetResourceText(ResourceValue resourceValues)
+        private string GetResourceText(ResourceValue resourceValue)
         {
             // Zero and positive counts get a "+" prefix, e.g. 5 becomes "+5" followed by the
             // symbol; negatives keep their own minus sign.
-            if (resourceValues.Count >= 0)
+            if (resourceValue.Count >= 0)
             {
-                return resourceText = $"{"+"}{resourceText}{resourceValues.Count}{GetResoureSymbol(resourceValues.Resource)}";
+                return resourceText = $"{"+"}{resourceText}{resourceValue.Count}{GetResoureSymbol(resourceValue.Resource)}";
             }
-            return resourceText = $"{resourceText}{resourceValues.Count}{GetResoureSymbol(resourceValues.Resource)}";
+            return resourceText = $"{resourceText}{resourceValue.Count}{GetResoureSymbol(resourceValue.Resource)}";
         }
 
         /// <summary>
