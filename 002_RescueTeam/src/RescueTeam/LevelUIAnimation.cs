@@ -72,28 +72,28 @@ namespace RescueTeam
             EventManager.Instance?.RemoveEventListener<LevelEvent>(OnLevelEvent);
         }
 
-        private void OnWindowEvent(WindowEvent sceneSwitcherEvent)
+        private void OnWindowEvent(WindowEvent windowEvent)
         {
-            if (sceneSwitcherEvent.EventSubtype != WindowEventType.Close)
+            if (windowEvent.EventSubtype != WindowEventType.Close)
                 return;
 
             // A close event is ignored when it has no sender. Every other close hides the
             // interface first, and only the senders below reopen it.
-            if (sceneSwitcherEvent.Target == null)
+            if (windowEvent.Target == null)
                 return;
             
             _levelUI.SetActive(false);
 
-            if (sceneSwitcherEvent.Target is ComicsController && !hasDialog && !hasDispatcher)
+            if (windowEvent.Target is ComicsController && !hasDialog && !hasDispatcher)
                 ShowWindow();
 
-            if (sceneSwitcherEvent.Target is Preloader && !hasDialog && !hasDispatcher)
+            if (windowEvent.Target is Preloader && !hasDialog && !hasDispatcher)
                 ShowWindow();
 
-            if (sceneSwitcherEvent.Target is DialogController && !hasDispatcher)
+            if (windowEvent.Target is DialogController && !hasDispatcher)
                 ShowWindow();
 
-            if (sceneSwitcherEvent.Target is TutorialController)
+            if (windowEvent.Target is TutorialController)
                 ShowWindow();
         }
 
