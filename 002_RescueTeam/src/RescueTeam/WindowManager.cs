@@ -36,7 +36,7 @@ namespace RescueTeam
             _mainMenu.SetActive(false);
         }
 
-        private void OnPlayerEvent(PlayerEvent obj)
+        private void OnPlayerEvent(PlayerEvent playerEvent)
         {
             // Any player event subtype opens the damaged-save window.
             SceneSingleton<AnimationWindow>.Instance.Open(_playerCorruptedWindow);

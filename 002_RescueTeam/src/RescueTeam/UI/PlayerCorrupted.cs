@@ -22,7 +22,7 @@ namespace RescueTeam.UI
             EventManager.Instance?.RemoveEventListener<PlayerEvent>(OnPlayerCorrupted);
         }
 
-        private void OnPlayerCorrupted(PlayerEvent obj)
+        private void OnPlayerCorrupted(PlayerEvent playerEvent)
         {
             AnimationWindow.Instance.Open(gameObject);
         }
