@@ -32,9 +32,9 @@ namespace RescueTeam.UI
             if (waypointComponent == null || !waypointComponent.Blocked)
                 return;
 
-            VisibilityComponent component = levelObject.GetComponent<VisibilityComponent>();
+            VisibilityComponent visibilityComponent = levelObject.GetComponent<VisibilityComponent>();
             
-            if (component != null && !component.Visible)
+            if (visibilityComponent != null && !visibilityComponent.Visible)
                 return;
             
             // Any running hint is stopped and its points cleared first, so only one blocked path
