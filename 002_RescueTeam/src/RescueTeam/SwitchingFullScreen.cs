@@ -14,14 +14,14 @@ namespace RescueTeam
     {
         protected void Awake()
         {
-            Toggle component = GetComponent<Toggle>();
+            Toggle toggle = GetComponent<Toggle>();
 
-            if (component == null) return;
+            if (toggle == null) return;
 
             // Assumes an active profile exists; none throws here.
-            component.isOn = SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>().Fullscreen;
+            toggle.isOn = SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>().Fullscreen;
 
-            component.onValueChanged.AddListener(FullScreenOn);
+            toggle.onValueChanged.AddListener(FullScreenOn);
         }
 
         /// <summary>
@@ -29,11 +29,11 @@ namespace RescueTeam
         /// </summary>
         private void OnEnable()
         {
-            Toggle component = GetComponent<Toggle>();
+            Toggle toggle = GetComponent<Toggle>();
 
-            if (component == null) return;
+            if (toggle == null) return;
 
-            component.isOn = SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>().Fullscreen;
+            toggle.isOn = SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>().Fullscreen;
         }
 
         public void FullScreenOn(bool fullscreen)
