@@ -17,7 +17,7 @@ namespace RescueTeam.UI
             GetComponent<InputField>().onValueChanged.AddListener(OnInputText);
         }
 
-        private void OnInputText(string arg0)
+        private void OnInputText(string text)
         {
             if (!string.IsNullOrWhiteSpace(GetComponent<InputField>().text))
             {
