@@ -418,8 +418,8 @@ namespace RescueTeam.Profiles
             if (!_parkProfiles.ContainsKey(_mode))
                 _parkProfiles.Add(_mode, new List<ParkProfile>());
 
-            var shops = _parkProfiles[_mode];
-            foreach (var a in shops)
+            var parks = _parkProfiles[_mode];
+            foreach (var a in parks)
             {
                 if (a.ParkKey == name)
                 {
