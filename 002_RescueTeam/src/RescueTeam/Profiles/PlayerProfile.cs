@@ -527,7 +527,7 @@ namespace RescueTeam.Profiles
             if (oldResult.Star < newResult.Star)
                 _countOfStars[_mode] += newResult.Star - oldResult.Star;
 
-            var res = new LevelResult
+            return new LevelResult
             {
                 LevelNumber = oldResult.LevelNumber,
 
@@ -542,8 +542,6 @@ namespace RescueTeam.Profiles
                 Coins = oldResult.Coins > newResult.Coins ? oldResult.Coins : newResult.Coins,
                 Star = oldResult.Star > newResult.Star ? oldResult.Star : newResult.Star
             };
-
-            return res;
         }
 
         /// <summary>
