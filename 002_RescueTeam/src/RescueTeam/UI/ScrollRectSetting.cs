@@ -21,20 +21,20 @@ namespace RescueTeam.UI
             if (SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>() == null)
                 return;
 
-            List<string> Names = SceneSingleton<ProfileManager>.Instance.GetProfileNames();
-            PlayerProfile containingprofile = SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>();
+            List<string> profileNames = SceneSingleton<ProfileManager>.Instance.GetProfileNames();
+            PlayerProfile activeProfile = SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>();
             // One-based position; a name not in the list gives 0.
-            int NumberContainingProfile = Names.IndexOf(containingprofile.PlayerName) + 1;
+            int activeProfilePosition = profileNames.IndexOf(activeProfile.PlayerName) + 1;
 
             // The first profile shows the top of the list.
-            if (NumberContainingProfile == 1)
+            if (activeProfilePosition == 1)
             {
                 GetComponent<ScrollRect>().verticalNormalizedPosition = 1;
                 return;
             }
             // A value of 1 is the top. With 5 profiles and the active one at position 3, the value
             // is 1 - 3/5 = 0.4. A name that is not found gives 1, the top.
-            GetComponent<ScrollRect>().verticalNormalizedPosition = 1 - (float)NumberContainingProfile / (float)Names.Count;
+            GetComponent<ScrollRect>().verticalNormalizedPosition = 1 - (float)activeProfilePosition / (float)profileNames.Count;
         }
     }
 }
