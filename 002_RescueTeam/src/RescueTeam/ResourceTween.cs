@@ -25,7 +25,7 @@ namespace RescueTeam
             // Paused so the caller chooses when to start it.
             seq.Pause();
 
-            tweenComponent.transform.localScale = new Vector3((float) 0.32,(float) 0.32, (float) 0.32); 
+            tweenComponent.transform.localScale = new Vector3(0.32f, 0.32f, 0.32f); 
             seq.Append(tweenComponent.transform.DOMove(waypoint.Position, 1.2f));
 
             // Uses the sequence's duration after the move, 1.2 s, so the scale-up from 0.32 ends
