@@ -11,7 +11,6 @@ public class ConstructionCompleteDrawer : MonoBehaviour
     #region UnityEvents
     
     [SerializeField] private GameObject _fireworkPrefab;
-    private Coroutine _showFirework;
     
     #endregion
 
@@ -53,7 +52,7 @@ public class ConstructionCompleteDrawer : MonoBehaviour
         if (elementPosition == null)
             return;
         
-        _showFirework = StartCoroutine(Cr_ShowFirework(taskInQueueEvent,elementPosition));
+        StartCoroutine(Cr_ShowFirework(taskInQueueEvent,elementPosition));
     }
 
     private IEnumerator Cr_ShowFirework(TaskInQueueEvent taskInQueueEvent, UIElementPosition elementPosition)

@@ -18,8 +18,6 @@ namespace Belmera.Game.TaskManagement
 
         private Coroutine _taskCoroutine;
 
-        private Coroutine _deferrendNextTaskCoroutine;
-
         protected override void Init()
         {
             _taskWorkers = new List<WorkerComponent>();
@@ -163,7 +161,7 @@ namespace Belmera.Game.TaskManagement
                 TaskManagerEventType.TaskComplete, taskInQueue));
             if (taskInQueue.Task.NextTask != null)
             {
-                _deferrendNextTaskCoroutine = StartCoroutine(
+                StartCoroutine(
                     AddDeferredNextTask(taskInQueue, taskInQueue.Workers));
             }
             _tasksQueue.Remove(taskInQueue);
